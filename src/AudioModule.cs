@@ -47,7 +47,7 @@ public class AudioModule : GameModuleBase
     {
         base.Init();
 
-        m_settingModule = Game.Instance.GetModule<SettingModule>();
+        m_settingModule = ZalvaNor.Game.Game.Instance.GetModule<SettingModule>();
         
         m_oldNPCSoundID = -1;
         m_inAndOutNPCSound = new Queue<int>();

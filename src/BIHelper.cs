@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using ZalvaNor.Game;
 using System.Linq;
-using EVRADOR;
+using ZBS;
 
 /// <summary>
 /// Lazily created singleton that builds analytics events from shared head fields plus event fields
@@ -102,16 +102,16 @@ public class BIHelper
 
                 // Without Game.Instance, only device fields are filled and player-state fields are
                 // left out.
-                if (Game.Instance != null)
+                if (ZalvaNor.Game.Game.Instance != null)
                 {
-                    head["money"] = Game.Instance.GetModule<BalanceModule>().GetCurrency(BalanceModule.ECurrencyType.eCT_Gold);     //玩家金币
-                    head["playtime"] = (int)(Game.Instance.TotalGameTime * 1000);           //本次玩家游戏时长
-                    head["playday"] = Game.Instance.GetModule<TimerModule>().days;         //本次游戏天数
-                    head["clout"] = Game.Instance.GetModule<BalanceModule>().GetCurrency(BalanceModule.ECurrencyType.eCT_Dentiment);           // 当前人望
-                    head["itemIDNow"] = Game.Instance.GetModule<MerchandiseModule>().GetLastBuyItem();       // 当前图片ID
-                    head["buypassNow"] = Game.Instance.GetModule<NPCModule>().npcBIData.ServedPurchaseNPCCount;     // 当前服务的顾客数
-                    head["moneyall"] = Game.Instance.GetModule<BalanceModule>().AllGold;     // 玩家进入游戏到上报现在赚了多少金币
-                    head["taskID"] = Game.Instance.GetModule<PreTaskModule>().nextTaskId;
+                    head["money"] = ZalvaNor.Game.Game.Instance.GetModule<BalanceModule>().GetCurrency(BalanceModule.ECurrencyType.eCT_Gold);     //玩家金币
+                    head["playtime"] = (int)(ZalvaNor.Game.Game.Instance.TotalGameTime * 1000);           //本次玩家游戏时长
+                    head["playday"] = ZalvaNor.Game.Game.Instance.GetModule<TimerModule>().days;         //本次游戏天数
+                    head["clout"] = ZalvaNor.Game.Game.Instance.GetModule<BalanceModule>().GetCurrency(BalanceModule.ECurrencyType.eCT_Dentiment);           // 当前人望
+                    head["itemIDNow"] = ZalvaNor.Game.Game.Instance.GetModule<MerchandiseModule>().GetLastBuyItem();       // 当前图片ID
+                    head["buypassNow"] = ZalvaNor.Game.Game.Instance.GetModule<NPCModule>().npcBIData.ServedPurchaseNPCCount;     // 当前服务的顾客数
+                    head["moneyall"] = ZalvaNor.Game.Game.Instance.GetModule<BalanceModule>().AllGold;     // 玩家进入游戏到上报现在赚了多少金币
+                    head["taskID"] = ZalvaNor.Game.Game.Instance.GetModule<PreTaskModule>().nextTaskId;
                 }
 
                 return head;
@@ -126,16 +126,16 @@ public class BIHelper
                 {"time",startTime },
             };
 
-            if (Game.Instance != null)
+            if (ZalvaNor.Game.Game.Instance != null)
             {
-                logHead.Add("money", Game.Instance.GetModule<BalanceModule>().GetCurrency(BalanceModule.ECurrencyType.eCT_Gold));   
-                logHead.Add("playtime", (int)(Game.Instance.TotalGameTime * 1000));          //本次玩家游戏时长
-                logHead.Add("playday", Game.Instance.GetModule<TimerModule>().days);         //本次游戏天数
-                logHead.Add("clout", Game.Instance.GetModule<BalanceModule>().GetCurrency(BalanceModule.ECurrencyType.eCT_Dentiment));           // 当前人望
-                logHead.Add("itemIDNow", Game.Instance.GetModule<MerchandiseModule>().GetLastBuyItem());      // 当前图片ID
-                logHead.Add("buypassNow", Game.Instance.GetModule<NPCModule>().npcBIData.ServedPurchaseNPCCount);      // 当前人服务的顾客数
-                logHead.Add("moneyall", Game.Instance.GetModule<BalanceModule>().AllGold);      // 玩家进入游戏到上报现在赚了多少金币
-                logHead.Add("taskID", Game.Instance.GetModule<PreTaskModule>().nextTaskId);
+                logHead.Add("money", ZalvaNor.Game.Game.Instance.GetModule<BalanceModule>().GetCurrency(BalanceModule.ECurrencyType.eCT_Gold));   
+                logHead.Add("playtime", (int)(ZalvaNor.Game.Game.Instance.TotalGameTime * 1000));          //本次玩家游戏时长
+                logHead.Add("playday", ZalvaNor.Game.Game.Instance.GetModule<TimerModule>().days);         //本次游戏天数
+                logHead.Add("clout", ZalvaNor.Game.Game.Instance.GetModule<BalanceModule>().GetCurrency(BalanceModule.ECurrencyType.eCT_Dentiment));           // 当前人望
+                logHead.Add("itemIDNow", ZalvaNor.Game.Game.Instance.GetModule<MerchandiseModule>().GetLastBuyItem());      // 当前图片ID
+                logHead.Add("buypassNow", ZalvaNor.Game.Game.Instance.GetModule<NPCModule>().npcBIData.ServedPurchaseNPCCount);      // 当前人服务的顾客数
+                logHead.Add("moneyall", ZalvaNor.Game.Game.Instance.GetModule<BalanceModule>().AllGold);      // 玩家进入游戏到上报现在赚了多少金币
+                logHead.Add("taskID", ZalvaNor.Game.Game.Instance.GetModule<PreTaskModule>().nextTaskId);
             }
             return logHead;
         }

@@ -22,7 +22,7 @@ public class ButtonNormal : MonoBehaviour
     {
         // Goes through AudioModule.PlaySound, so the sound setting, MaxCount and per-type rules
         // all apply.
-        Game.Instance.GetModule<AudioModule>().PlaySound(playId);
+        ZalvaNor.Game.Game.Instance.GetModule<AudioModule>().PlaySound(playId);
     }
 
     void OnDestroy()

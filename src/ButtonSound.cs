@@ -25,7 +25,7 @@ public class ButtonSound : MonoBehaviour
     /// </summary>
     void ClickSound()
     {
-        var audioMduole = Game.Instance.GetModule<AudioModule>();
+        var audioMduole = ZalvaNor.Game.Game.Instance.GetModule<AudioModule>();
         switch (ButtonType)
         {
             case EButtonType.Normal:

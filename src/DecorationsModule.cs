@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using ZalvaNor.Game;
-using EVRADOR;
+using ZBS;
 
 public class DecorationsModule : GameModuleBase
 {
@@ -689,7 +689,7 @@ public class DecorationsModule : GameModuleBase
                     sceneDecoration.SetDecorationCfg(decorationCfg);
                     sceneDecoration.Init();
                     m_decorations.Add(decorationCfg.Id, sceneDecoration);
-                    ZalvaNor.Game.Game.Instance.GetModule<MerchandiseModule>().CreateAddMerchandiseRemind();
+                    ZalvaNor.Game.Game.Instance.GetModule<MerchandiseModule>().CreateAddMerchandiseRemind(true);
                     // Category 3 is the one whose scene object is later fetched as CounterDesk;
                     // NPC spawning is set up once it exists.
                     if (decorationCfg.Classtype == 3)
@@ -785,7 +785,7 @@ public class DecorationsModule : GameModuleBase
             // The caller's callback runs after the new object is registered, so it can look it up
             // with GetSceneDecoration.
             cb?.Invoke();
-            ZalvaNor.Game.Game.Instance.GetModule<MerchandiseModule>().CreateAddMerchandiseRemind();
+            ZalvaNor.Game.Game.Instance.GetModule<MerchandiseModule>().CreateAddMerchandiseRemind(true);
             ZalvaNor.Game.Game.Instance.GetModule<AudioModule>().PlaySound(3006, false);
         });
     }

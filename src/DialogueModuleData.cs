@@ -155,7 +155,7 @@ public class DialogueModuleData:DialogueDataBase
         if (npcList != null)
         {
             currentGroupNPC = npcList;
-            var npcModule = Game.Instance.GetModule<NPCModule>();
+            var npcModule = ZalvaNor.Game.Game.Instance.GetModule<NPCModule>();
             List<NPCBase> chatNPCList = new List<NPCBase>();
             var nID = 0;
             foreach (var npc in npcList)
@@ -368,11 +368,11 @@ public class DialogueModuleData:DialogueDataBase
                                 // shows that item.
                                 if (child.currentDialogueData.item_Id!=0)
                                 {
-                                    Game.Instance.GetModule<DecorationsModule>().GetCounterDesk()?.ShowChatTargetIcon(child.currentDialogueData.item_Id);
+                                    ZalvaNor.Game.Game.Instance.GetModule<DecorationsModule>().GetCounterDesk()?.ShowChatTargetIcon(child.currentDialogueData.item_Id);
                                 }
                                 else
                                 {
-                                    Game.Instance.GetModule<DecorationsModule>().GetCounterDesk()?.HideChatTargetIcon();
+                                    ZalvaNor.Game.Game.Instance.GetModule<DecorationsModule>().GetCounterDesk()?.HideChatTargetIcon();
                                 }
                         
                                 // Only steps not marked skipTime are sampled, e.g. the timed
@@ -407,7 +407,7 @@ public class DialogueModuleData:DialogueDataBase
                                     {
                                         if (!skipTime)
                                         {
-                                            Game.Instance.GetModule<AudioModule>().PlaySound(3009, false, false);
+                                            ZalvaNor.Game.Game.Instance.GetModule<AudioModule>().PlaySound(3009, false, false);
                                         }
                                     }
 
@@ -548,7 +548,7 @@ public class DialogueModuleData:DialogueDataBase
                 win.GetUserData("_", true).userNumber = award;
             }
             //剧情模式结束进行数据上报
-            var npcModule = Game.Instance.GetModule<NPCModule>();
+            var npcModule = ZalvaNor.Game.Game.Instance.GetModule<NPCModule>();
 
             double averageTime = 0;
             foreach (var time in timeList)

@@ -161,7 +161,7 @@ public class DialogueModuleUIData:DialogueDataBase
                                     // skipTime ones, such as the first line.
                                     if (!skipTime)
                                     {
-                                        Game.Instance.GetModule<AudioModule>().PlaySound(3009, false, false);
+                                        ZalvaNor.Game.Game.Instance.GetModule<AudioModule>().PlaySound(3009, false, false);
                                     }
 
                                     
@@ -235,6 +235,6 @@ public class DialogueModuleUIData:DialogueDataBase
         OnChatFinishRemove = null;
         // Runs after the removal callback and hands control to ItemGetProcessModule for its next
         // step.
-        Game.Instance.GetModule<ItemGetProcessModule>().MoveNext();
+        ZalvaNor.Game.Game.Instance.GetModule<ItemGetProcessModule>().MoveNext();
     }
 }

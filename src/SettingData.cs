@@ -27,6 +27,6 @@ public class SettingData
     {
         // The same static default instance is passed each time; the result is cast and null if the
         // stored object isn't a SettingData.
-        return EVRADOR.PPE.GetObject(SaveKey, m_defaultSettingData) as SettingData;
+        return ZBS.PPE.GetObject(SaveKey, m_defaultSettingData) as SettingData;
     }
 }

@@ -27,7 +27,7 @@ public class SettingModule : GameModuleBase
     public void RefreshMusicState()
     {
         m_settingData.isMusicOn = !m_settingData.isMusicOn;
-        AudioModule audioModule = Game.Instance.GetModule<AudioModule>();
+        AudioModule audioModule = ZalvaNor.Game.Game.Instance.GetModule<AudioModule>();
         if (!m_settingData.isMusicOn)
         {
             if (audioModule != null)
@@ -58,6 +58,6 @@ public class SettingModule : GameModuleBase
 
     private void SaveSettingData()
     {
-        EVRADOR.PPE.SetObject(SettingData.SaveKey, m_settingData, false);
+        ZBS.PPE.SetObject(SettingData.SaveKey, m_settingData, false);
     }
 }

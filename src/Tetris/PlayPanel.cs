@@ -117,7 +117,7 @@ namespace Tetris
         {
             // The high score comes from saved preferences and falls back to 0 when nothing is
             // stored.
-            int highestScore = EVRADOR.PPE.GetInt("HighestScore", 0);
+            int highestScore = ZBS.PPE.GetInt("HighestScore", 0);
             highScoreText.text = highestScore.ToString();
         }
 

@@ -130,16 +130,16 @@ namespace ZalvaNor.Game
 
             if (m_autoExitTime > 0 && m_stateTimer >= m_autoExitTime)
             {
-                // A next state of type 2 is a parameter leave that takes leave position, speed 2,
-                // its Param1[0], the quit chat and its Param2[0]; anything else falls back to
-                // CommonLeaveState.
+                // A next state of type 2 is a parameter leave that takes the leave position, its
+                // Param1[0] as speed, the quit chat and its Param2[0] as bubble delay; anything
+                // else falls back to CommonLeaveState.
                 if (Singleton<MetaDataManager>.instance.State_Map.ContainsKey(m_nextStateID) 
                     && Singleton<MetaDataManager>.instance.State_Map[m_nextStateID].Type == 2)
                 {
                     var cfg = Singleton<MetaDataManager>.instance.State_Map[m_nextStateID];
                     npcSM.SwitchState(m_nextStateID,
                         ro.GetNPCLeavePos(m_npc.transform.position), 
-                        2, cfg.Param1[0], m_npcOrder.QuitChat, cfg.Param2[0]);
+                        cfg.Param1[0], m_npcOrder.QuitChat, cfg.Param2[0]);
                 }
                 else
                 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using ConfigToolGenerator;
 using JacobGames.SuperInvoke;
 using UnityEngine;
+using Game.Framework;
 
 namespace ZalvaNor.Game
 {
@@ -387,7 +388,7 @@ namespace ZalvaNor.Game
                 immediatelyMoveNext = true,
                 action = () =>
                 {
-                    Game.Instance.GetModule<MerchandiseModule>().CreateAddMerchandiseRemind();
+                    Game.Instance.GetModule<MerchandiseModule>().CreateAddMerchandiseRemind(false);
                 }
             });
             #endregion

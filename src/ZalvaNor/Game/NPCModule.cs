@@ -3,7 +3,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Ohayoo.RDCenter.uGUI;
-using EVRADOR;
+using ZBS;
 using ConfigToolGenerator;
 using Tetris;
 using Game.Framework;
@@ -782,7 +782,7 @@ namespace ZalvaNor.Game
                 orderCfg = Singleton<MetaDataManager>.instance.NPCOrder_Map[npc.orderId];
             }
 
-            if (reason == NPCRemoveReason.NORMAL)
+            if (reason == NPCRemoveReason.LeaveScene)
             {
                 Messenger.Broadcast<NPCBase>("MN_NPC_LeaveScene", npc);
             }
@@ -877,7 +877,7 @@ namespace ZalvaNor.Game
             HashSet<int> npcIds = new HashSet<int>();
             foreach (var npc in npcs)
             {
-                if (reason == NPCRemoveReason.NORMAL)
+                if (reason == NPCRemoveReason.LeaveScene)
                 {
                     Messenger.Broadcast<NPCBase>("MN_NPC_LeaveScene", npc);
                 }

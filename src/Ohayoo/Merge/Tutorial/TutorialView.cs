@@ -314,7 +314,7 @@ namespace Ohayoo.Merge.Tutorial
                 }, _stepData.dialog.delay);
                 // The job is registered with the tutorial module so the module can track or cancel
                 // it along with its other delayed jobs.
-                Game.Instance.GetModule<TutorialModle>().superInvoke_Job.Add(job);
+                ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>().superInvoke_Job.Add(job);
             }
         }
 
@@ -543,7 +543,7 @@ namespace Ohayoo.Merge.Tutorial
         /// </summary>
         private void OnNPCLeavel(NPCBase arg1)
         {
-            TutorialModle tutorialModle = Game.Instance.GetModule<TutorialModle>();
+            TutorialModle tutorialModle = ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>();
             if (_stepData != null && _stepData.finish_type == ETutorialStepFinishType.TS_NPC_Disappear
                 && tutorialModle.currentNPC != null && arg1 != null
                 && arg1.GetInstanceID() == tutorialModle.currentNPC.GetInstanceID())
@@ -576,7 +576,7 @@ namespace Ohayoo.Merge.Tutorial
                     {
                         if (gesture.pickedObject != null && seceneBtnclick.ContainsKey(gesture.pickedObject.name))
                         {
-                            Game.Instance.OnSimpleTouch(seceneBtnclick[gesture.pickedObject.name], gesture.position, false);
+                            ZalvaNor.Game.Game.Instance.OnSimpleTouch(seceneBtnclick[gesture.pickedObject.name], gesture.position, false);
                         }
                     }
                     break;
@@ -585,7 +585,7 @@ namespace Ohayoo.Merge.Tutorial
                         if (gesture.pickedObject != null && seceneBtnclick.ContainsKey(gesture.pickedObject.name))
                         {
 
-                            TutorialModle tutorialModle = Game.Instance.GetModule<TutorialModle>();
+                            TutorialModle tutorialModle = ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>();
                             if (tutorialModle.currentNPC != null)
                             {
                                 Messenger.Broadcast("MN_Tutorial_UnLockNPC", new List<NPCBase>()
@@ -596,7 +596,7 @@ namespace Ohayoo.Merge.Tutorial
 
                             // The tap is forwarded, then the targets are cleared so that a second
                             // tap cannot advance the tutorial twice.
-                            Game.Instance.OnSimpleTouch(seceneBtnclick[gesture.pickedObject.name], gesture.position, true);
+                            ZalvaNor.Game.Game.Instance.OnSimpleTouch(seceneBtnclick[gesture.pickedObject.name], gesture.position, true);
                             seceneBtnclick.Clear();
                             UpdateHandlePos = null;
                             Messenger.Broadcast(MessageName.MN_TUTORIAL_NEXTSTEP);
@@ -889,7 +889,7 @@ namespace Ohayoo.Merge.Tutorial
             var tmp = new List<OTutorialArrows>(arrows);
             tmp.Sort((a, b) => a.delay.CompareTo(b.delay));
             float accdelay = 0f;
-            TutorialModle tutorial = Game.Instance.GetModule<TutorialModle>();
+            TutorialModle tutorial = ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>();
             string tutorialParentPath = string.Empty;
             if (tutorial != null && tutorial.currentNPC)
             {
@@ -990,7 +990,7 @@ namespace Ohayoo.Merge.Tutorial
                         if (tryTime > 90)
                         {
                             ADebug.LogE("Tutorial", "找不到引导对应指引的ui_obj, 资源名为 {0}, 请检查物体索引路径或关联新资源 ", ui_obj_params[0]);
-                            Game.Instance.GetComponent<TutorialModle>().Stop(0.5f);
+                            ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>().Stop(0.5f);
                         }
                         yield return null;
                     }
@@ -1159,9 +1159,9 @@ namespace Ohayoo.Merge.Tutorial
             float accdelay = 0f;
 
             Camera cam = null;
-            if (Game.Instance.MainCamera != null)
+            if (ZalvaNor.Game.Game.Instance.MainCamera != null)
             {
-                cam = Game.Instance.MainCamera;
+                cam = ZalvaNor.Game.Game.Instance.MainCamera;
             }
             else
             {
@@ -1246,7 +1246,7 @@ namespace Ohayoo.Merge.Tutorial
         /// </summary>
         private GameObject ShowSceneObj(string target, bool AddToBtn = false, bool originalToBtn = true, bool removeBtn = false)
         {
-            TutorialModle tutorial = Game.Instance.GetModule<TutorialModle>();
+            TutorialModle tutorial = ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>();
             string tutorialParentPath = string.Empty;
             if (tutorial != null && tutorial.currentNPC)
             {
@@ -1426,7 +1426,7 @@ namespace Ohayoo.Merge.Tutorial
                         if (tryTime > 90)
                         {
                             ADebug.LogE("Tutorial", "找不到引导对应指引的ui_obj, 资源名为 {0}, 请检查物体索引路径或关联新资源 ", unLockedObj);
-                            Game.Instance.GetComponent<TutorialModle>().Stop(0.5f);
+                            ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>().Stop(0.5f);
                         }
                         yield return null;
                     }
@@ -1630,7 +1630,7 @@ namespace Ohayoo.Merge.Tutorial
 
             if (_stepData != null && _stepData.finish_type == ETutorialStepFinishType.TS_UIClick && canClickBtn)
             {
-                Game.Instance.GetComponent<TutorialModle>().NextTutorial(false);
+                ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>().NextTutorial(false);
             }
         }
 
@@ -1644,7 +1644,7 @@ namespace Ohayoo.Merge.Tutorial
             //点击对话框触发下一步
             if (_stepData != null && _stepData.finish_type == ETutorialStepFinishType.TS_DialogClick && canClickBtn)
             {
-                Game.Instance.GetComponent<TutorialModle>().NextTutorial(false);
+                ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>().NextTutorial(false);
             }
         }
 
@@ -1688,7 +1688,7 @@ namespace Ohayoo.Merge.Tutorial
                 }
 
             }, during);
-            Game.Instance.GetModule<TutorialModle>().superInvoke_Job.Add(job);
+            ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>().superInvoke_Job.Add(job);
 
             canvasGroupMask.DOKill();
             canvasGroupMask.alpha = 0f;
@@ -2115,7 +2115,7 @@ namespace Ohayoo.Merge.Tutorial
                                 break;
                             default:
                                 {
-                                    TutorialModle tutorialModle = Game.Instance.GetModule<TutorialModle>();
+                                    TutorialModle tutorialModle = ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>();
                                     if (tutorialModle.currentNPC != null)
                                     {
                                         Messenger.Broadcast("MN_Tutorial_UnLockNPC", new List<ZalvaNor.Game.NPCBase>()
@@ -2395,9 +2395,9 @@ namespace Ohayoo.Merge.Tutorial
         public void SkipBtnClick()
         {
             isClickSkip = true;
-            Game.Instance.GetComponent<TutorialModle>().isSkip = true;
+            ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>().isSkip = true;
             SkipBtn.gameObject.SetActive(false);
-            Game.Instance.GetComponent<TutorialModle>().Stop(0.5f);
+            ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>().Stop(0.5f);
         }
 
         private static GameObject s_arrowPrefab;
