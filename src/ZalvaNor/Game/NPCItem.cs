@@ -248,7 +248,7 @@ namespace ZalvaNor.Game
 
             if (!isInvite)
             {
-                uIFrameAnimation.StartShow();
+                uIFrameAnimation.StartShow(0, null);
 
                 //顾客进来提示音只有在手动招1个时有。自动和吆喝都不出声音。
                 Game.Instance.GetModule<AudioModule>().PlaySound(3001);
