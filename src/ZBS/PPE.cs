@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using UnityEngine;
 
 namespace ZBS
@@ -15,9 +16,11 @@ namespace ZBS
     /// </summary>
     public static class PPE
     {
+        // [Serializable] classes are written field by field, as Unity serialises them.
         private static readonly JsonSerializerSettings m_jsonSettings = new JsonSerializerSettings
         {
-            TypeNameHandling = TypeNameHandling.All
+            TypeNameHandling = TypeNameHandling.All,
+            ContractResolver = new DefaultContractResolver { IgnoreSerializableAttribute = false }
         };
 
         public static void Save()
