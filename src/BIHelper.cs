@@ -22,8 +22,7 @@ public class BIHelper
     /// </summary>
     private Queue<Dictionary<string, object>> _logHeadPool = new Queue<Dictionary<string, object>>();
     /// <summary>
-    /// Keys kept when a head is recycled; any key not listed, such as the "playtime" and "moneyall"
-    /// spellings written below, is stripped on recycle.
+    /// Keys kept when a head is recycled; any other key (the event's own fields) is stripped.
     /// </summary>
     private List<string> _headFields = new List<string>()
     {
@@ -34,12 +33,12 @@ public class BIHelper
             "device_id",
             "money",
             "time",
-            "palytime",
+            "playtime",
             "playday",
             "clout",    //人望
             "itemIDNow",   //当前图片ID
             "buypassNow",  //一共服务的顾客数
-            "moneyAll",    //一共赚了多少金币
+            "moneyall",    //一共赚了多少金币
             "taskID"
     };
 

@@ -42,7 +42,7 @@ namespace ZalvaNor
             public void OnPlayOneMinMoreBtnClick()
             {
                 //播放广告
-                AdManager.ShowRewardAd("增加时间", "小游戏时间", () => {
+                AdManager.ShowRewardAd("小游戏时间", "增加时间", () => {
                     //增加1分钟（调用小游戏部分提供的方法 ）
                     Game.Instance.GetModule<NPCModule>().TryAgain(60);
                     //关闭界面

@@ -61,7 +61,7 @@ namespace ZalvaNor
             public  void OnWatchADBtnClick()
             {
                 //播放广告
-                AdManager.ShowRewardAd("游戏次数", "小游戏次数", () => {
+                AdManager.ShowRewardAd("小游戏次数", "游戏次数", () => {
                     int nLeftCnt = ZBS.PPE.GetInt("LittleGameTimes", 0);
                     int max = OConstTable.GetConst("ELSPlayTimeMax");
                     // The ad adds 2 charges, capped at the max: e.g. with max 5, 4 becomes 5, not

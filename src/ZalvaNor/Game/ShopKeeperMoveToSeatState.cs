@@ -4,7 +4,8 @@ namespace ZalvaNor.Game
 {
     /// <summary>
     /// The shopkeeper walks back to the seat after putting new goods or a decoration in place.
-    /// Arguments: seat position, walk speed, action type of the item.
+    /// Arguments: seat position, walk speed and the item's action type (the walk back is the same
+    /// for every type).
     /// </summary>
     public class ShopKeeperMoveToSeatState : MoveState
     {

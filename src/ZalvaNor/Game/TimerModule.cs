@@ -39,6 +39,8 @@ namespace ZalvaNor.Game
         public override void OnUpdate(float deltaTime)
         {
             base.OnUpdate(deltaTime);
+            // The timer manager's time and frame tasks advance with the game's frames.
+            Singleton<TimerManager>.instance.Update(deltaTime);
             m_checkTimer += deltaTime;
             if (m_checkTimer < CHECK_INTERVAL)
             {
