@@ -263,7 +263,7 @@ public class AudioModule : GameModuleBase
             var result = CheckCanPlay(itemId, id);
             // Skipped only when the limit is hit and OverRun is not 0; with OverRun 0,
             // CheckCanPlay has already stopped the oldest instance to make room.
-            if(result.Key && result.Value)
+            if(result.Key && !result.Value)
             {
                 return;
             }

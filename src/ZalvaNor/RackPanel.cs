@@ -33,6 +33,7 @@ namespace ZalvaNor
 
             protected override void OnViewOpen()
             {
+                Messenger.AddListener<int>("MN_Merchandise_ItemUnlock", OnMerchandiseUnlock);
                 // Setup is deferred by 0.1 s so the window's user data and layout exist first; the
                 // check on this skips it if the panel was destroyed in the meantime.
                 SuperInvoke.Run(0.1f, () =>
@@ -55,6 +56,7 @@ namespace ZalvaNor
 
             protected override void OnViewClose()
             {
+                Messenger.RemoveListener<int>("MN_Merchandise_ItemUnlock", OnMerchandiseUnlock);
                 // Cells are rebuilt every time the merchandise tab opens, so they must be
                 // destroyed here or duplicates pile up.
                 for (int i = 0; i < m_cells.Count; ++i)

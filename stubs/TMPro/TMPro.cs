@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (not the engine): TextMesh Pro's TMP_Text, which stores its text; nothing is drawn.
+// Stand-in for the Unity engine (not the engine): TextMesh Pro's TMP_Text and its UI component TextMeshProUGUI, which store their text; nothing is drawn.
 using UnityEngine.UI;
 
 namespace TMPro
@@ -6,5 +6,10 @@ namespace TMPro
     public abstract class TMP_Text : Graphic
     {
         public string text { get; set; } = "";
+    }
+
+    /// <summary>The text component a UI prefab holds (TMP_Text is abstract).</summary>
+    public class TextMeshProUGUI : TMP_Text
+    {
     }
 }

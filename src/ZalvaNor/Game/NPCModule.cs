@@ -844,6 +844,7 @@ namespace ZalvaNor.Game
             if (m_onlyChatNPCInfo.curRoundPreNPCOrderGenTime.ContainsKey(npc.orderId) && GameTimeUtil.GetUnixTime() < m_onlyChatNPCInfo.curRoundPreNPCOrderGenTime[npc.orderId])
             {
                 m_onlyChatNPCInfo.curRoundPreNPCOrderGenTime[npc.orderId] = GameTimeUtil.GetUnixTime();
+                PPE.SetObject("OnlyChatNPCInfo", m_onlyChatNPCInfo, false);
             }
 
             if (m_curChatNPC.Contains(npc.uid))
@@ -2420,10 +2421,10 @@ namespace ZalvaNor.Game
             {
                 return false;
             }
-            // This assumes the current special NPC is still registered. CheckSpecialNPC clears a
-            // stale uid.
-            NPCBase target = m_npc[m_curSpecialNPCGuid];
-            if (!(target is RichManNPC))
+            // The current special NPC is not registered yet while its prefab loads. CheckSpecialNPC
+            // clears a stale uid.
+            NPCBase target;
+            if (!m_npc.TryGetValue(m_curSpecialNPCGuid, out target) || !(target is RichManNPC))
             {
                 return false;
             }

@@ -1,0 +1,84 @@
+using System;
+using Ohayoo.RDCenter.uGUI;
+using UnityEngine;
+using UnityEngine.UI;
+using ZalvaNor.Game;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Content of saving, panels, settings and audio, ads, the SDK, reporting, the GM tools and text
+    /// (issue 14): the award panel's button with its click sound and its label from the String table, the
+    /// age notice, a camera fitted by CameraAdapter, and a boot scene whose SDK object has the ad modules
+    /// on.
+    /// </summary>
+    public static partial class ShopFixture
+    {
+        public const string RightAgePanelPath = "NotAB/UI/Prefab/RightAgePanel";
+
+        /// <summary>
+        /// The shop and the stories (StoryContent) with this file's award panel and age notice:
+        /// StartShop(ShopFixture.SystemContent).
+        /// </summary>
+        public static void SystemContent()
+        {
+            StoryContent();
+            Register(PanelAddress("DialogueAwardsPanel"), AwardsPanelWithReceiveButton());
+            Register(RightAgePanelPath, RightAgePanelPrefab());
+        }
+
+        /// <summary>
+        /// As OpenShop, with the boot scene's OhayooSdkUtils set as the editor sets it for a game that
+        /// shows ads: the reward video and full-screen modules on (the SDK starts them after the config).
+        /// </summary>
+        public static ZalvaNor.Game.Game OpenShopWithAds(Action content = null)
+        {
+            RegisterContent();
+            content?.Invoke();
+            BuildBootScene();
+            OhayooSdkUtils.Instance.Ads_RewardVideo = true;
+            OhayooSdkUtils.Instance.Ads_FullScreen = true;
+            if (!RunUntil(ModulesStarted))
+                throw new InvalidOperationException("The shop did not start: " + string.Join(" | ", Errors));
+            return Game;
+        }
+
+        /// <summary>
+        /// The award panel of the stories with its "Receive" button (ButtonSound Normal) and the button's
+        /// label, a TextStringTable with the key " TID_OFF_LINE_BUTTON " as typed in the editor.
+        /// </summary>
+        public static GameObject AwardsPanelWithReceiveButton()
+        {
+            GameObject go = DialogueAwardsPanelPrefab();
+            GameObject receive = UIChild(go, "Receive");
+            receive.AddComponent<Button>();
+            receive.AddComponent<ButtonSound>().ButtonType = EButtonType.Normal;
+            GameObject label = UIChild(receive, "Label");
+            label.AddComponent<Text>();
+            label.AddComponent<TextStringTable>().key = " TID_OFF_LINE_BUTTON ";
+            return go;
+        }
+
+        /// <summary>Resources "NotAB/UI/Prefab/RightAgePanel": the age notice and its close button.</summary>
+        public static GameObject RightAgePanelPrefab()
+        {
+            GameObject go = UIPrefab("RightAgePanel");
+            go.AddComponent<Canvas>();
+            go.AddComponent<RightAgePanel>();
+            UIChild(go, "Close").AddComponent<Button>();
+            return go;
+        }
+
+        /// <summary>A camera whose CameraAdapter fits a design area of the given size (world units) on Awake.</summary>
+        public static Camera FittedCamera(Vector2 designSize)
+        {
+            GameObject go = Prefab("FittedCamera");
+            Camera camera = go.AddComponent<Camera>();
+            CameraAdapter adapter = go.AddComponent<CameraAdapter>();
+            adapter.size = designSize;
+            adapter.targetCamera = camera;
+            go.SetActive(true);
+            return camera;
+        }
+    }
+}
