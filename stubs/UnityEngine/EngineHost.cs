@@ -43,6 +43,9 @@ namespace UnityEngine
             Time.frameCount++;
             Time.deltaTime = deltaTime * Time.timeScale;
             Time.time += Time.deltaTime;
+            // Loads asked for during this frame finish on the next one.
+            List<Action> due = s_nextFrame;
+            s_nextFrame = new List<Action>();
 
             foreach (MonoBehaviour mb in s_behaviours.ToArray())
             {
@@ -55,8 +58,6 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in s_behaviours.ToArray())
                 if (mb.m_started && Runs(mb)) Send(mb, "Update");
 
-            List<Action> due = s_nextFrame;
-            s_nextFrame = new List<Action>();
             foreach (Action a in due) Guard(a);
 
             foreach (MonoBehaviour mb in s_behaviours.ToArray())

@@ -44,14 +44,14 @@ namespace Game.Tests
 
             UINPCHeadItem head = amy.UIRoot.uiNPCHeadItem;
             Assert.True(ShopFixture.RunUntil(() => head.gameObject.activeSelf));
-            Assert.Equal("ui_talk_buy_icon", head.itemIcon.sprite.name);
+            Assert.True(ShopFixture.RunUntil(() => head.itemIcon.sprite != null && head.itemIcon.sprite.name == "ui_talk_buy_icon"));
             // The patrol's last point (State 1 Param5), where the customer stands and waits.
             Assert.True(ShopFixture.RunUntil(() => ((Vector2)amy.transform.position - new Vector2(-1f, -1.5f)).magnitude < 0.01f));
 
             TapAt(amy.transform.position);
             Assert.Equal("MoveToCounter", State(amy));
             Assert.True(ShopFixture.RunUntil(() => State(amy) == "CheckOutState"));
-            Assert.Equal("item_101", head.itemIcon.sprite.name);
+            Assert.True(ShopFixture.RunUntil(() => head.itemIcon.sprite != null && head.itemIcon.sprite.name == "item_101"));
             Assert.True(head.waitMark.activeSelf);
 
             RackMerchandise lemonade = Module<MerchandiseModule>().GetMerchandiseInst(101);
@@ -80,7 +80,7 @@ namespace Game.Tests
 
             TapAt(gus.transform.position);
             Assert.True(ShopFixture.RunUntil(() => State(gus) == "PurchaseAngryState"));
-            Assert.Equal("item_102", head.itemIcon.sprite.name);
+            Assert.True(ShopFixture.RunUntil(() => head.itemIcon.sprite != null && head.itemIcon.sprite.name == "item_102"));
             Assert.True(head.angryMark.activeSelf);
             Assert.False(head.waitMark.activeSelf);
 
