@@ -158,6 +158,19 @@ namespace Game.Tests
             Assert.Empty(ShopFixture.ErrorsButTheTutorialView());
         }
 
+        [Fact]
+        public void TheOpenRackListShowsGoodsAsSoonAsTheyUnlock()
+        {
+            Open(100, new[] { 101 }, () => ShopFixture.SaveTutorialsDoneBut("tutorial_LoadItem"));
+            TapAt(Find<Rack>().transform.position);
+            ShopFixture.Run(10);
+            RackCell juice = ((RackPanel)Window("RackPanel").viewBehaviour).GetComponentsInChildren<RackCell>(false)[2];
+            Assert.Equal("???", juice.Name.text);
+
+            Module<MerchandiseModule>().UnlockItem(103);
+            Assert.NotEqual("???", juice.Name.text);
+        }
+
         static DecorationsModule.DecorationData Decoration(int id)
         {
             return Module<DecorationsModule>().GetDecorationDataById(id);
