@@ -28,7 +28,7 @@ namespace Game.Tests
         /// <summary>Taps the customer's head icon (its button) once shown, then waits for it at the counter.</summary>
         static void CallToCounter(NPCBase npc)
         {
-            Assert.True(ShopFixture.RunUntil(() => npc.UIRoot.uiNPCHeadItem.gameObject.activeSelf, 300));
+            Assert.True(ShopFixture.RunUntil(() => npc.UIRoot.uiNPCHeadItem.gameObject.activeSelf, 450));
             npc.UIRoot.uiNPCHeadItem.OnClick();
             Assert.True(ShopFixture.RunUntil(() => State(npc) == "CheckOutState", 300));
         }

@@ -234,11 +234,11 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// NPCModule pairs two customers who know each other (EEDialog: Amy with Ben) while both are free
-        /// to chat, and starts the chat on both (BeginEEChat: Ben leads it, the group is the shopkeeper,
-        /// Ben and Amy). With the shipped State 1 timing (free from 1 s to 3 s after entering, checks
-        /// every 5 s, customers sent at least 3 s apart) that moment does not come on its own in a
-        /// test, so the test starts the chat where the check would.
+        /// NPCModule's periodic check pairs two customers who know each other (EEDialog: Amy with Ben)
+        /// while both are free to chat (State 1: from the bubble time to the buy icon) and starts one of
+        /// their chats on both: Ben leads it, the group is the shopkeeper, Ben and Amy, so each line shows
+        /// over the customer it belongs to. Then both go back to shopping; the chat cooldown keeps them
+        /// from starting again before the buy icon comes.
         /// </summary>
         [Fact]
         public void TwoCustomersWhoKnowEachOtherChatInBubblesAndGoOnShopping()
@@ -248,28 +248,29 @@ namespace Game.Tests
             Open();
             PurchaseNPC amy = Customer(1);
             PurchaseNPC ben = Customer(2);
-            ShopKeeperNPC keeper = Module<NPCModule>().ShopKeeper;
-            var group = new List<string> { keeper.uid, ben.uid, amy.uid };
-            int finished = 0;
-            ben.BeginEEChat(amy, 1100, group, () => finished++, true);
-            amy.BeginEEChat(ben, 1100, group, null, false);
-            Assert.Equal("EEChat", State(amy));
-            Assert.Equal("EEChat", State(ben));
+            Assert.Equal("EnterAndPatrolState", State(amy));
 
+            Assert.True(ShopFixture.RunUntil(() => State(amy) == "EEChat", 300));
+            Assert.Equal("EEChat", State(ben));
             ShopFixture.Run(2);
-            Assert.Equal("Ben! Long time no see.", amy.UIRoot.uiNPCDialogue.dialogueText.text);
+            // Chat 1100 opens with Amy's line, chat 1110 with Ben's.
+            bool amyFirst = amy.UIRoot.uiNPCDialogue.gameObject.activeSelf;
+            PurchaseNPC first = amyFirst ? amy : ben, second = amyFirst ? ben : amy;
+            Assert.Equal(amyFirst ? "Ben! Long time no see." : "Amy, try the cookies!", first.UIRoot.uiNPCDialogue.dialogueText.text);
+            Assert.False(second.UIRoot.uiNPCDialogue.gameObject.activeSelf);
             Assert.Null(Window("ChatPanel"));
             ShopFixture.RunSeconds(2.1f);
-            Assert.Equal("Amy! You shop here too?", ben.UIRoot.uiNPCDialogue.dialogueText.text);
-            Assert.False(amy.UIRoot.uiNPCDialogue.gameObject.activeSelf);
+            Assert.Equal(amyFirst ? "Amy! You shop here too?" : "I will, thanks Ben.", second.UIRoot.uiNPCDialogue.dialogueText.text);
+            Assert.False(first.UIRoot.uiNPCDialogue.gameObject.activeSelf);
 
             Assert.True(ShopFixture.RunUntil(() => State(amy) == "EnterAndPatrolState", 300));
             Assert.Equal("EnterAndPatrolState", State(ben));
-            Assert.Equal(1, finished);
-            Assert.False(ben.UIRoot.uiNPCDialogue.gameObject.activeSelf);
+            Assert.False(amy.UIRoot.uiNPCDialogue.gameObject.activeSelf || ben.UIRoot.uiNPCDialogue.gameObject.activeSelf);
             Assert.Equal(0, Gold);
-            // Back to shopping: the buy icon comes.
-            Assert.True(ShopFixture.RunUntil(() => amy.UIRoot.uiNPCHeadItem.gameObject.activeSelf, 150));
+            // Back to shopping: the buy icon comes, with no second chat on the way.
+            ShopFixture.RunUntil(() => amy.UIRoot.uiNPCHeadItem.gameObject.activeSelf || State(amy) == "EEChat", 300);
+            Assert.True(amy.UIRoot.uiNPCHeadItem.gameObject.activeSelf);
+            Assert.Equal("EnterAndPatrolState", State(ben));
             Assert.Empty(ShopFixture.Errors);
         }
 

@@ -95,7 +95,7 @@ namespace Game.Tests
             Assert.True(ShopFixture.RunUntil(() => Find<PurchaseNPC>() != null, 300));
             PurchaseNPC customer = Find<PurchaseNPC>();
             UINPCHeadItem head = customer.UIRoot.uiNPCHeadItem;
-            Assert.True(ShopFixture.RunUntil(() => head.gameObject.activeSelf && !head.ellipsis.activeSelf, 300));
+            Assert.True(ShopFixture.RunUntil(() => head.gameObject.activeSelf && !head.ellipsis.activeSelf, 450));
             head.OnClick();
             Assert.True(ShopFixture.RunUntil(() => State(customer) == "CheckOutState", 600));
             Assert.Equal("以后客人会自己排队上门。发传单还能一次招来好几位客人！", Dialog());
