@@ -1,3 +1,5 @@
+using Ohayoo.Merge.Tutorial;
+using Ohayoo.RDCenter.uGUI;
 using RDCenter;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,8 +17,8 @@ namespace Game.Tests
         public void EntryPointLoadsTheShopAndStartsItsModules()
         {
             ShopFixture.NewEngine();
-            ShopFixture.RegisterContent();
-            ShopFixture.BuildBootScene();
+            StartContent.RegisterStart();
+            StartContent.BuildBootScene();
 
             ShopFixture.Run(1);
             LoadingView view = (LoadingView)Object.FindObjectOfType(typeof(LoadingView));
@@ -35,7 +37,15 @@ namespace Game.Tests
             Assert.NotNull(game.GetModule<DecorationsModule>());
             Assert.True(OhayooSdkUtils.IsSdkInitFinished());
             Assert.NotEmpty(Singleton<MetaDataManager>.instance.Item_Map);
-            Assert.Empty(ShopFixture.Exceptions);
+
+            // A new game: the HUD with its views, and tutorial_StartGame's first line.
+            ShopFixture.RunSeconds(1f);
+            Assert.IsType<MainPanel>(UIRoot.Instance.GetUIWindowInLayer("MainPanel", -1, "Normal").viewBehaviour);
+            Assert.IsType<BalancePanel>(UIRoot.Instance.GetUIWindowInLayer("BalancePanel", -1, "Top").viewBehaviour);
+            TutorialDialog dialog = game.GetModule<TutorialModle>()._tutorialView.DialogBox;
+            Assert.True(dialog.gameObject.activeInHierarchy);
+            Assert.Equal("欢迎来到你的小店！从今天起，这家店就交给你来经营啦。", dialog.contentText.text);
+            Assert.Empty(ShopFixture.Errors);
         }
     }
 }

@@ -6,15 +6,15 @@ using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.UI;
 using ZalvaNor.Game;
+using static StartContent;
 using ZBS;
 
 namespace Game.Tests
 {
     /// <summary>
     /// Content of the shop, its customers and its money (issue 12): the customer prefabs, the cash,
-    /// the goods and decorations with their rack, the litter, the effects and atlases these load, the
-    /// objects of the Shop scene that take part in paying, and the panels of the rack, the goods, the
-    /// decorations and the idle income. Also a saved game to start from.
+    /// the goods and decorations to buy, the litter, the effects and atlases these load, and the panels
+    /// of the rack, the goods, the decorations and the idle income. Also a saved game to start from.
     /// </summary>
     public static partial class ShopFixture
     {
@@ -51,11 +51,6 @@ namespace Game.Tests
             RegisterLitter();
             RegisterShopAssets();
             RegisterShopPanels();
-            EngineHost.RegisterScene(ShopScene, () =>
-            {
-                BuildShopScene();
-                BuildPaymentObjects();
-            });
         }
 
         // ---- a saved game ----
@@ -79,15 +74,6 @@ namespace Game.Tests
             PPE.SetIntList("MerchandiseBuyItemId", bought, false);
             PPE.SetInt("BalanceModule_eCT_Gold", gold, false);
             PPE.Save();
-        }
-
-        /// <summary>
-        /// Errors but the one of a started tutorial whose view (TutorialStepM.prefab, the tutorial's content)
-        /// these tests do not build: the tutorial then shows nothing and stops nothing.
-        /// </summary>
-        public static List<string> ErrorsButTheTutorialView()
-        {
-            return Errors.FindAll(e => !e.Contains("TutorialStepPanel/TutorialStepM.prefab"));
         }
 
         /// <summary>Saved decoration states (the others start from config as in a new game).</summary>
@@ -134,32 +120,8 @@ namespace Game.Tests
             GameObject go = Prefab("Cash");
             go.AddComponent<Cash>();
             go.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.3f);
-            Child(go, "Note").AddComponent<SpriteRenderer>().sprite = new Sprite { name = "cash" };
+            go.AddComponent<SpriteRenderer>().sprite = new Sprite { name = "cash" };
             Register(CashAddress, go);
-        }
-
-        /// <summary>
-        /// The scene objects of paying: the BuyMerchandiseAnimPlayer with its curves (goods fly in half a
-        /// second), the CashContainer and the CashTap lying over the counter top (layer "Decoration",
-        /// in front of the notes).
-        /// </summary>
-        public static void BuildPaymentObjects()
-        {
-            GameObject player = new GameObject("BuyMerchandiseAnimPlayer");
-            player.SetActive(false);
-            BuyMerchandiseAnimPlayer anim = player.AddComponent<BuyMerchandiseAnimPlayer>();
-            anim.posAnimCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f));
-            anim.offsetAnimCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.25f, 0.5f), new Keyframe(0.5f, 0f));
-            anim.scaleAnimCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.5f, 0.6f));
-            player.SetActive(true);
-
-            new GameObject("CashContainer").AddComponent<CashContainer>();
-
-            GameObject tap = new GameObject("CashTap");
-            tap.layer = LayerMask.NameToLayer("Decoration");
-            tap.transform.position = new Vector3(0f, 2f, -2f);
-            tap.AddComponent<BoxCollider2D>().size = new Vector2(3f, 1f);
-            tap.AddComponent<CashTap>();
         }
 
         // ---- goods ----
@@ -193,21 +155,9 @@ namespace Game.Tests
 
         // ---- decorations ----
 
-        /// <summary>
-        /// The counter desk again, now holding the Rack (layer "Decoration", left of the counter), the
-        /// ledger (HangUpDecoration with its tip and text) and the two walls to buy.
-        /// </summary>
+        /// <summary>The decorations to buy: the ledger (HangUpDecoration with its tip and text) and the two walls.</summary>
         public static void RegisterDecorations()
         {
-            GameObject desk = CounterDeskPrefab();
-            GameObject rack = Child(desk, "Rack");
-            rack.layer = LayerMask.NameToLayer("Decoration");
-            rack.transform.localPosition = new Vector3(-3f, 1.5f, 1f);
-            rack.AddComponent<SpriteRenderer>().size = new Vector2(2f, 0.8f);
-            rack.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.8f);
-            rack.AddComponent<Rack>();
-            Register(AssetAddress("ABAsset/MainScene/Decoration/CounterDesk.prefab"), desk);
-
             GameObject ledger = DecorationPrefab("Ledger", new Vector3(3f, 2f, 0f), new Vector2(1f, 1f));
             HangUpDecoration hangUp = ledger.AddComponent<HangUpDecoration>();
             hangUp.animator = ledger.AddComponent<Animator>();
@@ -257,7 +207,6 @@ namespace Game.Tests
 
         public static void RegisterShopPanels()
         {
-            Register(PanelAddress("BalancePanel"), BalancePanelWithGold());
             Register(PanelAddress("RackPanel"), RackPanelPrefab());
             Register(PanelAddress("RackItemPanel"), RackItemPanelPrefab());
             Register(PanelAddress("DecorationItemShow"), DecorationShowPrefab());
@@ -266,24 +215,6 @@ namespace Game.Tests
             Register(PanelAddress("TopTip"), TopTipPrefab());
             // A panel with no view class in the game (see gaps/framework.md): its window holds no view.
             Register(PanelAddress("GoToDecorationPanel"), UIPrefab("GoToDecorationPanel"));
-        }
-
-        /// <summary>BalancePanel with the gold count of its top bar and the coins that fly to it.</summary>
-        public static GameObject BalancePanelWithGold()
-        {
-            GameObject go = BalancePanelPrefab();
-            GameObject gold = UIChild(go.GetComponent<BalancePanel>().Top, "Gold");
-            BalanceItem item = gold.AddComponent<BalanceItem>();
-            item.currencyType = BalanceModule.ECurrencyType.eCT_Gold;
-            item.countText = UIChild(gold, "Count").AddComponent<Text>();
-            item.flyTarget = UIChild(gold, "Icon").transform;
-            GameObject fly = UIChild(gold, "FlyToBalance");
-            item.flyToBalancePrefab = fly.AddComponent<FlyToBalance>();
-            item.flyToBalancePrefab.animationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
-            item.flyToBalancePrefab.item = UIChild(fly, "Coin").AddComponent<Image>();
-            item.flyToBalancePrefab.item.gameObject.SetActive(false);
-            fly.SetActive(false);
-            return go;
         }
 
         /// <summary>

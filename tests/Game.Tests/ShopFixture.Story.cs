@@ -3,24 +3,23 @@ using Tetris;
 using UnityEngine;
 using UnityEngine.UI;
 using ZalvaNor.Game;
+using static StartContent;
 
 namespace Game.Tests
 {
     /// <summary>
     /// Content of the stories (issue 13): the chat panel with its choices, the award panel, the Tetris
-    /// start and finish panels and the game's own prefab, the flyer offer, the full-screen mask, the
-    /// goose with its net, the HUD's customer button, and the tutorial's view.
+    /// start and finish panels and the game's own prefab, the flyer offer, the full-screen mask, and the
+    /// goose with its net.
     /// </summary>
     public static partial class ShopFixture
     {
         public const string TetrisAddress = "Assets/ABAsset/TetrisGame/Tetris.prefab";
-        public const string TutorialViewAddress = "Assets/ABAsset/UI/Prefab/TutorialStepPanel/TutorialStepM.prefab";
 
         /// <summary>Everything of the shop (ShopContent) and of this file: StartShop(ShopFixture.StoryContent).</summary>
         public static void StoryContent()
         {
             ShopContent();
-            Register(PanelAddress("MainPanel"), MainPanelWithCustomerButton());
             Register(PanelAddress("ChatPanel"), ChatPanelPrefab());
             Register(PanelAddress("DialogueAwardsPanel"), DialogueAwardsPanelPrefab());
             Register(PanelAddress("TetrisStartPanel"), TetrisStartPanelPrefab());
@@ -30,43 +29,9 @@ namespace Game.Tests
             Register(NPCPrefabAddress("Goose"), GoosePrefab());
             // Saved inactive: NPCModule sets up the round before it wakes the game.
             EngineHost.Register(TetrisAddress, TetrisPrefab());
-            Register(TutorialViewAddress, TutorialViewPrefab());
         }
 
         // ---- panels --------------------------------------------------------------------------------------
-
-        /// <summary>The HUD of the boot fixture with the customer button (NPCItem) at its bottom right.</summary>
-        public static GameObject MainPanelWithCustomerButton()
-        {
-            GameObject go = MainPanelPrefab();
-            GameObject item = UIChild(go.GetComponent<MainPanel>().rightBottom, "NPCItem");
-            NPCItem npcItem = item.AddComponent<NPCItem>();
-            go.GetComponent<MainPanel>().npcItem = npcItem;
-            npcItem.ForGuestBtn = UIChild(item, "ForGuestBtn");
-            npcItem.LeafletsBtn = UIChild(item, "LeafletsBtn");
-            npcItem.attrackCustomPrgressBar = UIChild(npcItem.ForGuestBtn, "Progress").AddComponent<Slider>();
-            npcItem.inviteCustomCDText = UIChild(npcItem.LeafletsBtn, "CD").AddComponent<Text>();
-            npcItem.leafletsAnimator = UIChild(npcItem.LeafletsBtn, "Icon").AddComponent<Animator>();
-            npcItem.leafletsEffect = UIChild(npcItem.LeafletsBtn, "Effect");
-            npcItem.hand = UIChild(npcItem.ForGuestBtn, "Hand");
-            npcItem.hand.SetActive(false);
-            npcItem.hand1 = UIChild(npcItem.LeafletsBtn, "Hand");
-            npcItem.hand1.SetActive(false);
-            npcItem.waitingQueue = UIChild(item, "WaitingQueue");
-            npcItem.waitingQueueCountText = UIChild(npcItem.waitingQueue, "Count").AddComponent<Text>();
-            npcItem.lessIcon = UIChild(npcItem.waitingQueue, "Less");
-            npcItem.moreIcon = UIChild(npcItem.waitingQueue, "More");
-            npcItem.waitMsg = UIChild(npcItem.waitingQueue, "WaitMsg");
-            npcItem.waitMsgText = UIChild(npcItem.waitMsg, "Text").AddComponent<Text>();
-            GameObject frames = UIChild(npcItem.ForGuestBtn, "FrameAnim");
-            frames.AddComponent<Image>();
-            npcItem.uIFrameAnimation = frames.AddComponent<global::Framework.UI.UIFrameAnimation>();
-            npcItem.uIFrameAnimation.spriteAtlas = new UnityEngine.U2D.SpriteAtlas();
-            npcItem.uIFrameAnimation.m_FrameCount = 4;
-            npcItem.CustomerAddText = UIChild(npcItem.ForGuestBtn, "AddOne").AddComponent<Text>();
-            npcItem.CustomerAddText.gameObject.SetActive(false);
-            return go;
-        }
 
         /// <summary>ChatPanel: title, and the bottom with two choice items (ChatItem with its text).</summary>
         public static GameObject ChatPanelPrefab()
@@ -194,59 +159,6 @@ namespace Game.Tests
             panel.redBar = UIChild(panel.countDown.gameObject, "Red");
             panel.clockAnim = UIChild(panelGo, "ClockAnim");
             panel.clockNormal = UIChild(panelGo, "Clock");
-            return go;
-        }
-
-        // ---- the tutorial --------------------------------------------------------------------------------
-
-        /// <summary>
-        /// TutorialStepM: the TutorialView on a canvas with its masks, cameras, the roots it clones into,
-        /// the skip button, the hand and arrow, and the dialog box (TutorialDialog: text, avatars and the
-        /// "next" button, whose click the prefab wires to TutorialView.OnDialogNextClick: the tests call
-        /// that method for a click, as the stand-in's Instantiate keeps no listeners).
-        /// </summary>
-        public static GameObject TutorialViewPrefab()
-        {
-            GameObject go = UIPrefab("TutorialStepM");
-            go.AddComponent<Canvas>();
-            TutorialView view = go.AddComponent<TutorialView>();
-            view.CanvasTransform = (RectTransform)go.transform;
-            view.CanvasGroup = go.AddComponent<CanvasGroup>();
-            view.BlackImage = UIChild(go, "Black");
-            view.BlackImage.AddComponent<Image>();
-            view.BlockImage = UIChild(go, "Block");
-            view.top_img = UIChild(go, "Top");
-            view.bottom_img = UIChild(go, "Bottom");
-            GameObject mask = UIChild(go, "Mask");
-            view.canvasGroupMask = mask.AddComponent<CanvasGroup>();
-            view.DisplayMaskImage = UIChild(mask, "SceneMask").AddComponent<Image>();
-            view.DisplayMaskImageForUI = UIChild(mask, "UIMask").AddComponent<Image>();
-            view.turoaiDynamic = UIChild(mask, "Dynamic").AddComponent<RawImage>();
-            view.DisplayMaskImage.gameObject.SetActive(false);
-            view.DisplayMaskImageForUI.gameObject.SetActive(false);
-            view.TutorialCamera = Child(go, "TutorialCamera").AddComponent<Camera>();
-            view.MaskCamera = Child(go, "MaskCamera").AddComponent<Camera>();
-            view.TriggerCamera = Child(go, "TriggerCamera").AddComponent<Camera>();
-            view.TutorialDynamicCamera = Child(go, "DynamicCamera").AddComponent<Camera>();
-            view.BgRoot = UIChild(go, "BgRoot").transform;
-            view.ImageRoot = UIChild(go, "ImageRoot").transform;
-            view.SpriteRoot = Child(go, "SpriteRoot").transform;
-            view.buttonRoot = UIChild(go, "ButtonRoot").transform;
-            view.triggerRoot = Child(go, "TriggerRoot").transform;
-            view.SkipBtn = UIChild(go, "Skip").AddComponent<Button>();
-            view.SkipBtnText = UIChild(view.SkipBtn.gameObject, "Text").AddComponent<Text>();
-            view.Handle = UIChild(go, "Handle");
-            view.arrow = UIChild(go, "Arrow");
-
-            GameObject dialogGo = UIChild(go, "Dialog");
-            TutorialDialog dialog = dialogGo.AddComponent<TutorialDialog>();
-            dialog.contentText = UIChild(dialogGo, "Text").AddComponent<Text>();
-            dialog.leftAvatar = UIChild(dialogGo, "LeftAvatar");
-            dialog.rightAvatar = UIChild(dialogGo, "RightAvatar");
-            dialog.nextBtn = UIChild(dialogGo, "Next");
-            dialog.nextBtn.AddComponent<Button>();
-            dialogGo.SetActive(false);
-            view.DialogBox = dialog;
             return go;
         }
     }

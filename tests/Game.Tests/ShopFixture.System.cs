@@ -3,6 +3,7 @@ using Ohayoo.RDCenter.uGUI;
 using UnityEngine;
 using UnityEngine.UI;
 using ZalvaNor.Game;
+using static StartContent;
 
 namespace Game.Tests
 {
@@ -33,7 +34,7 @@ namespace Game.Tests
         /// </summary>
         public static ZalvaNor.Game.Game OpenShopWithAds(Action content = null)
         {
-            RegisterContent();
+            RegisterStart();
             content?.Invoke();
             BuildBootScene();
             OhayooSdkUtils.Instance.Ads_RewardVideo = true;

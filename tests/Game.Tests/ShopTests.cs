@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using HedgehogTeam.EasyTouch;
+using Ohayoo.Merge.Tutorial;
 using Ohayoo.RDCenter.uGUI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -54,6 +55,21 @@ namespace Game.Tests
         public static string TopTipText()
         {
             return Window("TopTip", "Top").GetUserData().userString;
+        }
+
+        /// <summary>
+        /// The running fixed tutorial's first line clicked away, then a tap on the rack that its next step
+        /// lifts over the mask (tutorial_LoadItem and tutorial_Decorate open the rack panel so).
+        /// </summary>
+        public static void TapTheLiftedRack()
+        {
+            TutorialView view = Module<TutorialModle>()._tutorialView;
+            Assert.True(ShopFixture.RunUntil(() => view.EnableClick));
+            view.OnDialogNextClick();
+            Assert.True(ShopFixture.RunUntil(() => view.EnableClick && view.StepData.onSecene));
+            ShopFixture.Run(2);
+            TapAt(Find<Rack>().transform.position);
+            ShopFixture.Run(10);
         }
 
         public static int Gold => Module<BalanceModule>().GetCurrency(BalanceModule.ECurrencyType.eCT_Gold);
@@ -118,8 +134,7 @@ namespace Game.Tests
             ShopKeeperNPC keeper = Module<NPCModule>().ShopKeeper;
             Vector3 seat = keeper.transform.position;
 
-            TapAt(Find<Rack>().transform.position);
-            ShopFixture.Run(10);
+            TapTheLiftedRack();
             var rack = (RackPanel)Window("RackPanel").viewBehaviour;
             Assert.True(rack.group2.activeSelf);
             Assert.True(Module<SystemUnlockModule>().IsSystemUnlock(SystemType.RACK));
@@ -155,15 +170,14 @@ namespace Game.Tests
             Assert.False(Module<MainPanelUIModule>().hideState);
             Assert.Equal(4, Module<BalanceModule>().GetCurrency(BalanceModule.ECurrencyType.eCT_Dentiment));
             Assert.Equal(new List<int> { 101, 102 }, PPE.GetIntList("MerchandiseBuyItemId"));
-            Assert.Empty(ShopFixture.ErrorsButTheTutorialView());
+            Assert.Empty(ShopFixture.Errors);
         }
 
         [Fact]
         public void TheOpenRackListShowsGoodsAsSoonAsTheyUnlock()
         {
             Open(100, new[] { 101 }, () => ShopFixture.SaveTutorialsDoneBut("tutorial_LoadItem"));
-            TapAt(Find<Rack>().transform.position);
-            ShopFixture.Run(10);
+            TapTheLiftedRack();
             RackCell juice = ((RackPanel)Window("RackPanel").viewBehaviour).GetComponentsInChildren<RackCell>(false)[2];
             Assert.Equal("???", juice.Name.text);
 
@@ -176,11 +190,10 @@ namespace Game.Tests
             return Module<DecorationsModule>().GetDecorationDataById(id);
         }
 
-        /// <summary>A tap on the rack, then the panel's decoration tab (its tab button) once the list is built.</summary>
+        /// <summary>A tap on the rack that tutorial_Decorate lifts, then the panel's decoration tab (its tab button) once the list is built.</summary>
         static void OpenDecorationList()
         {
-            TapAt(Find<Rack>().transform.position);
-            ShopFixture.Run(10);
+            TapTheLiftedRack();
             ((RackPanel)Window("RackPanel").viewBehaviour).OpenGroup1();
             ShopFixture.Run(10);
         }
@@ -235,7 +248,7 @@ namespace Game.Tests
             Assert.Equal(5, Module<BalanceModule>().GetCurrency(BalanceModule.ECurrencyType.eCT_Dentiment));
             var saved = (Dictionary<int, DecorationsModule.DecorationData>)PPE.GetObject("decoration");
             Assert.True(saved[204].inUse);
-            Assert.Empty(ShopFixture.ErrorsButTheTutorialView());
+            Assert.Empty(ShopFixture.Errors);
         }
 
         [Fact]
@@ -270,7 +283,7 @@ namespace Game.Tests
             Assert.NotNull(Module<DecorationsModule>().GetSceneDecoration(204));
             Assert.True(Decoration(204).inUse);
             Assert.False(Decoration(205).inUse);
-            Assert.Empty(ShopFixture.ErrorsButTheTutorialView());
+            Assert.Empty(ShopFixture.Errors);
         }
 
         [Fact]
@@ -384,12 +397,18 @@ namespace Game.Tests
             Assert.Equal("tutorial_StartGame", Module<TutorialModle>().CurrentTutorial);
             Assert.True(keeper.transform.position.x > Module<NPCModule>().NpcMoveArea.xMax);
 
-            // What the tutorial sends when its last step ends.
-            Messenger.Broadcast(MessageName.MN_TUTORIAL_END, "tutorial_StartGame");
+            // The tutorial's lines clicked through: its last step ends it.
+            TutorialView view = Module<TutorialModle>()._tutorialView;
+            for (int line = 0; line < 3; line++)
+            {
+                Assert.True(ShopFixture.RunUntil(() => view.EnableClick));
+                view.OnDialogNextClick();
+                ShopFixture.Run(3);
+            }
             Assert.Equal("ShopKeeperEnterShop", State(keeper));
             Assert.True(ShopFixture.RunUntil(() => State(keeper) == "Seat", 300));
             Assert.Equal(keeper.origPos, keeper.transform.localPosition);
-            Assert.Empty(ShopFixture.ErrorsButTheTutorialView());
+            Assert.Empty(ShopFixture.Errors);
         }
 
         static T OpenPanel<T>(string key, int id) where T : UIViewBase

@@ -1,4 +1,3 @@
-using HedgehogTeam.EasyTouch;
 using Ohayoo.Merge.Tutorial;
 using Ohayoo.Merge.Tutorial.Data;
 using Ohayoo.RDCenter.uGUI;
@@ -42,71 +41,109 @@ namespace Game.Tests
             return (TutorialProgressListData)PPE.GetObject("TutorialModle_Data");
         }
 
-        [Fact]
-        public void TheFirstTutorialStartsWithTheHudGoesOnByClicksResumesAfterARestartAndChainsToTheNext()
+        /// <summary>
+        /// Frames until the step's dialog shows the text and the step takes clicks (and what it lifts is
+        /// up); false if not within maxFrames.
+        /// </summary>
+        static bool Says(string text, int maxFrames = 300)
         {
-            ShopFixture.NewEngine();
-            Open();
-            Assert.Equal("tutorial_StartGame", Tutorials.CurrentTutorial);
-            Assert.Equal("欢迎来到你的小店！从今天起，这家店就交给你来经营啦。", Dialog());
-            Assert.True(View().DialogBox.nextBtn.activeSelf);
-            Assert.False(View().SkipBtn.gameObject.activeSelf);
+            bool shown = ShopFixture.RunUntil(() => View().EnableClick && View().DialogBox.gameObject.activeInHierarchy
+                && View().DialogBox.contentText.text == text, maxFrames);
+            ShopFixture.Run(2);
+            return shown;
+        }
 
-            Next();
-            Assert.Equal("客人会进店挑选货架上的商品，到柜台付完钱再离开。", Dialog());
-            Assert.Equal(1, Saved().GetTutorialData("tutorial_StartGame").currentIndex);
-
-            ShopFixture.Restart();
-            Open();
-            Assert.Equal("客人会进店挑选货架上的商品，到柜台付完钱再离开。", Dialog());
-
-            Next();
-            Assert.Equal("店长马上就到，他会坐在柜台后面帮你招呼客人。", Dialog());
-            // The last step goes on by itself after its 6 s; the next tutorial of the chain starts.
-            ShopFixture.RunSeconds(6f);
-            Assert.True(Saved().IsFinished("tutorial_StartGame"));
-            Assert.Equal("tutorial_LoadItem", Tutorials.CurrentTutorial);
-            Assert.Equal("货架还空着呢，没有商品，客人可不会上门。", Dialog());
-            Assert.Empty(ShopFixture.Errors);
+        /// <summary>A tap on the buy icon over the customer's head (the head UI's click), once it shows.</summary>
+        static void TapBuyIcon()
+        {
+            UINPCHeadItem head = null;
+            Assert.True(ShopFixture.RunUntil(() => (head = Find<PurchaseNPC>()?.UIRoot.uiNPCHeadItem) != null
+                && head.gameObject.activeSelf && !head.ellipsis.activeSelf, 900));
+            head.OnClick();
         }
 
         [Fact]
-        public void TheLastFixedTutorialFollowsTheCustomerButtonAndAPurchaseThenAnnouncesTheEnd()
+        public void ANewGameIsPlayedThroughTheFixedTutorialsByTapsOnTheScreen()
         {
-            SaveShop(101);
-            ShopFixture.SaveTutorialsDoneBut("tutorial_Drainage2");
-            int finishFix = 0;
+            ShopFixture.NewEngine();
             Open();
+            NPCItem hud = View<MainPanel>("MainPanel").npcItem;
+            Vector3 rack = Find<Rack>().transform.position;
+
+            // tutorial_StartGame: three lines, the last goes on by itself.
+            Assert.True(Says("欢迎来到你的小店！从今天起，这家店就交给你来经营啦。"));
+            Next();
+            Assert.True(Says("客人会进店挑选货架上的商品，到柜台付完钱再离开。"));
+            Next();
+            Assert.True(Says("货架还空着呢，没有商品，客人可不会上门。", 400));
+
+            // tutorial_LoadItem: only the lifted rack takes the tap; the step ends when the goods are shown.
+            Next();
+            Assert.True(Says("点击货架，打开商品列表。"));
+            TapAt(rack + new Vector3(1.5f, 0f, 0f));
+            Assert.Null(Window("RackPanel"));
+            TapAt(rack);
+            Assert.True(ShopFixture.RunUntil(() => View<RackPanel>("RackPanel")?.GetComponentInChildren<RackCell>(false) != null));
+            View<RackPanel>("RackPanel").GetComponentInChildren<RackCell>(false).OnItemClick();
+            Assert.True(ShopFixture.RunUntil(() => View<RackItemPanel>("RackItemPanel") != null));
+            View<RackItemPanel>("RackItemPanel").OnClickBuy();
+            Assert.True(Says("货架上有了商品，客人就会陆续进店啦。", 600));
+
+            // tutorial_BuyItem: the first customer, the goods tapped, the coins collected through Cash.OnClick.
+            Assert.True(Says("第一位客人进店了！他头上冒出购物图标时点击它，请他到柜台挑选商品。", 400));
+            TapBuyIcon();
+            Assert.True(Says("客人想要的商品在货架上亮起来了，点击它卖给客人吧！", 600));
+            TapAt(Module<MerchandiseModule>().GetMerchandiseInst(101).transform.position);
+            Assert.True(Says("客人付完钱，柜台上会留下金币。点击金币把钱收起来！"));
+            ShopFixture.RunSeconds(1.5f);
+            TapAt(Find<CashContainer>().GetComponentInChildren<Cash>().transform.position);
+            Assert.Equal(5, Gold);
+
+            // tutorial_Decorate: the lifted rack opens the panel; it is closed before the last line.
+            Assert.True(Says("小店看起来有点简陋，装修一下能吸引更多客人。"));
+            Next();
+            Assert.True(Says("点击货架打开面板，在装修页里用金币购买新的装饰，还能提升小店的人气。"));
+            TapAt(rack);
+            Assert.True(ShopFixture.RunUntil(() => View<RackPanel>("RackPanel") != null));
+            Assert.True(Says("人气越高，能解锁的商品就越多。看完面板就关掉它吧。"));
+            View<RackPanel>("RackPanel").OnCloseClick();
+            Next();
+
+            // tutorial_Drainage1 brings out the customer button, again after a restart.
+            Assert.True(Says("店里冷清的时候，可以主动去招揽客人。"));
+            Assert.False(hud.ForGuestBtn.activeInHierarchy);
+            Next();
+            Assert.True(Says("这是招客按钮：连续点击它，进度条攒满就能招来一位客人。"));
+            Assert.True(hud.ForGuestBtn.activeInHierarchy);
+            Next();
+            ShopFixture.Restart();
+            Open();
+            hud = View<MainPanel>("MainPanel").npcItem;
+            int finishFix = 0;
             Messenger.AddListener("MN_Tutorial_FinishFix", () => finishFix++);
-            Assert.Equal("tutorial_Drainage2", Tutorials.CurrentTutorial);
-            Assert.Equal("来试试招客吧！", Dialog());
+            Assert.True(Says("招来的客人会在门口排队，一个接一个进店购物。"));
+            Assert.True(hud.ForGuestBtn.activeInHierarchy);
             Next();
-            Assert.Equal("连续点击招客按钮，把进度条攒满。", Dialog());
 
-            // The step ends when the customer button has called a customer in, not on a click.
-            NPCItem button = View<MainPanel>("MainPanel").npcItem;
+            // tutorial_Drainage2: the step ends when the button has called a customer in, then when he buys.
+            Assert.True(Says("来试试招客吧！"));
             Next();
-            Assert.Equal("连续点击招客按钮，把进度条攒满。", Dialog());
+            Assert.True(Says("连续点击招客按钮，把进度条攒满。"));
             for (int i = 0; i < 4; i++)
-                button.OnAttrackCustomBtnClick();
-            Assert.Equal("客人来了，等他走到柜台挑好商品。", Dialog());
-
-            // ... and this one when a customer shows at the counter what he buys.
-            Assert.True(ShopFixture.RunUntil(() => Find<PurchaseNPC>() != null, 300));
-            PurchaseNPC customer = Find<PurchaseNPC>();
-            UINPCHeadItem head = customer.UIRoot.uiNPCHeadItem;
-            Assert.True(ShopFixture.RunUntil(() => head.gameObject.activeSelf && !head.ellipsis.activeSelf, 450));
-            head.OnClick();
-            Assert.True(ShopFixture.RunUntil(() => State(customer) == "CheckOutState", 600));
-            Assert.Equal("以后客人会自己排队上门。发传单还能一次招来好几位客人！", Dialog());
-
+                hud.OnAttrackCustomBtnClick();
+            Assert.True(Says("客人来了！点击他头上的购物图标，请他到柜台挑好商品。"));
+            Assert.False(hud.LeafletsBtn.activeInHierarchy);
+            TapBuyIcon();
+            Assert.True(Says("以后客人会自己排队上门。发传单还能一次招来好几位客人！", 600));
+            Assert.True(hud.LeafletsBtn.activeInHierarchy);
             Assert.Equal(0, finishFix);
             Next();
+
             Assert.Equal(1, finishFix);
-            Assert.True(Saved().IsFinished("tutorial_Drainage2"));
-            Assert.False(Tutorials.Running);
+            Assert.True(Tutorials.FinishedFixtutorial());
             Assert.False(View().gameObject.activeSelf);
-            Assert.True(button.LeafletsBtn.activeSelf);
+            Assert.Equal(5, PPE.GetInt("BalanceModule_eCT_Gold"));
+            Assert.Equal(new System.Collections.Generic.List<int> { 101 }, PPE.GetIntList("MerchandiseBuyItemId"));
             Assert.Empty(ShopFixture.Errors);
         }
 
@@ -134,8 +171,7 @@ namespace Game.Tests
             Next();
             Assert.Equal("点击大鹅，把它赶出店去！", Dialog());
             Assert.Equal("EnterAndPatrolState", State(amy));
-            Vector3 screen = ShopFixture.Game.MainCamera.WorldToScreenPoint(goose.transform.position);
-            EasyTouch.RaiseTap(new Vector2(screen.x, screen.y), goose.gameObject);
+            TapAt(goose.transform.position);
             goose.gooseNet.OnGooseCatched();
             goose.gooseNet.OnBeginDrag();
             Assert.True(ShopFixture.RunUntil(() => !goose, 300));
