@@ -264,8 +264,7 @@ namespace Game.Tests
             Register(PanelAddress("HangUpPanel"), HangUpPanelPrefab());
             Register(PanelAddress("DialoguePanel"), DialoguePanelPrefab());
             Register(PanelAddress("TopTip"), TopTipPrefab());
-            // A panel with no view class in the game (see gaps/framework.md): its window holds no view.
-            Register(PanelAddress("GoToDecorationPanel"), UIPrefab("GoToDecorationPanel"));
+            Register(PanelAddress("GoToDecorationPanel"), GoToDecorationPanelPrefab());
         }
 
         /// <summary>BalancePanel with the gold count of its top bar and the coins that fly to it.</summary>
@@ -431,6 +430,15 @@ namespace Game.Tests
             panel.useText = UIChild(panel.useButton.gameObject, "Text").AddComponent<Text>();
             panel.useInfo = UIChild(go, "InUse").AddComponent<Image>();
             panel.dontUseInfo = UIChild(go, "CannotUse");
+            return go;
+        }
+
+        /// <summary>GoToDecorationPanel: the text naming the decoration needed and the button that goes to it.</summary>
+        public static GameObject GoToDecorationPanelPrefab()
+        {
+            GameObject go = UIPrefab("GoToDecorationPanel");
+            go.AddComponent<GoToDecorationPanel>().infoText = UIChild(go, "Info").AddComponent<Text>();
+            UIChild(go, "Go").AddComponent<Button>();
             return go;
         }
 

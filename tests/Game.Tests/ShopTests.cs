@@ -311,6 +311,49 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GoodsThatNeedADecorationLeadThroughGoToDecorationPanelToItAndAreThenBought()
+        {
+            Open(150, new[] { 101, 102 }, () =>
+            {
+                ShopFixture.SaveDecorations((202, DecorationsModule.DecorationState.HaveBuy, true));
+                PPE.SetInt("BalanceModule_eCT_Dentiment", 9, false);
+            });
+            TapAt(Find<MerchandiseAdd>().transform.position);
+            ShopFixture.Run(2);
+            var juice = (RackItemPanel)Window("RackItemPanel").viewBehaviour;
+            Assert.Equal("- Juice -", juice.itemName.text);
+            juice.OnClickBuy();
+            ShopFixture.Run(2);
+            Assert.False(Module<MerchandiseModule>().IsItemBuy(103));
+            var goTo = (GoToDecorationPanel)Window("GoToDecorationPanel").viewBehaviour;
+            Assert.Equal("Buy Striped Wall first.", goTo.infoText.text);
+
+            goTo.OnClickGo();
+            ShopFixture.Run(20);
+            Assert.Null(Window("RackItemPanel"));
+            Assert.Null(Window("GoToDecorationPanel"));
+            Assert.True(((RackPanel)Window("RackPanel").viewBehaviour).group1.activeSelf);
+            Assert.True(ListItem(204).handle.activeSelf);
+            ListItem(204).OnSelectItem();
+            ShopFixture.Run(2);
+            ((DecorationShow)Window("DecorationItemShow").viewBehaviour).OnClickBuy();
+            Assert.Equal(DecorationsModule.DecorationState.HaveBuy, Decoration(204).decorationState);
+
+            Assert.True(ShopFixture.RunUntil(() => Window("DialoguePanel") != null && Window("DialoguePanel").viewBehaviour, 300));
+            ((DialoguePanel)Window("DialoguePanel").viewBehaviour).MoveNext();
+            Assert.True(ShopFixture.RunUntil(() => !Module<ItemGetProcessModule>().IsInProcess(), 300));
+            ShopFixture.Run(5);
+            TapAt(Find<MerchandiseAdd>().transform.position);
+            ShopFixture.Run(2);
+            juice = (RackItemPanel)Window("RackItemPanel").viewBehaviour;
+            Assert.Equal("- Juice -", juice.itemName.text);
+            juice.OnClickBuy();
+            Assert.True(Module<MerchandiseModule>().IsItemBuy(103));
+            Assert.Equal(0, Gold);
+            Assert.Empty(ShopFixture.Errors);
+        }
+
+        [Fact]
         public void CashLeftOnTheCounterIsCollectedWithOneTapAndTheGoldIsSaved()
         {
             Open(10, new[] { 101 }, () =>
