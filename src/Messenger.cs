@@ -3,220 +3,131 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// String-keyed message system. Each message name keeps one multicast delegate; every listener of a
-/// name must take the same argument types.
-/// A broadcast calls the listeners registered when it starts: a listener added during a broadcast is
-/// first called by the next one, and a listener removed during a broadcast is still called by it.
+/// Messages by name. The listeners of a name are kept as one delegate, so they all take the same
+/// arguments. A broadcast reads that delegate once and calls it: a listener added during it is first
+/// called by the next broadcast, and one removed during it is still called by this one.
 /// Listeners are kept across scene loads.
 /// </summary>
 public static class Messenger
 {
-    private static Dictionary<string, Delegate> m_eventTable = new Dictionary<string, Delegate>();
+    private static readonly Dictionary<string, Delegate> m_listeners = new Dictionary<string, Delegate>();
 
-    #region AddListener
-
-    public static void AddListener(string eventType, Action handler)
+    public static void AddListener(string message, Action listener)
     {
-        if (OnListenerAdding(eventType, handler))
+        Add(message, listener);
+    }
+
+    public static void AddListener<T1>(string message, Action<T1> listener)
+    {
+        Add(message, listener);
+    }
+
+    public static void AddListener<T1, T2>(string message, Action<T1, T2> listener)
+    {
+        Add(message, listener);
+    }
+
+    public static void AddListener<T1, T2, T3>(string message, Action<T1, T2, T3> listener)
+    {
+        Add(message, listener);
+    }
+
+    public static void AddListener<T1, T2, T3, T4>(string message, Action<T1, T2, T3, T4> listener)
+    {
+        Add(message, listener);
+    }
+
+    public static void RemoveListener(string message, Action listener)
+    {
+        Remove(message, listener);
+    }
+
+    public static void RemoveListener<T1>(string message, Action<T1> listener)
+    {
+        Remove(message, listener);
+    }
+
+    public static void RemoveListener<T1, T2>(string message, Action<T1, T2> listener)
+    {
+        Remove(message, listener);
+    }
+
+    public static void RemoveListener<T1, T2, T3>(string message, Action<T1, T2, T3> listener)
+    {
+        Remove(message, listener);
+    }
+
+    public static void RemoveListener<T1, T2, T3, T4>(string message, Action<T1, T2, T3, T4> listener)
+    {
+        Remove(message, listener);
+    }
+
+    public static void Broadcast(string message)
+    {
+        Listeners<Action>(message)?.Invoke();
+    }
+
+    public static void Broadcast<T1>(string message, T1 arg1)
+    {
+        Listeners<Action<T1>>(message)?.Invoke(arg1);
+    }
+
+    public static void Broadcast<T1, T2>(string message, T1 arg1, T2 arg2)
+    {
+        Listeners<Action<T1, T2>>(message)?.Invoke(arg1, arg2);
+    }
+
+    public static void Broadcast<T1, T2, T3>(string message, T1 arg1, T2 arg2, T3 arg3)
+    {
+        Listeners<Action<T1, T2, T3>>(message)?.Invoke(arg1, arg2, arg3);
+    }
+
+    public static void Broadcast<T1, T2, T3, T4>(string message, T1 arg1, T2 arg2, T3 arg3, T4 arg4)
+    {
+        Listeners<Action<T1, T2, T3, T4>>(message)?.Invoke(arg1, arg2, arg3, arg4);
+    }
+
+    private static void Add(string message, Delegate listener)
+    {
+        m_listeners.TryGetValue(message, out Delegate listeners);
+        if (Matches(message, listeners, listener.GetType()))
         {
-            m_eventTable[eventType] = (Action)m_eventTable[eventType] + handler;
+            m_listeners[message] = Delegate.Combine(listeners, listener);
         }
     }
 
-    public static void AddListener<T>(string eventType, Action<T> handler)
+    /// <summary>Removing a listener that is not there does nothing; a name left without listeners goes.</summary>
+    private static void Remove(string message, Delegate listener)
     {
-        if (OnListenerAdding(eventType, handler))
+        if (m_listeners.TryGetValue(message, out Delegate listeners) && Matches(message, listeners, listener.GetType()))
         {
-            m_eventTable[eventType] = (Action<T>)m_eventTable[eventType] + handler;
+            Delegate rest = Delegate.Remove(listeners, listener);
+            if (rest == null)
+            {
+                m_listeners.Remove(message);
+            }
+            else
+            {
+                m_listeners[message] = rest;
+            }
         }
     }
 
-    public static void AddListener<T, U>(string eventType, Action<T, U> handler)
+    /// <summary>The listeners of a name, or null when it has none or they take other arguments.</summary>
+    private static D Listeners<D>(string message) where D : Delegate
     {
-        if (OnListenerAdding(eventType, handler))
-        {
-            m_eventTable[eventType] = (Action<T, U>)m_eventTable[eventType] + handler;
-        }
+        m_listeners.TryGetValue(message, out Delegate listeners);
+        return Matches(message, listeners, typeof(D)) ? (D)listeners : null;
     }
 
-    public static void AddListener<T, U, V>(string eventType, Action<T, U, V> handler)
+    /// <summary>False, with an error in the log, when the name's listeners are of another type.</summary>
+    private static bool Matches(string message, Delegate listeners, Type type)
     {
-        if (OnListenerAdding(eventType, handler))
+        if (listeners == null || listeners.GetType() == type)
         {
-            m_eventTable[eventType] = (Action<T, U, V>)m_eventTable[eventType] + handler;
-        }
-    }
-
-    public static void AddListener<T, U, V, X>(string eventType, Action<T, U, V, X> handler)
-    {
-        if (OnListenerAdding(eventType, handler))
-        {
-            m_eventTable[eventType] = (Action<T, U, V, X>)m_eventTable[eventType] + handler;
-        }
-    }
-
-    #endregion
-
-    #region RemoveListener
-
-    public static void RemoveListener(string eventType, Action handler)
-    {
-        if (OnListenerRemoving(eventType, handler))
-        {
-            OnListenerRemoved(eventType, (Action)m_eventTable[eventType] - handler);
-        }
-    }
-
-    public static void RemoveListener<T>(string eventType, Action<T> handler)
-    {
-        if (OnListenerRemoving(eventType, handler))
-        {
-            OnListenerRemoved(eventType, (Action<T>)m_eventTable[eventType] - handler);
-        }
-    }
-
-    public static void RemoveListener<T, U>(string eventType, Action<T, U> handler)
-    {
-        if (OnListenerRemoving(eventType, handler))
-        {
-            OnListenerRemoved(eventType, (Action<T, U>)m_eventTable[eventType] - handler);
-        }
-    }
-
-    public static void RemoveListener<T, U, V>(string eventType, Action<T, U, V> handler)
-    {
-        if (OnListenerRemoving(eventType, handler))
-        {
-            OnListenerRemoved(eventType, (Action<T, U, V>)m_eventTable[eventType] - handler);
-        }
-    }
-
-    public static void RemoveListener<T, U, V, X>(string eventType, Action<T, U, V, X> handler)
-    {
-        if (OnListenerRemoving(eventType, handler))
-        {
-            OnListenerRemoved(eventType, (Action<T, U, V, X>)m_eventTable[eventType] - handler);
-        }
-    }
-
-    #endregion
-
-    #region Broadcast
-
-    public static void Broadcast(string eventType)
-    {
-        // The delegate is read once: changes made by the listeners do not touch this call's list.
-        Action callback = GetListeners<Action>(eventType);
-        if (callback != null)
-        {
-            callback();
-        }
-    }
-
-    public static void Broadcast<T>(string eventType, T arg1)
-    {
-        Action<T> callback = GetListeners<Action<T>>(eventType);
-        if (callback != null)
-        {
-            callback(arg1);
-        }
-    }
-
-    public static void Broadcast<T, U>(string eventType, T arg1, U arg2)
-    {
-        Action<T, U> callback = GetListeners<Action<T, U>>(eventType);
-        if (callback != null)
-        {
-            callback(arg1, arg2);
-        }
-    }
-
-    public static void Broadcast<T, U, V>(string eventType, T arg1, U arg2, V arg3)
-    {
-        Action<T, U, V> callback = GetListeners<Action<T, U, V>>(eventType);
-        if (callback != null)
-        {
-            callback(arg1, arg2, arg3);
-        }
-    }
-
-    public static void Broadcast<T, U, V, X>(string eventType, T arg1, U arg2, V arg3, X arg4)
-    {
-        Action<T, U, V, X> callback = GetListeners<Action<T, U, V, X>>(eventType);
-        if (callback != null)
-        {
-            callback(arg1, arg2, arg3, arg4);
-        }
-    }
-
-    #endregion
-
-    /// <summary>
-    /// Makes room for a listener. False (and an error in the log) when the name already holds
-    /// listeners of another signature.
-    /// </summary>
-    private static bool OnListenerAdding(string eventType, Delegate listenerBeingAdded)
-    {
-        if (!m_eventTable.TryGetValue(eventType, out Delegate d))
-        {
-            m_eventTable.Add(eventType, null);
             return true;
         }
-        if (d != null && d.GetType() != listenerBeingAdded.GetType())
-        {
-            Debug.LogError(string.Format("Messenger: listener of type {0} can't be added to \"{1}\", whose listeners are {2}",
-                listenerBeingAdded.GetType().Name, eventType, d.GetType().Name));
-            return false;
-        }
-        return true;
-    }
-
-    /// <summary>
-    /// False when there is nothing to remove; an error in the log when the signature differs.
-    /// </summary>
-    private static bool OnListenerRemoving(string eventType, Delegate listenerBeingRemoved)
-    {
-        if (!m_eventTable.TryGetValue(eventType, out Delegate d) || d == null)
-        {
-            return false;
-        }
-        if (d.GetType() != listenerBeingRemoved.GetType())
-        {
-            Debug.LogError(string.Format("Messenger: listener of type {0} can't be removed from \"{1}\", whose listeners are {2}",
-                listenerBeingRemoved.GetType().Name, eventType, d.GetType().Name));
-            return false;
-        }
-        return true;
-    }
-
-    private static void OnListenerRemoved(string eventType, Delegate rest)
-    {
-        if (rest == null)
-        {
-            m_eventTable.Remove(eventType);
-        }
-        else
-        {
-            m_eventTable[eventType] = rest;
-        }
-    }
-
-    /// <summary>
-    /// The listeners of a name as the given signature; null when there are none, or (logged) when
-    /// they take other arguments.
-    /// </summary>
-    private static D GetListeners<D>(string eventType) where D : Delegate
-    {
-        if (!m_eventTable.TryGetValue(eventType, out Delegate d) || d == null)
-        {
-            return null;
-        }
-        D callback = d as D;
-        if (callback == null)
-        {
-            Debug.LogError(string.Format("Messenger: broadcast of \"{0}\" as {1}, but its listeners are {2}",
-                eventType, typeof(D).Name, d.GetType().Name));
-        }
-        return callback;
+        Debug.LogError(string.Format("Messenger: \"{0}\" has listeners of type {1}, not {2}", message, listeners.GetType().Name, type.Name));
+        return false;
     }
 }

@@ -65,7 +65,7 @@ namespace Game.Tests
         /// </summary>
         static void ClearMessages()
         {
-            FieldInfo table = typeof(Messenger).GetField("m_eventTable", BindingFlags.NonPublic | BindingFlags.Static);
+            FieldInfo table = typeof(Messenger).GetField("m_listeners", BindingFlags.NonPublic | BindingFlags.Static);
             ((IDictionary)table.GetValue(null)).Clear();
         }
 
