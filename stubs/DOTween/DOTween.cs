@@ -61,7 +61,7 @@ namespace DG.Tweening
     }
 
     /// <summary>Settings and control; all accept a null tween and then do nothing.</summary>
-    public static class TweenSettingsExtensions
+    public static class TweenControl
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
@@ -122,7 +122,7 @@ namespace DG.Tweening
     }
 
     /// <summary>Tweens of one value of a component, started at once and recorded against the component.</summary>
-    public static class ShortcutExtensions
+    public static class ComponentTweens
     {
         private static Tweener Make<T>(UnityEngine.Object target, Func<T> get, Action<T> set, T end, float duration, Func<T, T, float, T> lerp)
         {
