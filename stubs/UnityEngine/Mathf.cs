@@ -21,9 +21,6 @@ namespace UnityEngine
     {
         static System.Random s_Rng = new System.Random();
 
-        /// <summary>Seeds the generator, so a run can be repeated.</summary>
-        public static void InitState(int seed) { s_Rng = new System.Random(seed); }
-
         /// <summary>0 to 1, both ends included.</summary>
         public static float value => (float)(s_Rng.Next() / (double)(int.MaxValue - 1));
 
