@@ -98,11 +98,11 @@ namespace UnityEngine
         public const int SystemSetting = -2;
     }
 
-    /// <summary>A fixed portrait screen; the host may set another size.</summary>
+    /// <summary>A fixed portrait screen; the host may set another size (EngineHost.SetScreenSize).</summary>
     public static class Screen
     {
-        public static int width { get; set; } = 1080;
-        public static int height { get; set; } = 1920;
+        public static int width { get; internal set; } = 1080;
+        public static int height { get; internal set; } = 1920;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }

@@ -119,6 +119,13 @@ namespace UnityEngine
                 foreach (Action a in ResetDone.GetInvocationList()) Guard(a);
         }
 
+        /// <summary>The size of the screen, in pixels, that Screen reports from now on.</summary>
+        public static void SetScreenSize(int width, int height)
+        {
+            Screen.width = width;
+            Screen.height = height;
+        }
+
         /// <summary>Sends OnApplicationPause(paused) to every active behaviour.</summary>
         public static void SendApplicationPause(bool paused)
         {

@@ -335,16 +335,14 @@ namespace Game.Tests
                 Camera camera = ShopFixture.FittedCamera(new Vector2(10f, 20f));
                 Assert.Equal(10f, camera.orthographicSize * 2f * camera.aspect, 3);
 
-                Screen.width = 1536;
-                Screen.height = 2048;
+                EngineHost.SetScreenSize(1536, 2048);
                 camera.GetComponent<CameraAdapter>().FitCamera();
                 Assert.Equal(10f, camera.orthographicSize * 2f * camera.aspect, 3);
                 Assert.Equal(6.667f, camera.orthographicSize, 3);
             }
             finally
             {
-                Screen.width = width;
-                Screen.height = height;
+                EngineHost.SetScreenSize(width, height);
             }
         }
     }
