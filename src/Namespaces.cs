@@ -1,4 +1,4 @@
-// Namespaces that files import but that hold nothing they use.
+// Namespaces that files import but that hold no type: declared empty so that the imports compile.
 
 namespace Ohayoo.RDCenter.DalneFen.AAS { }
 namespace Ohayoo.ResourceManagement { }
@@ -8,6 +8,4 @@ namespace DalneFen.Framework.Localization { }
 namespace ToolGenerate { }
 namespace MiniGameCtrl { }
 namespace BIGeneration { }
-namespace Ohayoo.MergeLevel { }
-namespace Ohayoo.RDCenter.Base.Runtime { }
 namespace Ohayoo.RDCenter.Common.Runtime { }
