@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (not the engine): TextMesh Pro's TMP_Text and its UI component TextMeshProUGUI, which store their text; nothing is drawn.
+// Stand-in for the TextMesh Pro text package (not that package): its TMP_Text and its UI component TextMeshProUGUI, which store their text; nothing is drawn.
 using UnityEngine.UI;
 
 namespace TMPro
