@@ -900,6 +900,7 @@ namespace ZalvaNor.Game
                 if (m_onlyChatNPCInfo.curRoundPreNPCOrderGenTime.ContainsKey(npc.orderId) && GameTimeUtil.GetUnixTime() < m_onlyChatNPCInfo.curRoundPreNPCOrderGenTime[npc.orderId])
                 {
                     m_onlyChatNPCInfo.curRoundPreNPCOrderGenTime[npc.orderId] = GameTimeUtil.GetUnixTime();
+                    PPE.SetObject("OnlyChatNPCInfo", m_onlyChatNPCInfo, false);
                 }
 
                 if (!npcIds.Contains(npc.cfgId))
