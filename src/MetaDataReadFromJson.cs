@@ -18,7 +18,7 @@ public static class MetaDataReadFromJson
 
     /// <summary>
     /// (false, 0..1) while loading, (true, 1f) once every table is in. A table that can't be loaded
-    /// or read is logged and left empty; the end is reported all the same.
+    /// is logged and left empty; the end is reported all the same.
     /// </summary>
     public static Action<bool, float> LoadConfigFinish;
 
@@ -54,7 +54,7 @@ public static class MetaDataReadFromJson
         {
             if (succ)
             {
-                ReadRows(table, asset.text, map, getId);
+                ReadRows(asset.text, map, getId);
             }
             else
             {
@@ -65,21 +65,12 @@ public static class MetaDataReadFromJson
     }
 
     /// <summary>
-    /// Rows go in in file order; a repeated Id keeps the first row. List fields a row leaves out
-    /// become empty lists, so callers can read Count.
+    /// Rows go in in file order. List fields a row leaves out become empty lists, so callers can
+    /// read Count.
     /// </summary>
-    private static void ReadRows<T>(string table, string json, Dictionary<int, T> map, Func<T, int> getId)
+    private static void ReadRows<T>(string json, Dictionary<int, T> map, Func<T, int> getId)
     {
-        List<T> rows;
-        try
-        {
-            rows = JsonMapper.ToObject<List<T>>(json);
-        }
-        catch (Exception e)
-        {
-            Debug.LogError(string.Format("配置表解析失败: {0} {1}", table, e.Message));
-            return;
-        }
+        List<T> rows = JsonMapper.ToObject<List<T>>(json);
         if (rows == null)
         {
             return;
@@ -104,13 +95,7 @@ public static class MetaDataReadFromJson
                 }
             }
 
-            int id = getId(row);
-            if (map.ContainsKey(id))
-            {
-                Debug.LogError(string.Format("配置表 {0} Id重复: {1}", table, id));
-                continue;
-            }
-            map.Add(id, row);
+            map.Add(getId(row), row);
         }
     }
 

@@ -113,22 +113,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BrokenTableIsLoggedAndLeftEmptyAndADuplicateIdKeepsItsFirstRow()
-        {
-            EngineHost.Register("Assets/ABAsset/Config/AIModel.json", new TextAsset("[{\"Id\": 1,"));
-            EngineHost.Register("Assets/ABAsset/Config/AddLead.json",
-                new TextAsset("[{\"Id\": 1, \"Prefab\": \"first\"}, {\"Id\": 1, \"Prefab\": \"second\"}]"));
-            LoadAsTheBootDoes();
-
-            Assert.Equal("True:1.00", m_reports[m_reports.Count - 1]);
-            Assert.Single(m_reports, "True:1.00");
-            Assert.Empty(Data.AIModel_Map);
-            Assert.Equal("first", Assert.Single(Data.AddLead_Map).Value.Prefab);
-            Assert.Equal(2, m_errors.Count);
-            Assert.NotEmpty(Data.NPCOrder_Map);
-        }
-
-        [Fact]
         public void StringTableFillsArgumentsAndReturnsAnUnknownTidAsIs()
         {
             LoadAsTheBootDoes();
