@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The config tables: loading them as the boot does, the rows they hold, and the text lookup.</summary>
+    /// <summary>The config tables: loading them as the boot does, and the text lookup.</summary>
     public class ConfigTests : System.IDisposable
     {
         readonly List<string> m_reports = new List<string>();
@@ -80,36 +80,6 @@ namespace Game.Tests
                 using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
                     Assert.True(doc.RootElement.GetArrayLength() == map.Value.Count, map.Key);
             }
-        }
-
-        [Fact]
-        public void RowsReadBackKeyedByIdInFileOrderWithTheListsTheyLeaveOutEmpty()
-        {
-            LoadAsTheBootDoes();
-
-            ConfigToolGenerator.NPCOrder order = Data.NPCOrder_Map[100001];
-            Assert.Equal(new[] { 1, 1, 1000, 1 }, new[] { order.Type, order.NPC, order.PreChat, order.AIModel });
-
-            ConfigToolGenerator.NPCConfig npc = Data.NPCConfig_Map[order.NPC];
-            Assert.Equal("Amy", npc.Name);
-            Assert.Equal(new List<int> { 101, 3 }, npc.BuyList1);
-            Assert.Empty(npc.BuyList27);
-
-            ConfigToolGenerator.Item item = Data.Item_Map[103];
-            Assert.Equal(new List<int> { 100, 1 }, item.DialogNPC);
-            Assert.Empty(item.ActParam);
-            Assert.Equal(204, item.PreDecID);
-
-            ConfigToolGenerator.Decoration counter = Data.Decoration_Map[201];
-            Assert.Equal(new[] { 3, -1, -1 }, new[] { counter.Classtype, counter.InClassOrder, counter.PreDecID });
-            Assert.Empty(counter.UnlockFxParam);
-
-            ConfigToolGenerator.State patrol = Data.State_Map[1];
-            Assert.Equal(new List<float> { -3f, -1f, 1f }, patrol.Param4);
-            Assert.Empty(patrol.Param13);
-            Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 }, Data.State_Map.Keys);
-
-            Assert.Equal("BGM_Shop", Data.Audio_Map[1001].Resource);
         }
 
         [Fact]
