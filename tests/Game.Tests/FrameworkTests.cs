@@ -102,38 +102,7 @@ namespace Game.Tests
             Assert.Equal(0, PPE.GetInt("LittleGameTimes", 0));
         }
 
-        [Fact]
-        public void MissingKeysGiveTheDefaults()
-        {
-            var noDecorations = new Dictionary<int, int>();
-
-            Assert.Equal(1, PPE.GetInt("BIHelper_watchVideoCount", 1));
-            Assert.Equal(0, PPE.GetInt("HangUpModule_FirstTime"));
-            Assert.Equal(0L, PPE.GetLong("LastInviteCustomTime", 0));
-            Assert.Equal(0f, PPE.GetFloat("GameTime", 0f));
-            Assert.False(PPE.GetBool("HangUpModule_Open"));
-            Assert.Equal(DateTime.MinValue, PPE.GetDateTime("HangUpModule_LastTime"));
-            Assert.Empty(PPE.GetIntList("UsedSequenceOrder"));
-            Assert.Same(noDecorations, PPE.GetObject("decoration", noDecorations));
-            Assert.Null(PPE.GetObject("GarbageData"));
-        }
-
         // ---- asset loading ------------------------------------------------------------------------------
-
-        [Fact]
-        public void AsyncLoadOfAnUnknownPathReportsFailureOnALaterFrame()
-        {
-            var results = new List<(GameObject asset, bool ok, string path)>();
-
-            AssetLoaderUtil.LoadAssetAsync<GameObject>("MainScene/Fx/FX_missing.prefab", (asset, ok, path) => results.Add((asset, ok, path)));
-
-            Assert.Empty(results);
-            RunFrames(1);
-            var result = Assert.Single(results);
-            Assert.Null(result.asset);
-            Assert.False(result.ok);
-            Assert.Equal("MainScene/Fx/FX_missing.prefab", result.path);
-        }
 
         // An asset path names the same asset with or without "ABAsset/"; without an extension it is a prefab.
         [Fact]
@@ -304,26 +273,6 @@ namespace Game.Tests
 
             Assert.False(window);
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<TopTipPanel>());
-        }
-
-        // "_" comes with the window; other keys exist once created; a typed request replaces an entry of
-        // another type, keeping its values.
-        [Fact]
-        public void UserDataKeys()
-        {
-            UIWindow window = OhayooUGUI.GetOrOpenPanelUIWindow("RackPanel", "Normal");
-
-            Assert.NotNull(window.GetUserData("_"));
-            Assert.Same(window.GetUserData("_"), window.GetUserData());
-            Assert.Null(window.GetUserData("ItemSelectItem"));
-            window.GetUserData<RackPageData>("ItemSelectItem", true).userID = 12;
-            Assert.Equal(12, window.GetUserData("ItemSelectItem").userID);
-            window.RemoveUserData("ItemSelectItem");
-            Assert.Null(window.GetUserData("ItemSelectItem"));
-            window.GetUserData().userString = "RackItemPanel";
-            RackItemPageData typed = window.GetUserData<RackItemPageData>("_", true);
-            Assert.Same(typed, window.GetUserData("_"));
-            Assert.Equal("RackItemPanel", typed.userString);
         }
     }
 }

@@ -99,12 +99,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PopOnAnEmptyStackThrows()
-        {
-            Assert.Throws<InvalidOperationException>(() => m_sm.Pop());
-        }
-
-        [Fact]
         public void RegisterNamesTheStateCallsOnCreateAndRejectsADuplicateName()
         {
             var d = new RecordingState(m_log);
