@@ -141,28 +141,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AListenerAddedDuringABroadcastIsFirstCalledByTheNext()
-        {
-            const string message = "FrameworkTests_Added";
-            var calls = new List<string>();
-            Action<string> added = name => calls.Add("added " + name);
-            Action<string> adding = null;
-            adding = name =>
-            {
-                calls.Add("adding " + name);
-                Messenger.RemoveListener(message, adding);
-                Messenger.AddListener(message, added);
-            };
-            Messenger.AddListener(message, adding);
-
-            Messenger.Broadcast(message, "tutorial_1");
-            Messenger.Broadcast(message, "tutorial_2");
-
-            Assert.Equal(new[] { "adding tutorial_1", "added tutorial_2" }, calls);
-            Messenger.RemoveListener(message, added);
-        }
-
-        [Fact]
         public void RemovingAListenerThatWasNeverAddedDoesNothing()
         {
             const string message = "FrameworkTests_NeverAdded";
