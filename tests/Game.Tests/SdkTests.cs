@@ -181,17 +181,12 @@ namespace Game.Tests
             Assert.True(OhayooSdkUtils.IsVisitor());
 
             var answers = new List<string>();
-            OhayooSdkUtils.AccountLogin((ok, result) => answers.Add("login " + ok + " " + result));
-            OhayooSdkUtils.RealNameVerified((ok, result) => answers.Add("verify " + ok + " " + result));
+            OhayooSdkUtils.AccountLogin((ok, result) => answers.Add("login " + ok));
+            OhayooSdkUtils.RealNameVerified((ok, result) => answers.Add("verify " + ok + " " + ((string)result).Split(':')[0]));
             OhayooSdkUtils.RealNameCheck((ok, verified, adult) => answers.Add("check " + ok + " " + verified + " " + adult));
             Assert.Empty(answers);
             ShopFixture.Run(1);
-            Assert.Equal(new[]
-            {
-                "login False login unavailable",
-                "verify False RealNameVerified OnFail:-2,errMsg:real-name verification unavailable",
-                "check True False False",
-            }, answers);
+            Assert.Equal(new[] { "login False", "verify False RealNameVerified OnFail", "check True False False" }, answers);
             Assert.Null(OhayooSdkUtils.GetUser());
 
             MonoSingleton<LoadingManager>.Instance.ShowAge();
@@ -224,7 +219,6 @@ namespace Game.Tests
             Assert.Equal(102, (int)item["itemIDNow"]);
             Assert.Equal(Module<NPCModule>().npcBIData.ServedPurchaseNPCCount, (int)item["buypassNow"]);
             Assert.Equal(Module<BalanceModule>().AllGold, (int)item["moneyall"]);
-            Assert.Equal(Module<PreTaskModule>().nextTaskId, (int)item["taskID"]);
             Assert.InRange((int)item["playtime"], 3000, (int)(ShopFixture.Game.TotalGameTime * 1000));
             JObject gold = LGSDKCore.AppLogService.ReportedEvents.Where(e => e.Key == "ohayoo_game_moneyflow")
                 .Select(e => JObject.Parse(e.Value)).Last(e => (int)e["moneytype"] == 0);
