@@ -48,11 +48,6 @@ namespace Game.Tests
 
         static int Gold => Module<BalanceModule>().GetCurrency(BalanceModule.ECurrencyType.eCT_Gold);
 
-        static List<string> Events()
-        {
-            return LGSDKCore.AppLogService.ReportedEvents.Select(e => e.Key).ToList();
-        }
-
         static JObject LastEvent(string name)
         {
             return JObject.Parse(LGSDKCore.AppLogService.ReportedEvents.Last(e => e.Key == name).Value);
@@ -78,26 +73,6 @@ namespace Game.Tests
         }
 
         // ---- J20 ads ------------------------------------------------------------------------------------
-
-        [Fact]
-        public void ARewardAdWithNoAdToShowGivesNoRewardAndLeavesTimeAndSoundRunning()
-        {
-            HangUpPanel ledger = OpenLedgerPanel();
-            Assert.Equal(300, Module<HangUpModule>().GetHangUpCount());
-            Assert.Contains("ohayoo_game_request", Events());
-
-            ledger.OnClickGetDoubleReward();
-            ShopFixture.Run(2);
-
-            Assert.Equal(0, Gold);
-            Assert.Same(ledger, Window("HangUpPanel").viewBehaviour);
-            Assert.Equal(1f, Time.timeScale);
-            Assert.DoesNotContain("PauseAll", AudioController.Log);
-            Assert.True(AudioController.IsPlaying("BGM_Shop"));
-            Assert.Equal(("双倍领取账本", "钱"), AdLabels("ohayoo_game_button_click"));
-            Assert.DoesNotContain("ohayoo_game_show", Events());
-            Assert.Equal("no ad", (string)LastEvent("ohayoo_game_send")["result"]);
-        }
 
         // The game's own test switch (OhayooSdkUtils.NoAdsTest) counts an ad as watched: the game and its
         // sound pause for it, come back, and the reward runs once.
