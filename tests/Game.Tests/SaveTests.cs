@@ -4,6 +4,7 @@ using UnityEngine;
 using Xunit;
 using ZalvaNor.Game;
 using ZBS;
+using static Game.Tests.ShopSteps;
 
 namespace Game.Tests
 {
@@ -17,13 +18,6 @@ namespace Game.Tests
         {
             EngineHost.Reset();
         }
-
-        static T Module<T>() where T : GameModuleBase
-        {
-            return ShopFixture.Game.GetModule<T>();
-        }
-
-        static int Gold => Module<BalanceModule>().GetCurrency(BalanceModule.ECurrencyType.eCT_Gold);
 
         static List<int> CustomerOrders()
         {

@@ -10,6 +10,7 @@ using UnityEngine;
 using Xunit;
 using ZalvaNor.Game;
 using ZBS;
+using static Game.Tests.ShopSteps;
 
 namespace Game.Tests
 {
@@ -36,18 +37,6 @@ namespace Game.Tests
             ShopFixture.SaveGame(gold, boughtItems);
         }
 
-        static T Module<T>() where T : GameModuleBase
-        {
-            return ShopFixture.Game.GetModule<T>();
-        }
-
-        static UIWindow Window(string key, string layer = "Normal")
-        {
-            return UIRoot.Instance.GetUIWindowInLayer(key, -1, layer);
-        }
-
-        static int Gold => Module<BalanceModule>().GetCurrency(BalanceModule.ECurrencyType.eCT_Gold);
-
         static JObject LastEvent(string name)
         {
             return JObject.Parse(LGSDKCore.AppLogService.ReportedEvents.Last(e => e.Key == name).Value);
@@ -65,7 +54,7 @@ namespace Game.Tests
             NewSave(0, 101);
             PPE.SetBool("HangUpModule_Open", true, false);
             PPE.SetDateTime("HangUpModule_LastTime", GameTimeUtil.GetCurrentDateTime().AddHours(-1));
-            ShopFixture.OpenShopWithAds(ShopFixture.SystemContent);
+            ShopFixture.OpenShop(ShopFixture.SystemContent, ads: true);
             ShopFixture.Run(10);
             UIWindow window = OhayooUGUI.GetOrOpenPanelUIWindow("HangUpPanel");
             ShopFixture.Run(1);
@@ -102,7 +91,7 @@ namespace Game.Tests
         public void AFullScreenAdWithNoAdToShowRunsNoCallback()
         {
             NewSave(0, 101);
-            ShopFixture.OpenShopWithAds(ShopFixture.SystemContent);
+            ShopFixture.OpenShop(ShopFixture.SystemContent, ads: true);
             ShopFixture.Run(5);
             int closed = 0;
 
@@ -124,7 +113,7 @@ namespace Game.Tests
             NewSave(0, 101);
             PPE.SetInt("LittleGameTimes", 0, false);
             PPE.SetLong("LittleGameTimeStamp", GameTimeUtil.GetUnixTime());
-            ShopFixture.OpenShopWithAds(ShopFixture.SystemContent);
+            ShopFixture.OpenShop(ShopFixture.SystemContent, ads: true);
             ShopFixture.Run(5);
 
             UIWindow start = OhayooUGUI.GetOrOpenPanelUIWindow("TetrisStartPanel");

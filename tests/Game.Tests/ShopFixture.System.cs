@@ -29,22 +29,6 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// As OpenShop, with the boot scene's OhayooSdkUtils set as the editor sets it for a game that
-        /// shows ads: the reward video and full-screen modules on (the SDK starts them after the config).
-        /// </summary>
-        public static ZalvaNor.Game.Game OpenShopWithAds(Action content = null)
-        {
-            RegisterStart();
-            content?.Invoke();
-            BuildBootScene();
-            OhayooSdkUtils.Instance.Ads_RewardVideo = true;
-            OhayooSdkUtils.Instance.Ads_FullScreen = true;
-            if (!RunUntil(ModulesStarted))
-                throw new InvalidOperationException("The shop did not start: " + string.Join(" | ", Errors));
-            return Game;
-        }
-
-        /// <summary>
         /// The award panel of the stories with its "Receive" button (ButtonSound Normal) and the button's
         /// label, a TextStringTable with the key " TID_OFF_LINE_BUTTON " as typed in the editor.
         /// </summary>

@@ -112,12 +112,18 @@ namespace Game.Tests
             return OpenShop(content);
         }
 
-        /// <summary>As StartShop on the engine as it is (e.g. after Restart, to read back saved data).</summary>
-        public static ZalvaNor.Game.Game OpenShop(Action content = null)
+        /// <summary>
+        /// As StartShop on the engine as it is (e.g. after Restart, to read back saved data). With
+        /// <paramref name="ads"/> the boot scene's OhayooSdkUtils is set as the editor sets it for a game
+        /// that shows ads: the reward video and full-screen modules on (the SDK starts them after the config).
+        /// </summary>
+        public static ZalvaNor.Game.Game OpenShop(Action content = null, bool ads = false)
         {
             RegisterStart();
             content?.Invoke();
             BuildBootScene();
+            OhayooSdkUtils.Instance.Ads_RewardVideo = ads;
+            OhayooSdkUtils.Instance.Ads_FullScreen = ads;
             if (!RunUntil(ModulesStarted))
                 throw new InvalidOperationException("The shop did not start: " + string.Join(" | ", Errors));
             return Game;

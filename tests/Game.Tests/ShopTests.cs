@@ -52,6 +52,12 @@ namespace Game.Tests
             return UIRoot.Instance.GetUIWindowInLayer(key, -1, layer);
         }
 
+        public static T View<T>(string key) where T : UIViewBase
+        {
+            UIWindow window = Window(key);
+            return window != null ? window.viewBehaviour as T : null;
+        }
+
         public static string TopTipText()
         {
             return Window("TopTip", "Top").GetUserData().userString;
@@ -546,5 +552,5 @@ namespace Game.Tests
             Assert.Equal("Nothing to collect yet.", TopTipText());
             Assert.Empty(ShopFixture.Errors);
         }
-}
+    }
 }

@@ -5,6 +5,7 @@ using UnityEngine;
 using Xunit;
 using ZalvaNor.Game;
 using ZBS;
+using static Game.Tests.ShopSteps;
 
 namespace Game.Tests
 {
@@ -15,42 +16,6 @@ namespace Game.Tests
     /// </summary>
     public class StoryTests
     {
-        internal static T Module<T>() where T : GameModuleBase
-        {
-            return ShopFixture.Game.GetModule<T>();
-        }
-
-        internal static T Find<T>() where T : Object
-        {
-            return (T)Object.FindObjectOfType(typeof(T));
-        }
-
-        internal static string State(NPCBase npc)
-        {
-            return npc.stateMachine.currentState.name;
-        }
-
-        internal static UIWindow Window(string key, string layer = "Normal")
-        {
-            return UIRoot.Instance.GetUIWindowInLayer(key, -1, layer);
-        }
-
-        internal static T View<T>(string key) where T : UIViewBase
-        {
-            UIWindow window = Window(key);
-            return window != null ? window.viewBehaviour as T : null;
-        }
-
-        internal static int Gold => Module<BalanceModule>().GetCurrency(BalanceModule.ECurrencyType.eCT_Gold);
-
-        /// <summary>A finger on the screen over a world point: EasyTouch picks what lies there.</summary>
-        internal static void TapAt(Vector3 world)
-        {
-            Vector3 screen = ShopFixture.Game.MainCamera.WorldToScreenPoint(world);
-            EasyTouch.RaiseTap(new Vector2(screen.x, screen.y));
-            ShopFixture.Run(1);
-        }
-
         /// <summary>A finger on an NPC, picked even where litter or another customer lies over it.</summary>
         internal static void TapOn(NPCBase npc)
         {

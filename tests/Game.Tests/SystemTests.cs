@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using ClockStone;
-using HedgehogTeam.EasyTouch;
 using Ohayoo.Merge.Tutorial.Data;
 using Ohayoo.RDCenter.uGUI;
 using UnityEngine;
@@ -11,6 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 using ZalvaNor.Game;
 using ZBS;
+using static Game.Tests.ShopSteps;
 
 namespace Game.Tests
 {
@@ -45,33 +45,6 @@ namespace Game.Tests
             ZalvaNor.Game.Game game = ShopFixture.OpenShop(ShopFixture.SystemContent);
             ShopFixture.Run(10);
             return game;
-        }
-
-        static T Module<T>() where T : GameModuleBase
-        {
-            return ShopFixture.Game.GetModule<T>();
-        }
-
-        static T Find<T>() where T : UnityEngine.Object
-        {
-            return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
-        }
-
-        static UIWindow Window(string key, string layer = "Normal")
-        {
-            return UIRoot.Instance.GetUIWindowInLayer(key, -1, layer);
-        }
-
-        static void TapAt(Vector3 world)
-        {
-            Vector3 screen = ShopFixture.Game.MainCamera.WorldToScreenPoint(world);
-            EasyTouch.RaiseTap(new Vector2(screen.x, screen.y));
-            ShopFixture.Run(1);
-        }
-
-        static string State(NPCBase npc)
-        {
-            return npc.stateMachine.currentState.name;
         }
 
         /// <summary>What the audio stand-in recorded from the given entry on.</summary>

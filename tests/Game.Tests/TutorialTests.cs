@@ -6,6 +6,7 @@ using Xunit;
 using ZalvaNor.Game;
 using ZBS;
 using static Game.Tests.StoryTests;
+using static Game.Tests.ShopSteps;
 
 namespace Game.Tests
 {
