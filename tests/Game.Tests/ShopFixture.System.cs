@@ -1,4 +1,3 @@
-using System;
 using Ohayoo.RDCenter.uGUI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,9 +8,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// Content of saving, panels, settings and audio, ads, the SDK, reporting, the GM tools and text
-    /// (issue 14): the award panel's button with its click sound and its label from the String table, the
-    /// age notice, a camera fitted by CameraAdapter, and a boot scene whose SDK object has the ad modules
-    /// on.
+    /// (issue 14): the award panel's button with its click sound and its label from the String table, and
+    /// the age notice.
     /// </summary>
     public static partial class ShopFixture
     {
@@ -52,18 +50,6 @@ namespace Game.Tests
             go.AddComponent<RightAgePanel>();
             UIChild(go, "Close").AddComponent<Button>();
             return go;
-        }
-
-        /// <summary>A camera whose CameraAdapter fits a design area of the given size (world units) on Awake.</summary>
-        public static Camera FittedCamera(Vector2 designSize)
-        {
-            GameObject go = Prefab("FittedCamera");
-            Camera camera = go.AddComponent<Camera>();
-            CameraAdapter adapter = go.AddComponent<CameraAdapter>();
-            adapter.size = designSize;
-            adapter.targetCamera = camera;
-            go.SetActive(true);
-            return camera;
         }
     }
 }

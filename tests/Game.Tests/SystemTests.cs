@@ -305,13 +305,14 @@ namespace Game.Tests
             int width = Screen.width, height = Screen.height;
             try
             {
-                Camera camera = ShopFixture.FittedCamera(new Vector2(10f, 20f));
-                Assert.Equal(10f, camera.orthographicSize * 2f * camera.aspect, 3);
+                // The Shop scene's camera, fitted to its 9 x 16 design area.
+                Camera camera = Open(0, 101).MainCamera;
+                Assert.Equal(9f, camera.orthographicSize * 2f * camera.aspect, 3);
 
                 EngineHost.SetScreenSize(1536, 2048);
                 camera.GetComponent<CameraAdapter>().FitCamera();
-                Assert.Equal(10f, camera.orthographicSize * 2f * camera.aspect, 3);
-                Assert.Equal(6.667f, camera.orthographicSize, 3);
+                Assert.Equal(9f, camera.orthographicSize * 2f * camera.aspect, 3);
+                Assert.Equal(6f, camera.orthographicSize, 3);
             }
             finally
             {

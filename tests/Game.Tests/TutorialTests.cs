@@ -48,7 +48,7 @@ namespace Game.Tests
         /// </summary>
         static bool Says(string text, int maxFrames = 300)
         {
-            bool shown = ShopFixture.RunUntil(() => View().EnableClick && View().DialogBox.gameObject.activeInHierarchy
+            bool shown = ShopFixture.RunUntil(() => View() != null && View().EnableClick && View().DialogBox.gameObject.activeInHierarchy
                 && View().DialogBox.contentText.text == text, maxFrames);
             ShopFixture.Run(2);
             return shown;
@@ -181,6 +181,27 @@ namespace Game.Tests
             Assert.True(Saved().IsFinished("tutorial_Goose"));
             Assert.False(Tutorials.Running);
             Assert.True(ShopFixture.Exceptions.Count == 0, string.Join("\n", ShopFixture.Exceptions));
+            Assert.Empty(ShopFixture.Errors);
+        }
+
+        [Fact]
+        public void TheRichManTutorialFollowsHisPurchaseAndLiftsTheGoodsHeWants()
+        {
+            SaveShop(101, 102);
+            ShopFixture.SaveTutorialsDoneBut("tutorial_Rich");
+            PPE.SetObject("SpecialNPCInfo", new SpecialNPCInfo { curIndex = 1, nextGenCountdown = 0, unlockItemId = 102 }, false);
+            Open();
+            Assert.True(Says("一位大老板来逛店了，他出手可阔绰了！", 600));
+            RichManNPC rich = Assert.IsType<RichManNPC>(Tutorials.currentNPC);
+            Next();
+            Assert.True(Says("等大老板走到柜台，看看他想买什么。"));
+            Assert.True(ShopFixture.RunUntil(() => rich.UIRoot.uiNPCHeadItem.gameObject.activeSelf, 450));
+            rich.UIRoot.uiNPCHeadItem.OnClick();
+
+            Assert.True(Says("点击货架上他想要的商品卖给他！时间一到，大老板就会离开。", 600));
+            TapAt(Module<MerchandiseModule>().GetMerchandiseInst(rich.NpcData<PurchaseNPCData>().ItemId).transform.position);
+            Assert.True(ShopFixture.RunUntil(() => Find<Cash>() != null, 90));
+            Assert.True(Says("大老板可不常来，下次看到他可别错过！", 1800));
             Assert.Empty(ShopFixture.Errors);
         }
 
