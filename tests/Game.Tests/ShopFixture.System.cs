@@ -1,4 +1,3 @@
-using Ohayoo.RDCenter.uGUI;
 using UnityEngine;
 using UnityEngine.UI;
 using ZalvaNor.Game;
