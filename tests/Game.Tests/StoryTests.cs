@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using HedgehogTeam.EasyTouch;
 using Ohayoo.RDCenter.uGUI;
 using UnityEngine;
 using Xunit;
@@ -16,19 +15,15 @@ namespace Game.Tests
     /// </summary>
     public class StoryTests
     {
-        /// <summary>A finger on an NPC, picked even where litter or another customer lies over it.</summary>
-        internal static void TapOn(NPCBase npc)
-        {
-            Vector3 screen = ShopFixture.Game.MainCamera.WorldToScreenPoint(npc.transform.position);
-            EasyTouch.RaiseTap(new Vector2(screen.x, screen.y), npc.gameObject);
-            ShopFixture.Run(1);
-        }
-
-        /// <summary>A saved game with the given goods bought, no customer queued and the queue just topped up.</summary>
+        /// <summary>
+        /// A saved game with the given goods bought, the litter swept (none lies over a customer), no
+        /// customer queued and the queue just topped up.
+        /// </summary>
         internal static void SaveShop(params int[] bought)
         {
             ShopFixture.NewEngine();
             ShopFixture.SaveGame(0, bought);
+            PPE.SetObject("GarbageData", new HashSet<string> { "litter-1", "litter-2" }, false);
             PPE.SetInt("NormalNPCQueueCount", 0, false);
             PPE.SetLong("LastGenQueueCountTime", GameTimeUtil.GetUnixTime(), false);
         }
@@ -66,7 +61,7 @@ namespace Game.Tests
             Assert.Equal(5, eli.cfgId);
             Assert.Equal("ChatFollow", State(eli));
 
-            TapOn(dora);
+            TapAt(dora.transform.position);
             Assert.Equal("ChatMoveToCounterState", State(dora));
             Assert.True(ShopFixture.RunUntil(() => State(dora) == "Chat", 600));
             ShopFixture.Run(3);
@@ -133,14 +128,14 @@ namespace Game.Tests
 
             UINPCHeadItem head = cleo.UIRoot.uiNPCHeadItem;
             Assert.True(ShopFixture.RunUntil(() => head.gameObject.activeSelf && !head.ellipsis.activeSelf, 300));
-            TapOn(cleo);
+            TapAt(cleo.transform.position);
             Assert.True(ShopFixture.RunUntil(() => State(cleo) == "CheckOutState", 600));
             int wanted = cleo.NpcData<PurchaseNPCData>().ItemId;
             TapAt(Module<MerchandiseModule>().GetMerchandiseInst(wanted).transform.position);
             Assert.True(ShopFixture.RunUntil(() => State(cleo) == "WaitChat", 300));
             Assert.True(head.ellipsis.activeSelf);
 
-            TapOn(cleo);
+            TapAt(cleo.transform.position);
             Assert.Equal("Chat", State(cleo));
             ShopFixture.Run(3);
             var chat = View<ChatPanel>("ChatPanel");
@@ -383,7 +378,7 @@ namespace Game.Tests
             ShopFixture.RunSeconds(1f);
             Assert.NotEqual(start, goose.transform.position);
 
-            TapOn(goose);
+            TapAt(goose.transform.position);
             Assert.True(goose.gooseNet.gameObject.activeSelf);
             Assert.False(goose.gooseNet.catchEffect.activeSelf);
 

@@ -31,7 +31,7 @@ namespace Game.Tests
             UINPCHeadItem head = tess.UIRoot.uiNPCHeadItem;
             Assert.True(ShopFixture.RunUntil(() => head.gameObject.activeSelf && head.itemIcon.sprite != null
                 && head.itemIcon.sprite.name == "ui_talk_game_icon", 300));
-            TapOn(tess);
+            TapAt(tess.transform.position);
             ShopFixture.Run(2);
             return tess;
         }
