@@ -64,14 +64,14 @@ namespace HedgehogTeam.EasyTouch
 
         /// <summary>
         /// Host side (the part a finger plays): raises one tap at a screen position, On_SimpleTap then
-        /// On_SimpleTapEveryOnce, with one Gesture. When no object is given, the topmost 2D collider on a
-        /// pickable layer under the point (through the main camera and the added cameras) is picked.
-        /// Does nothing while EasyTouch is disabled.
+        /// On_SimpleTapEveryOnce, with one Gesture whose picked object is the topmost 2D collider on a
+        /// pickable layer under the point (through the main camera and the added cameras). Does nothing
+        /// while EasyTouch is disabled.
         /// </summary>
-        public static void RaiseTap(Vector2 screenPosition, GameObject pickedObject = null)
+        public static void RaiseTap(Vector2 screenPosition)
         {
             if (!s_enabled) return;
-            var gesture = new Gesture { pickedObject = pickedObject != null ? pickedObject : Pick(screenPosition), position = screenPosition };
+            var gesture = new Gesture { pickedObject = Pick(screenPosition), position = screenPosition };
             On_SimpleTap?.Invoke(gesture);
             On_SimpleTapEveryOnce?.Invoke(gesture);
         }
