@@ -13,9 +13,9 @@ using ZalvaNor.Game;
 /// </summary>
 public static class StartContent
 {
-    public const string LoadingCanvasPath = "NotAB/UI/Prefab/LoadingCanvas";
-    public const string ShopScene = "Shop";
-    public const string TutorialViewAddress = "Assets/ABAsset/UI/Prefab/TutorialStepPanel/TutorialStepM.prefab";
+    const string LoadingCanvasPath = "NotAB/UI/Prefab/LoadingCanvas";
+    const string ShopScene = "Shop";
+    const string TutorialViewAddress = "Assets/ABAsset/UI/Prefab/TutorialStepPanel/TutorialStepM.prefab";
 
     /// <summary>Everything the boot and a new game load, the "Shop" scene included.</summary>
     public static void RegisterStart()
@@ -28,7 +28,7 @@ public static class StartContent
         Register(AssetAddress("ABAsset/MainScene/Decoration/WallPlain.prefab"), DecorationPrefab("WallPlain", new Vector3(0f, 6f, 0f), new Vector2(9f, 4f)));
         // InitialGarbageCfg.asset of a shop with no litter at the start.
         EngineHost.Register(AssetAddress(GarbageModule.InitialGarbageCfgPath), new InitialGarbageCfg());
-        EngineHost.RegisterScene(ShopScene, () => BuildShopScene());
+        EngineHost.RegisterScene(ShopScene, BuildShopScene);
     }
 
     // ---- boot scene ----------------------------------------------------------------------------------
@@ -68,7 +68,7 @@ public static class StartContent
     /// the BuyMerchandiseAnimPlayer with its curves (goods fly in half a second), the CashContainer and
     /// the CashTap lying over the counter top (layer "Decoration", in front of the notes).
     /// </summary>
-    public static ZalvaNor.Game.Game BuildShopScene()
+    static void BuildShopScene()
     {
         GameObject root = new GameObject("Game");
         root.SetActive(false);
@@ -111,7 +111,6 @@ public static class StartContent
         tap.transform.position = new Vector3(0f, 2f, -2f);
         tap.AddComponent<BoxCollider2D>().size = new Vector2(3f, 1f);
         tap.AddComponent<CashTap>();
-        return game;
     }
 
     /// <summary>
@@ -176,7 +175,7 @@ public static class StartContent
     /// front, the chat spot to its right, the cash area on top, the hidden chat target icon, and the
     /// Rack to its left (layer "Decoration").
     /// </summary>
-    public static GameObject CounterDeskPrefab()
+    static GameObject CounterDeskPrefab()
     {
         GameObject go = DecorationPrefab("CounterDesk", new Vector3(0f, 1.5f, 0f), new Vector2(4f, 1.5f));
         CounterDesk desk = go.AddComponent<CounterDesk>();
@@ -223,7 +222,7 @@ public static class StartContent
     /// (NPCItem: call-in and flyer buttons, each under its BtnRootItem, progress bar, waiting queue,
     /// hands, frame animation).
     /// </summary>
-    public static GameObject MainPanelPrefab()
+    static GameObject MainPanelPrefab()
     {
         GameObject go = UIPrefab("MainPanel");
         MainPanel panel = go.AddComponent<MainPanel>();
@@ -284,7 +283,7 @@ public static class StartContent
     /// BalancePanel: its top bar with the gold count and the coins that fly to it, the floating number
     /// template and the fly target.
     /// </summary>
-    public static GameObject BalancePanelPrefab()
+    static GameObject BalancePanelPrefab()
     {
         GameObject go = UIPrefab("BalancePanel");
         BalancePanel panel = go.AddComponent<BalancePanel>();
@@ -322,7 +321,7 @@ public static class StartContent
     /// "next" button, whose click the prefab wires to TutorialView.OnDialogNextClick: a host calls that
     /// method for a click, as the stand-in's Instantiate keeps no listeners).
     /// </summary>
-    public static GameObject TutorialViewPrefab()
+    static GameObject TutorialViewPrefab()
     {
         GameObject go = UIPrefab("TutorialStepM");
         go.AddComponent<Canvas>();

@@ -69,13 +69,21 @@ namespace Game.Tests
         /// </summary>
         public static void TapTheLiftedRack()
         {
+            ClickTheTutorialLine();
             TutorialView view = Module<TutorialModle>()._tutorialView;
-            Assert.True(ShopFixture.RunUntil(() => view.EnableClick));
-            view.OnDialogNextClick();
             Assert.True(ShopFixture.RunUntil(() => view.EnableClick && view.StepData.onSecene));
             ShopFixture.Run(2);
             TapAt(Find<Rack>().transform.position);
             ShopFixture.Run(10);
+        }
+
+        /// <summary>A click on the running tutorial's line once the step takes clicks; frames until the next step loads.</summary>
+        public static void ClickTheTutorialLine()
+        {
+            TutorialView view = Module<TutorialModle>()._tutorialView;
+            Assert.True(ShopFixture.RunUntil(() => view.EnableClick));
+            view.OnDialogNextClick();
+            ShopFixture.Run(3);
         }
 
         public static int Gold => Module<BalanceModule>().GetCurrency(BalanceModule.ECurrencyType.eCT_Gold);
@@ -447,13 +455,8 @@ namespace Game.Tests
             Assert.True(keeper.transform.position.x > Module<NPCModule>().NpcMoveArea.xMax);
 
             // The tutorial's lines clicked through: its last step ends it.
-            TutorialView view = Module<TutorialModle>()._tutorialView;
             for (int line = 0; line < 3; line++)
-            {
-                Assert.True(ShopFixture.RunUntil(() => view.EnableClick));
-                view.OnDialogNextClick();
-                ShopFixture.Run(3);
-            }
+                ClickTheTutorialLine();
             Assert.Equal("ShopKeeperEnterShop", State(keeper));
             Assert.True(ShopFixture.RunUntil(() => State(keeper) == "Seat", 300));
             Assert.Equal(keeper.origPos, keeper.transform.localPosition);
