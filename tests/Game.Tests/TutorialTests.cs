@@ -31,12 +31,6 @@ namespace Game.Tests
             return box.gameObject.activeInHierarchy ? box.contentText.text : null;
         }
 
-        static void Next()
-        {
-            View().OnDialogNextClick();
-            ShopFixture.Run(3);
-        }
-
         static TutorialProgressListData Saved()
         {
             return (TutorialProgressListData)PPE.GetObject("TutorialModle_Data");
@@ -73,13 +67,13 @@ namespace Game.Tests
 
             // tutorial_StartGame: three lines, the last goes on by itself.
             Assert.True(Says("欢迎来到你的小店！从今天起，这家店就交给你来经营啦。"));
-            Next();
+            ClickTheTutorialLine();
             Assert.True(Says("客人会进店挑选货架上的商品，到柜台付完钱再离开。"));
-            Next();
+            ClickTheTutorialLine();
             Assert.True(Says("货架还空着呢，没有商品，客人可不会上门。", 400));
 
             // tutorial_LoadItem: only the lifted rack takes the tap; the step ends when the goods are shown.
-            Next();
+            ClickTheTutorialLine();
             Assert.True(Says("点击货架，打开商品列表。"));
             TapAt(rack + new Vector3(1.5f, 0f, 0f));
             Assert.Null(Window("RackPanel"));
@@ -102,21 +96,21 @@ namespace Game.Tests
 
             // tutorial_Decorate: the lifted rack opens the panel; it is closed before the last line.
             Assert.True(Says("小店看起来有点简陋，装修一下能吸引更多客人。"));
-            Next();
+            ClickTheTutorialLine();
             Assert.True(Says("点击货架打开面板，在装修页里用金币购买新的装饰，还能提升小店的人气。"));
             TapAt(rack);
             Assert.True(ShopFixture.RunUntil(() => View<RackPanel>("RackPanel") != null));
             Assert.True(Says("人气越高，能解锁的商品就越多。看完面板就关掉它吧。"));
             View<RackPanel>("RackPanel").OnCloseClick();
-            Next();
+            ClickTheTutorialLine();
 
             // tutorial_Drainage1 brings out the customer button, again after a restart.
             Assert.True(Says("店里冷清的时候，可以主动去招揽客人。"));
             Assert.False(hud.ForGuestBtn.activeInHierarchy);
-            Next();
+            ClickTheTutorialLine();
             Assert.True(Says("这是招客按钮：连续点击它，进度条攒满就能招来一位客人。"));
             Assert.True(hud.ForGuestBtn.activeInHierarchy);
-            Next();
+            ClickTheTutorialLine();
             ShopFixture.Restart();
             Open();
             hud = View<MainPanel>("MainPanel").npcItem;
@@ -124,11 +118,11 @@ namespace Game.Tests
             Messenger.AddListener("MN_Tutorial_FinishFix", () => finishFix++);
             Assert.True(Says("招来的客人会在门口排队，一个接一个进店购物。"));
             Assert.True(hud.ForGuestBtn.activeInHierarchy);
-            Next();
+            ClickTheTutorialLine();
 
             // tutorial_Drainage2: the step ends when the button has called a customer in, then when he buys.
             Assert.True(Says("来试试招客吧！"));
-            Next();
+            ClickTheTutorialLine();
             Assert.True(Says("连续点击招客按钮，把进度条攒满。"));
             for (int i = 0; i < 4; i++)
                 hud.OnAttrackCustomBtnClick();
@@ -138,7 +132,7 @@ namespace Game.Tests
             Assert.True(Says("以后客人会自己排队上门。发传单还能一次招来好几位客人！", 600));
             Assert.True(hud.LeafletsBtn.activeInHierarchy);
             Assert.Equal(0, finishFix);
-            Next();
+            ClickTheTutorialLine();
 
             Assert.Equal(1, finishFix);
             Assert.True(Tutorials.FinishedFixtutorial());
@@ -169,7 +163,7 @@ namespace Game.Tests
             Assert.Equal("Pause", State(amy));
             Assert.Equal("GoosePatrolState", State(goose));
 
-            Next();
+            ClickTheTutorialLine();
             Assert.Equal("点击大鹅，把它赶出店去！", Dialog());
             Assert.Equal("EnterAndPatrolState", State(amy));
             TapAt(goose.transform.position);
@@ -177,7 +171,7 @@ namespace Game.Tests
             goose.gooseNet.OnBeginDrag();
             Assert.True(ShopFixture.RunUntil(() => !goose, 300));
             Assert.Equal("干得漂亮！大鹅还会再来捣乱，看到它就把它赶走吧。", Dialog());
-            Next();
+            ClickTheTutorialLine();
             Assert.True(Saved().IsFinished("tutorial_Goose"));
             Assert.False(Tutorials.Running);
             Assert.True(ShopFixture.Exceptions.Count == 0, string.Join("\n", ShopFixture.Exceptions));
@@ -193,7 +187,7 @@ namespace Game.Tests
             Open();
             Assert.True(Says("一位大老板来逛店了，他出手可阔绰了！", 600));
             RichManNPC rich = Assert.IsType<RichManNPC>(Tutorials.currentNPC);
-            Next();
+            ClickTheTutorialLine();
             Assert.True(Says("等大老板走到柜台，看看他想买什么。"));
             Assert.True(ShopFixture.RunUntil(() => rich.UIRoot.uiNPCHeadItem.gameObject.activeSelf, 450));
             rich.UIRoot.uiNPCHeadItem.OnClick();
@@ -255,7 +249,7 @@ namespace Game.Tests
             Assert.True(Tutorials.StartTutorialByName("tutorial_Talk"));
             Assert.True(Tutorials.Running);
             Assert.Equal("这位客人头上冒出了省略号，他好像有话想对你说。", Dialog());
-            Next();
+            ClickTheTutorialLine();
             Assert.Equal("点击客人头上的气泡和他聊聊天，聊完他会满意地离开。", Dialog());
             // While one runs, a second start does not begin it again.
             Tutorials.StartTutorialByName("tutorial_Talk");
