@@ -558,16 +558,20 @@ public class DialogueModuleData:DialogueDataBase
 
             // Average seconds per timed step. It is reported below in milliseconds, so 1.25 s
             // becomes 1250.
-            averageTime /= timeList.Count;
+            // With no timed step the average stays 0.
+            if (timeList.Count > 0)
+            {
+                averageTime /= timeList.Count;
+            }
 
             var logInfo = BIHelper.instance.GetLogHead();
              logInfo.Add("NPCOrderID", dialogueNpcOrderID);
              logInfo.Add("NPCID", npcID);
              // Order id and purchase round are sent only after an NPC purchase; otherwise the
-             // fixed values 1 and -1 are sent.
+             // fixed values 1 and -1 are sent (-1 also when the NPC is no longer there).
              logInfo.Add("NPCIDparam1", isAfterNPCBuy ? npcOrderID : 1);
              var npc=npcModule.GetNPCByUID(npcGuid);
-             logInfo.Add("NPCIDparam2", isAfterNPCBuy ? npc.NpcData().biData.curPurchaseRound : -1);
+             logInfo.Add("NPCIDparam2", isAfterNPCBuy && npc != null ? npc.NpcData().biData.curPurchaseRound : -1);
             logInfo.Add("firstclick", (int)(clickDurationShow * 1000));
             logInfo.Add("clicktime", (int)(averageTime * 1000));
             logInfo.Add("reward", award);

@@ -40,8 +40,8 @@ public class UINPC : MonoBehaviour
 
     void Start()
     {
-        // Includes inactive children so hidden items can still be closed. Until Start runs the
-        // array is null, and CloseAllUI would throw.
+        // Includes inactive children so hidden items can still be closed. A Show call in the
+        // frame of the instantiation comes before Start; CloseAllUI then fills the array itself.
         uINPCUIItems = GetComponentsInChildren<UINPCUIItem>(true);
     }
 
@@ -171,6 +171,10 @@ public class UINPC : MonoBehaviour
     /// </summary>
     public void CloseAllUI()
     {
+        if (uINPCUIItems == null)
+        {
+            uINPCUIItems = GetComponentsInChildren<UINPCUIItem>(true);
+        }
         foreach (var item in uINPCUIItems)
         {
             item.Close();

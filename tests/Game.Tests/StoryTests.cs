@@ -330,6 +330,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheQueuesUrgingBubblesComeOnceTheQueueShowsEvenIfTheirWaitRanOutBefore()
+        {
+            // UrgeChatTime 20-40 s: the first wait runs out while the customers are still locked.
+            SaveShop();
+            PPE.SetInt("NormalNPCQueueCount", 8, false);
+            Open();
+            NPCItem button = CustomerButton();
+            ShopFixture.RunSeconds(41f);
+            Assert.False(button.waitingQueue.activeSelf);
+
+            Assert.True(Module<MerchandiseModule>().BuyItem(101));
+            Assert.True(ShopFixture.RunUntil(() => button.waitingQueue.activeSelf, 300));
+            Assert.True(ShopFixture.RunUntil(() => button.waitMsg.activeSelf, 2400));
+            Assert.Contains(button.waitMsgText.text, new[] { "Any customers coming?", "It's quiet today..." });
+            Assert.Empty(ShopFixture.Errors);
+        }
+
+        [Fact]
         public void TappingOnDuringTheFlyerCooldownOffersTheAd()
         {
             SaveShop(101);

@@ -60,7 +60,7 @@ namespace ZalvaNor.Game
         
         public override void OnPush(State previous)
         {
-            base.OnPop(previous);
+            base.OnPush(previous);
             
             Messenger.RemoveListener<int, List<string>, int, int>(
                 "MN_OnChatEnd", OnChatFinish);

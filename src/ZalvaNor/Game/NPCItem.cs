@@ -510,9 +510,11 @@ namespace ZalvaNor.Game
 
         void ShowUrgeText(bool bClick)
         {
-            // No bubble without a visible queue; the empty lists are also skipped.
+            // No bubble without a visible queue; the empty lists are also skipped. The wait for
+            // the next bubble starts again, so bubbles come back once the queue shows.
             if (!waitingQueue.activeInHierarchy)
             {
+                nextUrgeMsgCountDown = UnityEngine.Random.Range(showUrgeMsgMinDuration, showUrgeMsgMaxDuration);
                 return;
             }
 

@@ -55,9 +55,13 @@ namespace ZalvaNor.Game
             }
             else
             {
-                // The callback does not check succ, so it assumes the load succeeded.
+                // A failed load starts nothing; the next call loads again.
                 AssetLoaderUtil.LoadAssetAsync<GameObject>(tetrisGamePath, (obj, succ, path) =>
                 {
+                    if (!succ)
+                    {
+                        return;
+                    }
                     m_tetrisGameObjRes = obj;
                     GameObject newObj = GameObject.Instantiate(m_tetrisGameObjRes);
                     m_tetrisGame = newObj.GetComponent<TetrisGame>();
@@ -1215,7 +1219,7 @@ namespace ZalvaNor.Game
             ConfigToolGenerator.NPCConfig cfg = Singleton<MetaDataManager>.instance.NPCConfig_Map[data.cfgId];
 
             // The data is registered before the async load so HasSameNPCInScene sees it during
-            // loading. It is removed once the NPC is created.
+            // loading. It is removed once the NPC is created or its load has failed.
             if (!m_creatingNPC.ContainsKey(data.uid))
             {
                 m_creatingNPC.Add(data.uid, data);
@@ -1229,6 +1233,7 @@ namespace ZalvaNor.Game
             {
                 if (!succ)
                 {
+                    m_creatingNPC.Remove(data.uid);
                     cb?.Invoke(null);
                     return;
                 }

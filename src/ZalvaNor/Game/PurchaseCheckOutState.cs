@@ -76,6 +76,8 @@ namespace ZalvaNor.Game
         public override void OnExit(State next)
         {
             m_npc.UIRoot.uiNPCHeadItem.onItemClick -= OnHeadClick;
+            m_merchandiseModule.RemoveRackMerchandiseClickListener(OnMerchandiseClick);
+            m_merchandiseModule.ToggleMerchandiseHighLight(m_npcData.ItemId, m_npc.uid, false);
             // Leaving the state counts as the click time for the report, whether or not the item
             // was bought.
             m_npcData.biData.clickTime = GameTimeUtil.GetUnixTime();
