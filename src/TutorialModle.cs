@@ -504,14 +504,15 @@ public class TutorialModle : GameModuleBase
 
     /// <summary>
     /// Returns true when the tutorial started, or when checkNPCEnter is set and it could start. It
-    /// is refused while an NPC lock is held or an item-get animation plays. Outside editor mode it
+    /// is refused while another tutorial runs, an NPC lock is held or an item-get animation plays
+    /// (and then leaves the running tutorial's name and NPC as they are). Outside editor mode it
     /// is also refused if the tutorial is finished, if any window other than MainPanel or
     /// BalancePanel is open, during an NPC game, or when outside the shop.
     /// </summary>
     public bool StartTutorialByName(string cfgName, string replaceName = "", bool editor = false,
         bool checkNPCEnter = false)
     {
-        if(lockNPC)
+        if(lockNPC || WaitToOpenTutorial)
         {
             return false;
         }
@@ -696,11 +697,12 @@ public class TutorialModle : GameModuleBase
             {
                 index = tutorial.currentIndex;
                 // Here the saved index is adjusted through the step flags. -2 means the step does
-                // not exist, so nothing starts. -1 means a finishable step was reached, so the
-                // tutorial is stopped and marked finished.
+                // not exist and -1 that a finishable step was reached; either way the tutorial is
+                // stopped and marked finished.
                 index = GetNextStepId(tutorial, index);
                 if (index == -2)
                 {
+                    Stop(0);
                     return;
                 }
                 else if (index == -1)
@@ -759,13 +761,13 @@ public class TutorialModle : GameModuleBase
     /// <summary>
     /// Walks from the saved step. A canFinish step gives -1 and an unknown index gives -2.
     /// Breakable steps skip forward. Reset steps step back until a step without resetFlage is
-    /// found. Any other step resumes from 0. A nextStepId of 0 is replaced by the saved index.
+    /// found. Any other step resumes from 0. A call without nextStepId starts at the saved index.
     /// </summary>
-    private int GetNextStepId(TutorialProgressData tutorial, int nextStepId = 0)
+    private int GetNextStepId(TutorialProgressData tutorial, int nextStepId = int.MinValue)
     {
         if (tutorial != null)
         {
-            if (nextStepId == 0)
+            if (nextStepId == int.MinValue)
             {
                 nextStepId = tutorial.currentIndex;
             }

@@ -252,5 +252,22 @@ namespace Game.Tests
             Assert.False(window);
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<TopTipPanel>());
         }
+
+        // The dialog queue shows one dialog at a time; a priority 0 dialog asked for while one is open is dropped.
+        [Fact]
+        public void ALowPriorityDialogAskedForWhileOneIsOpenIsDropped()
+        {
+            var shown = new List<string>();
+            var queue = Ohayoo.Merge.DialogQueue.DialogQueue.Instance;
+
+            queue.AddShowDialogReqest(1, () => shown.Add("first"));
+            RunFrames(1);
+            queue.AddShowDialogReqest(0, () => shown.Add("low"));
+            queue.OnDialogClose();
+            RunFrames(2);
+
+            Assert.Equal(new List<string> { "first" }, shown);
+            Assert.True(queue.IsEmpty);
+        }
     }
 }

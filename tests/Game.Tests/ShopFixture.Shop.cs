@@ -118,6 +118,7 @@ namespace Game.Tests
         public static void RegisterCashPrefab()
         {
             GameObject go = Prefab("Cash");
+            go.transform.localScale = new Vector3(0.8f, 0.8f, 1f);
             go.AddComponent<Cash>();
             go.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.3f);
             go.AddComponent<SpriteRenderer>().sprite = new Sprite { name = "cash" };

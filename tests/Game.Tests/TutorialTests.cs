@@ -91,6 +91,8 @@ namespace Game.Tests
             TapAt(Module<MerchandiseModule>().GetMerchandiseInst(101).transform.position);
             Assert.True(Says("客人付完钱，柜台上会留下金币。点击金币把钱收起来！"));
             ShopFixture.RunSeconds(1.5f);
+            // The lifted coins are the size of the coins under them.
+            Assert.Equal(Find<CashContainer>().GetComponentInChildren<Cash>().transform.lossyScale, View().SpriteRoot.GetChild(0).lossyScale);
             TapAt(Find<CashContainer>().GetComponentInChildren<Cash>().transform.position);
             Assert.Equal(5, Gold);
 
@@ -249,10 +251,13 @@ namespace Game.Tests
             Assert.True(Tutorials.StartTutorialByName("tutorial_Talk"));
             Assert.True(Tutorials.Running);
             Assert.Equal("这位客人头上冒出了省略号，他好像有话想对你说。", Dialog());
+            // While one runs, the HUD's start of the fixed chain leaves its step saved under its own name.
+            Messenger.Broadcast("MN_Tutorial_MainStart");
             ClickTheTutorialLine();
+            Assert.Equal(1, Saved().GetTutorialData("tutorial_Talk")?.currentIndex);
             Assert.Equal("点击客人头上的气泡和他聊聊天，聊完他会满意地离开。", Dialog());
-            // While one runs, a second start does not begin it again.
-            Tutorials.StartTutorialByName("tutorial_Talk");
+            // While one runs, a second start is refused and does not begin it again.
+            Assert.False(Tutorials.StartTutorialByName("tutorial_Talk"));
             Assert.Equal("点击客人头上的气泡和他聊聊天，聊完他会满意地离开。", Dialog());
             Assert.Empty(ShopFixture.Errors);
         }
@@ -264,8 +269,12 @@ namespace Game.Tests
             ShopFixture.SaveTutorialsDoneBut("tutorial_Talk");
             var saved = (TutorialProgressListData)PPE.GetObject("TutorialModle_Data");
             saved.SaveToData("tutorial_Talk", 2);
+            // tutorial_Game saved at a step it no longer has: it ends, and the next one can start.
+            saved.finishedList.Remove("tutorial_Game");
+            saved.SaveToData("tutorial_Game", 3);
             PPE.SetObject("TutorialModle_Data", saved);
             Open();
+            Tutorials.StartTutorialByName("tutorial_Game");
 
             Assert.True(Tutorials.StartTutorialByName("tutorial_Talk"));
             Assert.Equal("这位客人头上冒出了省略号，他好像有话想对你说。", Dialog());

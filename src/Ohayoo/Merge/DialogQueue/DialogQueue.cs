@@ -42,12 +42,12 @@ namespace Ohayoo.Merge.DialogQueue
         private DialogRequest _curReq = null; //当前获得优先权的Dialog
 
         /// <summary>
-        /// Priority 0 is added only when the queue is empty, so a low-priority dialog is dropped
-        /// rather than waiting behind others; immediateUpdate has no effect.
+        /// Priority 0 is added only when no dialog is open or waiting, so a low-priority dialog is
+        /// dropped rather than waiting behind others; immediateUpdate has no effect.
         /// </summary>
         public void AddShowDialogReqest(int priority, Action action, bool immediateUpdate = false)
         {
-            if (priority == 0 && m_requests.Count > 0) return;
+            if (priority == 0 && !IsEmpty) return;
             m_requests.Add(new DialogRequest(priority, action));
         }
 

@@ -956,7 +956,7 @@ namespace Ohayoo.Merge.Tutorial
                                 {
                                     targetPath = targetPath.Remove(0, 1);
                                 }
-                                obj = tutorial.currentNPC.transform.Find(targetPath).gameObject;
+                                obj = tutorial.currentNPC.transform.Find(targetPath)?.gameObject;
                             }
                         }
                         else
@@ -1267,7 +1267,7 @@ namespace Ohayoo.Merge.Tutorial
                     {
                         targetPath = targetPath.Remove(0, 1);
                     }
-                    go = tutorial.currentNPC.transform.Find(targetPath).gameObject;
+                    go = tutorial.currentNPC.transform.Find(targetPath)?.gameObject;
                 }
             }
             else
@@ -1308,9 +1308,11 @@ namespace Ohayoo.Merge.Tutorial
                 if (clone)
                 {
                     clone.transform.position = go.transform.position;
-                    // The clone's scale is the animator child's scale times the root's scale, so
-                    // it matches the root-level size after being reparented to SpriteRoot.
-                    clone.transform.localScale = new Vector3(go.transform.localScale.x * tmpScale.x, go.transform.localScale.y * tmpScale.y, go.transform.localScale.z * tmpScale.z);
+                    // The clone of an animator child gets the child's scale times the root's
+                    // scale, so it matches the root-level size after being reparented to
+                    // SpriteRoot; a clone of the root keeps the root's scale.
+                    if (go != tmpGo)
+                        clone.transform.localScale = new Vector3(go.transform.localScale.x * tmpScale.x, go.transform.localScale.y * tmpScale.y, go.transform.localScale.z * tmpScale.z);
 
                     var R = clone.GetComponentsInChildren<SpriteRenderer>();
                     if (R != null)
@@ -1767,8 +1769,8 @@ namespace Ohayoo.Merge.Tutorial
             ResetEesyTouch();
             Handle.gameObject.SetActive(false);
             // Undoes a move from CreateImageMask: the real object goes back under its old parent
-            // and position, with its layer, sorting components and particle layers restored, and
-            // the temporary button is removed.
+            // and position, with its layer, sorting components and particle layers and orders
+            // restored, and the temporary button is removed.
             if (move)
             {
                 move = false;
@@ -1790,11 +1792,12 @@ namespace Ohayoo.Merge.Tutorial
                     foreach (var item in partices)
                     {
                         var r = item.GetComponent<Renderer>();
-                        // Particle layers are stored by name, so two particle systems with the
-                        // same name share one saved value.
+                        // Particle layers and orders are stored by name, so two particle systems
+                        // with the same name share one saved value.
                         if (preParticle.ContainsKey(item.name))
                         {
                             r.sortingLayerID = preParticle[item.name];
+                            r.sortingOrder = preParticleOrder[item.name];
                         }
                     }
 
@@ -1895,6 +1898,7 @@ namespace Ohayoo.Merge.Tutorial
         }
 
         private Dictionary<string, int> preParticle = new Dictionary<string, int>();
+        private Dictionary<string, int> preParticleOrder = new Dictionary<string, int>();
         /// <summary>
         /// 创建UI按钮遮罩
         /// </summary>
@@ -1971,7 +1975,8 @@ namespace Ohayoo.Merge.Tutorial
                     foreach (var item in partices)
                     {
                         var r = item.GetComponent<Renderer>();
-                        preParticle.Add(item.name, r.sortingLayerID);
+                        preParticle[item.name] = r.sortingLayerID;
+                        preParticleOrder[item.name] = r.sortingOrder;
                         r.sortingLayerID = 0;
                         // Keeps each particle's order relative to its canvas. For example, order 5
                         // under canvas 10, moved to canvas 30, becomes 25.
@@ -1983,9 +1988,8 @@ namespace Ohayoo.Merge.Tutorial
                     _parentBtn = Instantiate(obj.gameObject, buttonRoot);
                 }
 
-                // Reads dialog.showDialog without a null check, so steps that reach this point
-                // need a dialog.
-                if (useMaskT && !_stepData.dialog.showDialog)
+                // A step without a dialog dims like one whose dialog is hidden.
+                if (useMaskT && (_stepData.dialog == null || !_stepData.dialog.showDialog))
                 {
                     Image image = BlackImage.GetComponent<Image>();
                     if (image)
@@ -2110,7 +2114,8 @@ namespace Ohayoo.Merge.Tutorial
                             case ETutorialStepFinishType.TS_NPC_PlayBuyAnimation:
                             case ETutorialStepFinishType.TS_UI_Return:
                                 {
-                                    btn.onClick.Invoke();
+                                    if (btn != null)
+                                        btn.onClick.Invoke();
                                 }
                                 break;
                             default:
