@@ -32,13 +32,15 @@ public class HangUpDecoration : SceneDecoration
         hideAll = showAll;
         
         var module = ZalvaNor.Game.Game.Instance.GetModule<HangUpModule>();
+        // Read before ShowUI, which may turn the tip on; a pending hide means it is closing.
+        bool shown = tip.activeSelf && job == null;
 
         ShowUI(module.ShowUI && !showAll);
         
         bool state = module.ShowUI && !showAll;
 
         // Already visible and staying visible: skip so the open animation does not replay.
-        if (tip.activeSelf && state)
+        if (shown && state)
         {
             return;
         }
@@ -61,6 +63,7 @@ public class HangUpDecoration : SceneDecoration
             // if the object was destroyed meanwhile.
             job = SuperInvoke.Run(() =>
             {
+                job = null;
                 if (this)
                 {
                     tip.gameObject.SetActive(false);

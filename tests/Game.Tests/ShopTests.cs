@@ -228,6 +228,7 @@ namespace Game.Tests
             OpenDecorationList();
             DecorationItem striped = ListItem(204);
             Assert.Contains("50", striped.tMP_Text.text);
+            Assert.False(striped.StateBuy.gameObject.activeSelf);
             Assert.Equal("???", ListItem(205).Name.text);
             striped.OnSelectItem();
             ShopFixture.Run(2);
@@ -553,6 +554,33 @@ namespace Game.Tests
             ShopFixture.Run(2);
             Assert.Null(Window("HangUpPanel"));
             Assert.Equal("Nothing to collect yet.", TopTipText());
+            Assert.Empty(ShopFixture.Errors);
+        }
+
+        [Fact]
+        public void TheIdleIncomeTipComesBackAfterAStoryChatThatEndsWhileItCloses()
+        {
+            StoryTests.SaveShop(101, 102);
+            PPE.SetObject("MerchandiseBuyItemTimes", new Dictionary<int, int> { { 102, 1 } }, false);
+            ShopFixture.SaveDecorations((202, DecorationsModule.DecorationState.HaveBuy, true));
+            PPE.SetBool("HangUpModule_Open", true, false);
+            PPE.SetDateTime("HangUpModule_LastTime", System.DateTime.Now.AddDays(-1));
+            StoryTests.Open();
+            var ledger = (HangUpDecoration)Module<DecorationsModule>().GetSceneDecoration(202);
+            Assert.True(ledger.tip.activeSelf);
+
+            // Finn's two lines clicked through before the tip's close (0.2 s) is over.
+            Assert.True(ShopFixture.RunUntil(() => Find<OnlyChatNPC>() != null, 300));
+            OnlyChatNPC finn = Find<OnlyChatNPC>();
+            Assert.True(ShopFixture.RunUntil(() => finn.UIRoot.uiNPCHeadItem.gameObject.activeSelf, 300));
+            finn.UIRoot.uiNPCHeadItem.OnClick();
+            Assert.True(ShopFixture.RunUntil(() => State(finn) == "Chat", 600));
+            ShopFixture.Run(3);
+            var chat = View<ChatPanel>("ChatPanel");
+            chat.OnButtonClick();
+            chat.OnButtonClick();
+            ShopFixture.Run(10);
+            Assert.True(ledger.tip.activeSelf);
             Assert.Empty(ShopFixture.Errors);
         }
     }

@@ -70,12 +70,14 @@ namespace ZalvaNor.Game
             DecorationData data = module.GetDecorationDataById(id);
             var config = module.GetDecorationFromConfigById(id);
             // Every visual is reset to the unlocked-and-plain look first so a reused card does not
-            // keep the silhouette, mask or price from an earlier state.
+            // keep the silhouette, mask, price or bought and in-use markers from an earlier state.
             Bg.sprite = bg1;
             ItemIcon.material = null;
             ItemIcon.color = Color.white;
             Mask.SetActive(false);
             tMP_Text.gameObject.SetActive(false);
+            StateBuy.gameObject.SetActive(false);
+            StateUse.gameObject.SetActive(false);
             switch (state)
             {
                 case DecorationState.HaveBuy:
