@@ -102,11 +102,13 @@ namespace Tetris
                 }
             };
             
+            // The rocket sends the piece down at full speed until it lands; the next piece falls
+            // at the normal pace again.
             rocketButton.onClick.AddListener(() => 
             {
                 if(Singleton<GameManager>.Instance.currentShape != null)
                 {
-                    Singleton<GameManager>.Instance.currentShape.RotateShape();
+                    Singleton<GameManager>.Instance.currentShape.SetSpeedUpStatus(true);
                 }
             });
 

@@ -93,6 +93,11 @@ namespace Game.Tests
             Assert.NotNull(game.TetrisGameMgr.currentShape);
             Assert.True(panel.yellowBar.activeSelf);
 
+            // The rocket sends the next piece down without holding a button.
+            Shape piece = game.TetrisGameMgr.currentShape;
+            panel.rocketButton.onClick.Invoke();
+            Assert.True(ShopFixture.RunUntil(() => game.TetrisGameMgr.currentShape != piece, 45));
+
             // 60 s (State 10): the bar turns red in the last 30 %, then the round ends.
             ShopFixture.RunSeconds(45f);
             Assert.True(panel.countDown.value < 0.3f);
