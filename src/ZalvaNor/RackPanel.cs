@@ -251,6 +251,7 @@ namespace ZalvaNor
                         // set of cells.
                         m_merchandiseModule = Game.Instance.GetModule<MerchandiseModule>();
                         InitItemIDList();
+                        ReCalNextCanUnlockItem();
                         // Cells must exist before UpdateMerchandiseList, which stops at the cell
                         // count.
                         PreCreateCells();

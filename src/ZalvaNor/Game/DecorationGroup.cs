@@ -28,12 +28,6 @@ namespace ZalvaNor.Game
 
             RectTransform select = null;
             int i = 0;
-            // Hides by total entry count, so when items are skipped, stale items between i and
-            // dic.Count can stay visible.
-            for (int j = dic.Count; j < list.Count; j++)
-            {
-                list[j].gameObject.SetActive(false);
-            }
             foreach (var item in dic)
             {
                 if (!decorationsModule.StartInRoom(item.Key))
@@ -64,6 +58,11 @@ namespace ZalvaNor.Game
                     }
                     i++;
                 }
+            }
+            // Pooled items beyond the ones shown now are hidden.
+            for (int j = i; j < list.Count; j++)
+            {
+                list[j].gameObject.SetActive(false);
             }
             LayoutRebuilder.ForceRebuildLayoutImmediate(itemParent as RectTransform);
             // The title comes from the last shown item's config; with none shown itemId stays 0.

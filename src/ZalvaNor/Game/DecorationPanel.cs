@@ -62,13 +62,6 @@ namespace ZalvaNor.Game
         private RectTransform InitItem(int selectId=-1)
         {
             var module= Game.Instance.GetModule<DecorationsModule>();
-            // Groups beyond the number of types are hidden; groups skipped by the room check below
-            // are not, so those stay in whatever state they had.
-            for (int i = module.decorationTypeList.Count; i < groupList.Count; i++)
-            {
-                groupList[i].gameObject.SetActive(false);
-            }
-
             RectTransform targetRectTransform=null;
             // index counts only shown groups, so pooled objects are filled in order with no gaps.
             int index = 0;
@@ -99,6 +92,11 @@ namespace ZalvaNor.Game
                     }
                     index++;
                 }
+            }
+            // Pooled groups beyond the ones shown now are hidden.
+            for (int i = index; i < groupList.Count; i++)
+            {
+                groupList[i].gameObject.SetActive(false);
             }
             return targetRectTransform;
         }
