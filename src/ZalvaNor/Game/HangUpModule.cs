@@ -132,7 +132,7 @@ namespace ZalvaNor.Game
                     if ((int)span.TotalSeconds > 0)
                     {
                         //间隔时间
-                        float t = (int)(span.TotalSeconds / outTimeConst) * outTimeConst / 60;
+                        float t = (int)(span.TotalSeconds / outTimeConst) * outTimeConst / 60f;
                         //收益
                         outTime += (int)(EveryMinutes() * t);
                     }

@@ -154,7 +154,7 @@ namespace ZalvaNor.Game
 
                 lastBuyItemId = item.Key;
             }
-            return -1;
+            return lastBuyItemId;
         }
 
         // 获得任意已解锁未购买的物品

@@ -179,6 +179,7 @@ namespace ZalvaNor.Game
             }
             m_bPlayLightAnim = false;
             m_sr.material.SetFloat("_lightFade", 1);
+            Destroy(m_sr.material);
             m_sr.material = m_origMat;
         }
 
@@ -203,9 +204,9 @@ namespace ZalvaNor.Game
         float m_flashFadeValue = 0f;
         public void PlayValidClickAnim()
         {
-            if (m_clickSequence != null)
+            if (m_flashEffectSequence != null)
             {
-                m_clickSequence.Kill();
+                m_flashEffectSequence.Kill();
             }
 
             // Resets scale first so a click during a running squash does not shrink from an
