@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using ByteDance.Union;
 using Ohayoo.SDK;
 using UnityEngine;
@@ -876,9 +877,8 @@ public class OConstTable
             return defaultValue;
         }
 
-        // float.TryParse follows the current culture, so a value such as "1.5" may fail where the
-        // decimal mark is a comma.
-        if (float.TryParse(_constTable[tid].dataValue, out float value))
+        // The config writes decimals with a point ("0.05"), whatever the device's culture.
+        if (float.TryParse(_constTable[tid].dataValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float value))
         {
             _floatCache.Add(tid, value);
             return value;

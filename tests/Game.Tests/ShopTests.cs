@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using HedgehogTeam.EasyTouch;
 using Ohayoo.Merge.Tutorial;
 using Ohayoo.RDCenter.uGUI;
@@ -303,6 +304,10 @@ namespace Game.Tests
         [Fact]
         public void TheLedgerBoughtFromThePlusHintStartsIdleIncomeThatIsCollectedFromItsPanel()
         {
+            // On a phone whose decimal mark is a comma, read afresh as by a new process.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            OConstTable.Dispose();
             Open(100, 101, 102);
             Assert.True(ShopFixture.RunUntil(() => Find<PurchaseNPC>() != null));
             PurchaseNPC customer = Find<PurchaseNPC>();
@@ -335,6 +340,7 @@ namespace Game.Tests
             Assert.True(PPE.GetBool("HangUpModule_Open"));
             Assert.Equal(0, PPE.GetInt("HangUpModule_FirstTime"));
             Assert.Empty(ShopFixture.Errors);
+            CultureInfo.CurrentCulture = culture;
         }
 
         [Fact]
