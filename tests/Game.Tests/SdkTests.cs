@@ -5,6 +5,7 @@ using ByteDance.Union;
 using ClockStone;
 using HedgehogTeam.EasyTouch;
 using Newtonsoft.Json.Linq;
+using Ohayoo.SDK;
 using Ohayoo.RDCenter.uGUI;
 using UnityEngine;
 using Xunit;
@@ -86,7 +87,8 @@ namespace Game.Tests
         }
 
         // Nothing in the game shows one; with no ad (and with the test switch, which covers reward ads
-        // only) its callback never runs and another is asked for.
+        // only) its callback never runs and another is asked for. Asked straight, the slot closes at
+        // once and verifies no reward.
         [Fact]
         public void AFullScreenAdWithNoAdToShowRunsNoCallback()
         {
@@ -94,6 +96,14 @@ namespace Game.Tests
             ShopFixture.OpenShop(ShopFixture.SystemContent, ads: true);
             ShopFixture.Run(5);
             int closed = 0;
+            var verified = new List<AdsBase.AdsType>();
+            Action<AdsBase.AdsType, object> onVerify = (type, args) => verified.Add(type);
+            AdsBase.E_RewardVerify += onVerify;
+            bool? jumped = null;
+            OhayooSdkUtils.ShowFullScreenAd(j => jumped = j);
+            AdsBase.E_RewardVerify -= onVerify;
+            Assert.False(jumped);
+            Assert.Empty(verified);
 
             AdManager.ShowFullScreenAd("插屏", "商店", () => closed++);
             OhayooSdkUtils.NoAdsTest = true;

@@ -10,6 +10,8 @@ namespace Ohayoo.SDK
     /// </summary>
     public sealed class FullScreenAdManager : AdsBase
     {
+        bool isShown;
+
         public FullScreenAdManager(string moduleName) : base(moduleName)
         {
             adsType = AdsType.FullScreenAd;
@@ -65,12 +67,14 @@ namespace Ohayoo.SDK
         }
 
         /// <summary>
-        /// Runs inside OnClose before the callback, so every full-screen close reports isRewarded =
-        /// true.
+        /// Runs inside OnClose before the callback, so every close of a shown full-screen ad reports
+        /// isRewarded = true; the immediate close when no ad was ready keeps (false, false).
         /// </summary>
         protected override void OnPreClose()
         {
-            OnRewardVerify();
+            if (isShown)
+                OnRewardVerify();
+            isShown = false;
         }
 
         protected override void Dispose()
@@ -153,6 +157,7 @@ namespace Ohayoo.SDK
             if (absMediation != null)
             {
                 (absMediation as LGAbsFullScreenVideoAd).ShowFullScreenAd();
+                isShown = true;
                 return true;
             }
             return false;
