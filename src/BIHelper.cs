@@ -415,7 +415,7 @@ public class BIHelper
         if (bFinish)
         {
             // clickTime and beginTime must both be positive; otherwise getTime stays -1 and is
-            // reported as -1000.
+            // reported as -1, as the purchase report does.
             if (npcData.biData.clickTime > 0 && npcData.biData.beginTime > 0)
                 getTime = npcData.biData.clickTime - npcData.biData.beginTime;
         }
@@ -428,7 +428,7 @@ public class BIHelper
         logHead.Add("NPCtype", typeStr);
         // Converts the time difference to milliseconds, for example 3 becomes 3000, assuming the
         // biData times are in seconds.
-        logHead.Add("gettime", (long)(getTime * 1000));
+        logHead.Add("gettime", getTime == -1 ? getTime : getTime * 1000);
         logHead.Add("reward", balanceAdd);
         logHead.Add("WYHheadclick", npcData.biData.headClickTimes);
         logHead.Add("times", todayCount);

@@ -44,6 +44,8 @@ namespace Ohayoo.SDK
             }
             base.PreLoad();
 
+            // A load still pending is released before its object is replaced.
+            Dispose();
             absMediation = LGSDKAd.MediationAdService.CreateFullScreenVideoAd();
             (absMediation as LGAbsFullScreenVideoAd).OnLoadError = OnLoadFail;
             (absMediation as LGAbsFullScreenVideoAd).OnFullScreenVideoAdLoaded = OnLoadSuc;
@@ -133,7 +135,7 @@ namespace Ohayoo.SDK
         protected override void OnLoadCached()
         {
             base.OnLoadCached();
-            OhayooReporterUtil.Report_RewardAd_OnAdLoadedSuc();
+            OhayooReporterUtil.Report_FullScreenVideoAd_OnLoadedSuc();
         }
         #endregion
 

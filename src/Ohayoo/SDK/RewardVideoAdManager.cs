@@ -33,6 +33,8 @@ namespace Ohayoo.SDK
             }
             base.PreLoad();
 
+            // A load still pending is released before its object is replaced.
+            Dispose();
             absMediation = LGSDKAd.MediationAdService.CreateRewardVideoAd();
             (absMediation as LGAbsRewardVideoAd).OnLoadError = OnLoadFail;
             (absMediation as LGAbsRewardVideoAd).OnRewardAdLoaded = OnLoadSuc;
