@@ -10,6 +10,8 @@ namespace Ohayoo.SDK
     /// </summary>
     public sealed class FullScreenAdManager : AdsBase
     {
+        bool isShown;
+
         public FullScreenAdManager(string moduleName) : base(moduleName)
         {
             adsType = AdsType.FullScreenAd;
@@ -42,6 +44,8 @@ namespace Ohayoo.SDK
             }
             base.PreLoad();
 
+            // A load still pending is released before its object is replaced.
+            Dispose();
             absMediation = LGSDKAd.MediationAdService.CreateFullScreenVideoAd();
             (absMediation as LGAbsFullScreenVideoAd).OnLoadError = OnLoadFail;
             (absMediation as LGAbsFullScreenVideoAd).OnFullScreenVideoAdLoaded = OnLoadSuc;
@@ -65,12 +69,14 @@ namespace Ohayoo.SDK
         }
 
         /// <summary>
-        /// Runs inside OnClose before the callback, so every full-screen close reports isRewarded =
-        /// true.
+        /// Runs inside OnClose before the callback, so every close of a shown full-screen ad reports
+        /// isRewarded = true; the immediate close when no ad was ready keeps (false, false).
         /// </summary>
         protected override void OnPreClose()
         {
-            OnRewardVerify();
+            if (isShown)
+                OnRewardVerify();
+            isShown = false;
         }
 
         protected override void Dispose()
@@ -129,7 +135,7 @@ namespace Ohayoo.SDK
         protected override void OnLoadCached()
         {
             base.OnLoadCached();
-            OhayooReporterUtil.Report_RewardAd_OnAdLoadedSuc();
+            OhayooReporterUtil.Report_FullScreenVideoAd_OnLoadedSuc();
         }
         #endregion
 
@@ -153,6 +159,7 @@ namespace Ohayoo.SDK
             if (absMediation != null)
             {
                 (absMediation as LGAbsFullScreenVideoAd).ShowFullScreenAd();
+                isShown = true;
                 return true;
             }
             return false;
