@@ -58,8 +58,8 @@ public class AsyncTaskBase : ICompareFind
         {
             m_action(m_sequence);
         }
-        // A positive count means that many runs. One run is used per call, so loop = 2 runs three
-        // times in total: the count goes 2 to 1 to 0, and then IsLoop is false.
+        // A positive count means that many runs after the first. One is used per call, so loop = 2
+        // runs three times in total: the count goes 2 to 1 to 0, and then IsLoop is false.
         if( m_loopCount > 0)
         {
             m_loopCount--;
@@ -67,9 +67,10 @@ public class AsyncTaskBase : ICompareFind
 
     }
 
-    public void UpdateExecuteFlag()
+    public void UpdateExecuteFlag(int curFlag)
     {
-        m_executeFlag += m_interval;
+        // An interval of 0 is due again on the next pass, not in the same one.
+        m_executeFlag = m_interval > 0 ? m_executeFlag + m_interval : curFlag + 1;
     }
 
     public int GetExecuteFlag()
@@ -117,17 +118,17 @@ public class AsyncTaskHeap : HydraHeap<AsyncTaskBase>
     public void Update(int curTime)
     {
         // This runs every task that is due, earliest first. A looping task whose next due time is
-        // still at or before curTime runs again in the same pass. With an interval of 0 it is
-        // re-pushed as still due, so the loop never exits.
+        // still at or before curTime runs again in the same pass. It is pushed back before its
+        // callback runs, so that the callback can remove it.
         for (AsyncTaskBase task = getTop(); task != null && task.GetExecuteFlag() <= curTime; task = getTop())
         {
             pop();
-            task.Execute();
             if (task.IsLoop() == true)
             {
-                task.UpdateExecuteFlag();
+                task.UpdateExecuteFlag(curTime);
                 push(task);
             }
+            task.Execute();
         }
     }
 

@@ -31,7 +31,7 @@ namespace Game.Tests
                 m_timers.Update(0.1f);
         }
 
-        // A positive loop count is the number of runs (each run uses one), 0 is a single run.
+        // A positive loop count is the number of runs after the first (each run uses one), 0 is a single run.
         [Fact]
         public void TimersWithDifferentIntervalsAndLoopsFireInDueOrder()
         {
@@ -40,9 +40,9 @@ namespace Game.Tests
             m_timers.AddTimer(200, 3, Record("loop200"), owner);
             m_timers.AddTimer(500, 2, Record("loop500"), owner);
 
-            RunFrames(15);
+            RunFrames(20);
 
-            Assert.Equal(new[] { "loop200@2", "once300@3", "loop200@4", "loop500@5", "loop200@6", "loop500@10" }, m_fired);
+            Assert.Equal(new[] { "loop200@2", "once300@3", "loop200@4", "loop500@5", "loop200@6", "loop200@8", "loop500@10", "loop500@15" }, m_fired);
         }
 
         [Fact]
@@ -51,10 +51,11 @@ namespace Game.Tests
             object owner = new object();
             m_timers.AddFrameTask(3, 0, Record("frame3"), owner);
             m_timers.AddFrameTask(0, 0, Record("frame0"), owner);
+            m_timers.AddFrameTask(0, 2, Record("every"), owner);
 
             RunFrames(6);
 
-            Assert.Equal(new[] { "frame0@0", "frame3@3" }, m_fired);
+            Assert.Equal(new[] { "frame0@0", "every@0", "every@1", "every@2", "frame3@3" }, m_fired);
         }
 
         [Fact]
@@ -105,11 +106,13 @@ namespace Game.Tests
         public void NegativeLoopCountRepeatsUntilRemoved()
         {
             int seq = m_timers.AddTimer(100, -1, Record("forever"), new object());
+            // A looping task may also remove itself from its own callback.
+            m_timers.AddFrameTask(1, -1, s => { m_fired.Add("self@" + m_call); m_timers.RemoveFrameTask(s); }, new object());
             RunFrames(4);
             m_timers.RemoveTimer(seq);
             RunFrames(4);
 
-            Assert.Equal(new[] { "forever@1", "forever@2", "forever@3" }, m_fired);
+            Assert.Equal(new[] { "forever@1", "self@1", "forever@2", "forever@3" }, m_fired);
         }
     }
 }
