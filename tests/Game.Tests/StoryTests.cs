@@ -267,6 +267,11 @@ namespace Game.Tests
             Assert.Equal("X 1", button.waitingQueueCountText.text);
             Assert.True(ShopFixture.RunUntil(() => Find<PurchaseNPC>() != null, 150));
             Assert.Equal(0, Waiting);
+            // The taps' frame animation has played and rests on its finish frame.
+            var shown = new HashSet<string>();
+            for (int i = 0; i < 20; i++, ShopFixture.Run(1))
+                shown.Add(button.uIFrameAnimation.GetComponent<UnityEngine.UI.Image>().sprite.name);
+            Assert.Equal(new[] { "Rattle_1" }, shown);
 
             // Flyers: the shop is left for a moment, and three customers come over about 6 s.
             button.OnInviteCustomBtnClick();

@@ -76,14 +76,14 @@ namespace Framework.UI
             for (int i = 0; i < m_FrameCount; i++)
             {
                 // Frame names use _AtlasPrefix, not m_Prefix, so with the default frame 3 is
-                // "Rattle_3". Missing frames are skipped, which can make the list shorter than
-                // m_FrameCount.
+                // "Rattle_3". Missing frames are skipped, and the clip then plays the frames found.
                 string s = _AtlasPrefix + i;
                 if (GetSprite(s))
                 {
                     _Sprites.Add(GetSprite(s));
                 }
             }
+            m_FrameCount = _Sprites.Count;
 
             // At least one sprite must load here, and at least finishFrame + 1 for FinishState.
             _Image.sprite = _Sprites[0];
@@ -145,8 +145,9 @@ namespace Framework.UI
 
         private void FinishState()
         {
-            _CurIndex = finishFrame;
-            _Image.sprite = _Sprites[_CurIndex];
+            // A non-looping clip is parked past its last frame, so Update waits for StartShow.
+            _CurIndex = m_Loop ? finishFrame : m_FrameCount;
+            _Image.sprite = _Sprites[finishFrame];
         }
 
         private void OnDestroy()
