@@ -46,13 +46,18 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
 
     /// <summary>
     /// An instance placed in a scene registers itself on Awake. If another instance already holds
-    /// the slot, this one stays alive and still runs Init.
+    /// the slot, this one is destroyed and runs no Init.
     /// </summary>
     void Awake()
     {
         if (mInstance == null)
         {
             mInstance = this as T;
+        }
+        else if (mInstance != this)
+        {
+            Destroy(gameObject);
+            return;
         }
 
         DontDestroyOnLoad(gameObject);
