@@ -83,7 +83,7 @@ namespace DalneFen
             // 映射 path => list<inst>
             var instList = new List<GameObject>();
             var go = Object.Instantiate(loadedGO);
-            instList.Add(loadedGO);
+            instList.Add(go);
             _pathToInstancesList.Add(path, instList);
 
             _instanceToPath[go] = path;
@@ -129,7 +129,7 @@ namespace DalneFen
 
                     var instList = new List<GameObject>();
                     var newGo = Object.Instantiate(go);
-                    instList.Add(go);
+                    instList.Add(newGo);
                     _pathToInstancesList.Add(path, instList);
 
                     _instanceToPath[newGo] = path;
@@ -177,6 +177,7 @@ namespace DalneFen
 
             if (_pathToInstancesList.TryGetValue(path, out var instList))
             {
+                _instanceToPath.Remove(inst);
                 Object.Destroy(inst);
                 instList.Remove(inst);
                 // 缓存管理的资源的实例已经全部被Destory了！ 资源已经没在使用
@@ -207,8 +208,11 @@ namespace DalneFen
                 _pathToInstancesList.Remove(path);
             }
 
-            // Throws KeyNotFoundException if the path was never loaded or was already released.
-            AAS.ReleaseHandle(_pathToHandle[path]);
+            // A path never loaded, or released with its last instance, has no handle left.
+            if (_pathToHandle.TryGetValue(path, out var handle))
+            {
+                AAS.ReleaseHandle(handle);
+            }
             _pathToHandle.Remove(path);
             _pathToGameObjects.Remove(path);
         }

@@ -117,6 +117,31 @@ namespace Game.Tests
             Assert.Null(AssetLoaderUtil.LoadAsset<GameObject>("MainScene/Fx/FX_ty_cityglow.controller"));
         }
 
+        // GameObjectLoader keeps its clones, not the prefab: destroying them all leaves the prefab, and the
+        // last clone destroyed releases the path's handle (destroying them all after that does nothing).
+        [Fact]
+        public void TheLoaderDestroysItsClonesAndReleasesThePathWithTheLast()
+        {
+            const string path = "MainScene/Fx/FX_ui_saozhou.prefab";
+            var prefab = new GameObject("FX_ui_saozhou");
+            EngineHost.Register("Assets/ABAsset/" + path, prefab);
+
+            GameObject first = DalneFen.GameObjectLoader.GetGameObjectSync(path);
+            DalneFen.GameObjectLoader.DestroyAllGameObjectsByPath(path);
+            int handle = 0;
+            GameObject second = null;
+            DalneFen.GameObjectLoader.GetGameObjectAsync(path, (h, go) => { handle = h; second = go; });
+            RunFrames(2);
+            DalneFen.GameObjectLoader.DestroyGameObject(path, second);
+            DalneFen.GameObjectLoader.DestroyAllGameObjectsByPath(path);
+            RunFrames(1);
+
+            Assert.False(first);
+            Assert.False(second);
+            Assert.True(prefab);
+            Assert.Null(DalneFen.AASAssets.AAS.GetLoaderData<GameObject>(handle));
+        }
+
         // ---- messages -----------------------------------------------------------------------------------
 
         [Fact]
