@@ -106,12 +106,14 @@ public class ADebug
 
     static void WriteToFile(string message, LogType logType)
     {
-        // After Release nulls the writer, messages are dropped rather than written.
-        if (logWriter != null)
+        // After Release nulls the writer, messages are dropped rather than written. The writer is
+        // read once, as Release may null it on another thread meanwhile.
+        LogWriter writer = logWriter;
+        if (writer != null)
         {
             // Timestamp comes first, then type, then message; fff adds milliseconds.
             message = string.Format("[{0}] {2}:'\n'{1}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss,fff"), message, logType);
-            logWriter.WriteLog(message);
+            writer.WriteLog(message);
         }
     }
 }

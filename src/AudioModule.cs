@@ -28,8 +28,8 @@ public class AudioModule : GameModuleBase
     private float m_mainNPCCD;
 
     /// <summary>
-    /// Ambience (Type 2) audio ID to a play counter; counters start at 0 and are never incremented
-    /// here, so every entry always stays tied for least played.
+    /// Ambience (Type 2) audio ID to a play counter; counters start at 0 and count each start, so
+    /// the least played entries are picked next.
     /// </summary>
     private Dictionary<int, int> m_backgroundSound;
     /// <summary>
@@ -280,6 +280,7 @@ public class AudioModule : GameModuleBase
         if (type == 2)
         {
             audioObj = AudioController.Play(itemId);
+            m_backgroundSound[id]++;
 
             ResetBackCD();
         }

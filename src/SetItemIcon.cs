@@ -64,7 +64,7 @@ public class SetItemIcon
         {
             Color preColor = Color.white;
             // With ontLoadTransparent, the image's alpha is zeroed until the sprite arrives. The
-            // colour captured here is restored in the callback.
+            // colour captured here is restored in the callback, also when the load fails.
             if (ontLoadTransparent && image)
             {
                 preColor = image.color;
@@ -89,6 +89,10 @@ public class SetItemIcon
                         // loadFinish runs only after a successful load onto a live image. If the
                         // load fails, it is never called.
                         loadFinish?.Invoke();
+                    }
+                    else if (ontLoadTransparent && image)
+                    {
+                        image.color = preColor;
                     }
                 });
         }

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Runs in edit mode too, so Awake must find onTrans and offTrans assigned even outside play mode.
+/// Runs in edit mode too, where Awake can run before onTrans and offTrans are assigned.
 /// </summary>
 [ExecuteInEditMode]
 [RequireComponent(typeof(UnityEngine.UI.Button))]
@@ -40,7 +40,10 @@ public class ToggleSpriteSwap : MonoBehaviour
 
 	private void Awake()
 	{
-		UpdateValue();
+		if (onTrans && offTrans)
+		{
+			UpdateValue();
+		}
     }
 
 	public void Initialize(bool value)
