@@ -120,10 +120,15 @@ namespace DalneFen
             }
             else
             {
-                // If the same path is cached while this load is pending, the Add calls throw, so a
-                // second request for a path should wait until the first completes.
                 AAS.LoadAssetAsync<GameObject>(path, (handle, go) =>
                 {
+                    // A second request made while the first load was pending clones from the cache.
+                    if (_pathToGameObjects.ContainsKey(path))
+                    {
+                        AAS.ReleaseHandle(handle);
+                        GetGameObjectAsync(path, callback);
+                        return;
+                    }
                     _pathToHandle.Add(path, handle);
                     _pathToGameObjects.Add(path, go);
 

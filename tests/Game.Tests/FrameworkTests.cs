@@ -118,7 +118,8 @@ namespace Game.Tests
         }
 
         // GameObjectLoader keeps its clones, not the prefab: destroying them all leaves the prefab, and the
-        // last clone destroyed releases the path's handle (destroying them all after that does nothing).
+        // last clone destroyed releases the path's handle (destroying them all after that does nothing); two
+        // requests made together get a clone each.
         [Fact]
         public void TheLoaderDestroysItsClonesAndReleasesThePathWithTheLast()
         {
@@ -129,15 +130,19 @@ namespace Game.Tests
             GameObject first = DalneFen.GameObjectLoader.GetGameObjectSync(path);
             DalneFen.GameObjectLoader.DestroyAllGameObjectsByPath(path);
             int handle = 0;
-            GameObject second = null;
+            GameObject second = null, third = null;
             DalneFen.GameObjectLoader.GetGameObjectAsync(path, (h, go) => { handle = h; second = go; });
+            DalneFen.GameObjectLoader.GetGameObjectAsync(path, (h, go) => third = go);
             RunFrames(2);
             DalneFen.GameObjectLoader.DestroyGameObject(path, second);
+            Assert.NotNull(DalneFen.AASAssets.AAS.GetLoaderData<GameObject>(handle));
+            DalneFen.GameObjectLoader.DestroyGameObject(path, third);
             DalneFen.GameObjectLoader.DestroyAllGameObjectsByPath(path);
             RunFrames(1);
 
             Assert.False(first);
             Assert.False(second);
+            Assert.False(third);
             Assert.True(prefab);
             Assert.Null(DalneFen.AASAssets.AAS.GetLoaderData<GameObject>(handle));
         }
