@@ -113,7 +113,7 @@ public class AsyncTaskBase : ICompareFind
     }
 }
 
-public class AsyncTaskHeap : HydraHeap<AsyncTaskBase>
+public class AsyncTaskHeap : BinaryHeap<AsyncTaskBase>
 {
     public void Update(int curTime)
     {

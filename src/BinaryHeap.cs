@@ -5,15 +5,15 @@ using UnityEngine;
 /// Array-backed binary heap. The element that compares greatest sits at index 0, and a child at i
 /// has its parent at (i-1)/2.
 /// </summary>
-public class HydraHeap<T> where T : ICompareFind
+public class BinaryHeap<T> where T : ICompareFind
 {
     protected List<T>   _dataArray = new List<T>();
     
-    public HydraHeap()
+    public BinaryHeap()
     {
     }
 
-    public HydraHeap(T[] a)
+    public BinaryHeap(T[] a)
     {
         if (a.Length == 0)
             return;
