@@ -93,7 +93,7 @@ public static class Program
                 if (window != null && window.viewBehaviour != null && m_panels.Add(key))
                     Console.WriteLine("[start] " + key + " open");
             }
-            TutorialModle tutorials = m_modules ? game.GetModule<TutorialModle>() : null;
+            TutorialModule tutorials = m_modules ? game.GetModule<TutorialModule>() : null;
             TutorialDialog dialog = tutorials != null && tutorials._tutorialView != null ? tutorials._tutorialView.DialogBox : null;
             string step = dialog != null && dialog.gameObject.activeInHierarchy ? dialog.contentText.text : null;
             if (step != null && step != m_step)

@@ -11,7 +11,7 @@ public class OGameConfigManager : Singleton<OGameConfigManager>
     private const string TutorialPath = "ABAsset/Config/{0}.json";
 
     /// <summary>
-    /// A new object read from the file on every call, because TutorialModle and TutorialView write
+    /// A new object read from the file on every call, because TutorialModule and TutorialView write
     /// into the steps. Its id is the name asked for. Null when there is no such file.
     /// </summary>
     public OTutorial GetTutorialData(string cfgName)

@@ -42,7 +42,7 @@ namespace Game.Tests
             ShopFixture.RunSeconds(1f);
             Assert.IsType<MainPanel>(UIRoot.Instance.GetUIWindowInLayer("MainPanel", -1, "Normal").viewBehaviour);
             Assert.IsType<BalancePanel>(UIRoot.Instance.GetUIWindowInLayer("BalancePanel", -1, "Top").viewBehaviour);
-            TutorialDialog dialog = game.GetModule<TutorialModle>()._tutorialView.DialogBox;
+            TutorialDialog dialog = game.GetModule<TutorialModule>()._tutorialView.DialogBox;
             Assert.True(dialog.gameObject.activeInHierarchy);
             Assert.Equal("欢迎来到你的小店！从今天起，这家店就交给你来经营啦。", dialog.contentText.text);
             Assert.Empty(ShopFixture.Errors);

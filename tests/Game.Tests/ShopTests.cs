@@ -71,7 +71,7 @@ namespace Game.Tests
         public static void TapTheLiftedRack()
         {
             ClickTheTutorialLine();
-            TutorialView view = Module<TutorialModle>()._tutorialView;
+            TutorialView view = Module<TutorialModule>()._tutorialView;
             Assert.True(ShopFixture.RunUntil(() => view.EnableClick && view.StepData.onSecene));
             ShopFixture.Run(2);
             TapAt(Find<Rack>().transform.position);
@@ -81,7 +81,7 @@ namespace Game.Tests
         /// <summary>A click on the running tutorial's line once the step takes clicks; frames until the next step loads.</summary>
         public static void ClickTheTutorialLine()
         {
-            TutorialView view = Module<TutorialModle>()._tutorialView;
+            TutorialView view = Module<TutorialModule>()._tutorialView;
             Assert.True(ShopFixture.RunUntil(() => view.EnableClick));
             view.OnDialogNextClick();
             ShopFixture.Run(3);
@@ -458,7 +458,7 @@ namespace Game.Tests
         {
             Open(0, new int[0], () => ShopFixture.SaveTutorialsDoneBut("tutorial_StartGame"));
             ShopKeeperNPC keeper = Module<NPCModule>().ShopKeeper;
-            Assert.Equal("tutorial_StartGame", Module<TutorialModle>().CurrentTutorial);
+            Assert.Equal("tutorial_StartGame", Module<TutorialModule>().CurrentTutorial);
             Assert.True(keeper.transform.position.x > Module<NPCModule>().NpcMoveArea.xMax);
 
             // The tutorial's lines clicked through: its last step ends it.

@@ -237,20 +237,20 @@ namespace Game.Tests
             ShopFixture.OpenShop(ShopFixture.SystemContent);
             ShopFixture.Run(10);
             Assert.False(SRDebug.IsInitialized);
-            Assert.Equal("tutorial_Drainage2", Module<TutorialModle>().CurrentTutorial);
-            Assert.True(Module<TutorialModle>().Running);
+            Assert.Equal("tutorial_Drainage2", Module<TutorialModule>().CurrentTutorial);
+            Assert.True(Module<TutorialModule>().Running);
             int finishFix = 0;
             Messenger.AddListener("MN_Tutorial_FinishFix", () => finishFix++);
 
-            Module<TutorialModle>().FinishAll();
+            Module<TutorialModule>().FinishAll();
 
             Assert.True(finishFix > 0);
             ShopFixture.Restart();
             ShopFixture.OpenShop(ShopFixture.SystemContent);
             ShopFixture.Run(10);
-            TutorialProgressListData saved = Module<TutorialModle>().tutorialData;
+            TutorialProgressListData saved = Module<TutorialModule>().tutorialData;
             Assert.All(ShopFixture.AllTutorials, name => Assert.True(saved.IsFinished(name), name));
-            Assert.False(Module<TutorialModle>().Running);
+            Assert.False(Module<TutorialModule>().Running);
             Assert.Empty(ShopFixture.Errors);
         }
 

@@ -16,7 +16,7 @@ namespace Game.Tests
     /// </summary>
     public class TutorialTests
     {
-        static TutorialModle Tutorials => Module<TutorialModle>();
+        static TutorialModule Tutorials => Module<TutorialModule>();
 
         static TutorialView View()
         {

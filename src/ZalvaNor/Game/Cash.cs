@@ -47,7 +47,7 @@ namespace ZalvaNor.Game
         {
             // Clicks only collect cash while the tutorial step is "tutorial_BuyItem". Otherwise
             // they do nothing.
-            if (Game.Instance.GetModule<TutorialModle>().CurrentTutorial == "tutorial_BuyItem")
+            if (Game.Instance.GetModule<TutorialModule>().CurrentTutorial == "tutorial_BuyItem")
             {
                 base.OnClick(pos);
                 var mainCamera = Game.Instance.MainCamera;

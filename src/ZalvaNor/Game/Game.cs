@@ -127,7 +127,7 @@ namespace ZalvaNor.Game
             m_modules.Add(typeof(DecorationsModule), new DecorationsModule());
             m_modules.Add(typeof(HangUpModule), new HangUpModule());
             m_modules.Add(typeof(PreTaskModule), new PreTaskModule());
-            m_modules.Add(typeof(TutorialModle), new TutorialModle());
+            m_modules.Add(typeof(TutorialModule), new TutorialModule());
             m_modules.Add(typeof(GarbageModule), new GarbageModule());
             m_modules.Add(typeof(SettingModule), new SettingModule());
             m_modules.Add(typeof(AudioModule), new AudioModule());

@@ -7,7 +7,7 @@ namespace ZalvaNor.Game
     {
         /// <summary>
         /// True when every open window, in every layer, is one of assetKeys (as
-        /// TutorialModle.CheckOnlyOpenPanelWindow), e.g. {"MainPanel", "BalancePanel"}: only the main
+        /// TutorialModule.CheckOnlyOpenPanelWindow), e.g. {"MainPanel", "BalancePanel"}: only the main
         /// screen is up.
         /// </summary>
         public static bool CheckOnlyOpenPanelWindow(List<string> assetKeys)

@@ -600,7 +600,7 @@ namespace ZalvaNor.Game
             // Any existing hint is removed before the tutorial check, so an unfinished tutorial
             // leaves no hint on screen.
             DestroyMerchandiseAdd();
-            if (!Game.Instance.GetModule<TutorialModle>().FinishedFixtutorial())
+            if (!Game.Instance.GetModule<TutorialModule>().FinishedFixtutorial())
             {
                 return;
             }

@@ -153,7 +153,7 @@ namespace ZalvaNor.Game
         }
 
         private void CheckTutorial(string arg1) {
-            TutorialModle tutorialModle = Game.Instance.GetModule<TutorialModle>();
+            TutorialModule tutorialModle = Game.Instance.GetModule<TutorialModule>();
             if (arg1 == itemShow) {
                 ForGuestBtn.SetActive(tutorialModle.tutorialData.IsFinished(arg1));
             }
@@ -472,7 +472,7 @@ namespace ZalvaNor.Game
 
         void UpdateWaitingQueue()
         {
-            if (!Game.Instance.GetModule<TutorialModle>().tutorialData.IsFinished("tutorial_Decorate"))
+            if (!Game.Instance.GetModule<TutorialModule>().tutorialData.IsFinished("tutorial_Decorate"))
             {
                 waitingQueue.SetActive(false);
                 return;

@@ -2516,7 +2516,7 @@ namespace ZalvaNor.Game
         private bool NeedTutorialControlNPCCount(out int maxNumber)
         {
             maxNumber = 0;
-            TutorialModle module = Game.Instance.GetModule<TutorialModle>();
+            TutorialModule module = Game.Instance.GetModule<TutorialModule>();
             // Limits apply only until tutorial_Drainage1 is finished. During tutorial_BuyItem only
             // one NPC is allowed. Other tutorials return true with a limit of 0, which stops new
             // purchase NPCs.
@@ -2542,7 +2542,7 @@ namespace ZalvaNor.Game
         /// <returns></returns>
         private bool NeedTutorialStopAutoQueue()
         {
-            TutorialModle module = Game.Instance.GetModule<TutorialModle>();
+            TutorialModule module = Game.Instance.GetModule<TutorialModule>();
             // No queued customers are added until tutorial_Drainage2 is finished.
             if (module.tutorialData != null && !module.tutorialData.IsFinished("tutorial_Drainage2"))
             {

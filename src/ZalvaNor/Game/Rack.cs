@@ -18,7 +18,7 @@ namespace ZalvaNor.Game
         /// </summary>
         public void OnRackClick()
         {
-            if (Game.Instance.GetModule<TutorialModle>().FinishedFixtutorial())
+            if (Game.Instance.GetModule<TutorialModule>().FinishedFixtutorial())
             {
                 return;
             }

@@ -75,7 +75,7 @@ namespace ZalvaNor.Game
 		{
 			base.InitNPC();
 			this.Direction = NPCDir.Left;
-			var module = Game.Instance.GetModule<TutorialModle>();
+			var module = Game.Instance.GetModule<TutorialModule>();
 			
 			NPCModule npcModule = Game.Instance.GetModule<NPCModule>();
 

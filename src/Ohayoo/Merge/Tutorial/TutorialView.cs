@@ -314,7 +314,7 @@ namespace Ohayoo.Merge.Tutorial
                 }, _stepData.dialog.delay);
                 // The job is registered with the tutorial module so the module can track or cancel
                 // it along with its other delayed jobs.
-                ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>().superInvoke_Job.Add(job);
+                ZalvaNor.Game.Game.Instance.GetModule<TutorialModule>().superInvoke_Job.Add(job);
             }
         }
 
@@ -543,7 +543,7 @@ namespace Ohayoo.Merge.Tutorial
         /// </summary>
         private void OnNPCLeavel(NPCBase arg1)
         {
-            TutorialModle tutorialModle = ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>();
+            TutorialModule tutorialModle = ZalvaNor.Game.Game.Instance.GetModule<TutorialModule>();
             if (_stepData != null && _stepData.finish_type == ETutorialStepFinishType.TS_NPC_Disappear
                 && tutorialModle.currentNPC != null && arg1 != null
                 && arg1.GetInstanceID() == tutorialModle.currentNPC.GetInstanceID())
@@ -585,7 +585,7 @@ namespace Ohayoo.Merge.Tutorial
                         if (gesture.pickedObject != null && seceneBtnclick.ContainsKey(gesture.pickedObject.name))
                         {
 
-                            TutorialModle tutorialModle = ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>();
+                            TutorialModule tutorialModle = ZalvaNor.Game.Game.Instance.GetModule<TutorialModule>();
                             if (tutorialModle.currentNPC != null)
                             {
                                 Messenger.Broadcast("MN_Tutorial_UnLockNPC", new List<NPCBase>()
@@ -889,7 +889,7 @@ namespace Ohayoo.Merge.Tutorial
             var tmp = new List<OTutorialArrows>(arrows);
             tmp.Sort((a, b) => a.delay.CompareTo(b.delay));
             float accdelay = 0f;
-            TutorialModle tutorial = ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>();
+            TutorialModule tutorial = ZalvaNor.Game.Game.Instance.GetModule<TutorialModule>();
             string tutorialParentPath = string.Empty;
             if (tutorial != null && tutorial.currentNPC)
             {
@@ -990,7 +990,7 @@ namespace Ohayoo.Merge.Tutorial
                         if (tryTime > 90)
                         {
                             ADebug.LogE("Tutorial", "找不到引导对应指引的ui_obj, 资源名为 {0}, 请检查物体索引路径或关联新资源 ", ui_obj_params[0]);
-                            ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>().Stop(0.5f);
+                            ZalvaNor.Game.Game.Instance.GetModule<TutorialModule>().Stop(0.5f);
                         }
                         yield return null;
                     }
@@ -1246,7 +1246,7 @@ namespace Ohayoo.Merge.Tutorial
         /// </summary>
         private GameObject ShowSceneObj(string target, bool AddToBtn = false, bool originalToBtn = true, bool removeBtn = false)
         {
-            TutorialModle tutorial = ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>();
+            TutorialModule tutorial = ZalvaNor.Game.Game.Instance.GetModule<TutorialModule>();
             string tutorialParentPath = string.Empty;
             if (tutorial != null && tutorial.currentNPC)
             {
@@ -1428,7 +1428,7 @@ namespace Ohayoo.Merge.Tutorial
                         if (tryTime > 90)
                         {
                             ADebug.LogE("Tutorial", "找不到引导对应指引的ui_obj, 资源名为 {0}, 请检查物体索引路径或关联新资源 ", unLockedObj);
-                            ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>().Stop(0.5f);
+                            ZalvaNor.Game.Game.Instance.GetModule<TutorialModule>().Stop(0.5f);
                         }
                         yield return null;
                     }
@@ -1632,7 +1632,7 @@ namespace Ohayoo.Merge.Tutorial
 
             if (_stepData != null && _stepData.finish_type == ETutorialStepFinishType.TS_UIClick && canClickBtn)
             {
-                ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>().NextTutorial(false);
+                ZalvaNor.Game.Game.Instance.GetModule<TutorialModule>().NextTutorial(false);
             }
         }
 
@@ -1646,7 +1646,7 @@ namespace Ohayoo.Merge.Tutorial
             //点击对话框触发下一步
             if (_stepData != null && _stepData.finish_type == ETutorialStepFinishType.TS_DialogClick && canClickBtn)
             {
-                ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>().NextTutorial(false);
+                ZalvaNor.Game.Game.Instance.GetModule<TutorialModule>().NextTutorial(false);
             }
         }
 
@@ -1690,7 +1690,7 @@ namespace Ohayoo.Merge.Tutorial
                 }
 
             }, during);
-            ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>().superInvoke_Job.Add(job);
+            ZalvaNor.Game.Game.Instance.GetModule<TutorialModule>().superInvoke_Job.Add(job);
 
             canvasGroupMask.DOKill();
             canvasGroupMask.alpha = 0f;
@@ -2120,7 +2120,7 @@ namespace Ohayoo.Merge.Tutorial
                                 break;
                             default:
                                 {
-                                    TutorialModle tutorialModle = ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>();
+                                    TutorialModule tutorialModle = ZalvaNor.Game.Game.Instance.GetModule<TutorialModule>();
                                     if (tutorialModle.currentNPC != null)
                                     {
                                         Messenger.Broadcast("MN_Tutorial_UnLockNPC", new List<ZalvaNor.Game.NPCBase>()
@@ -2400,9 +2400,9 @@ namespace Ohayoo.Merge.Tutorial
         public void SkipBtnClick()
         {
             isClickSkip = true;
-            ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>().isSkip = true;
+            ZalvaNor.Game.Game.Instance.GetModule<TutorialModule>().isSkip = true;
             SkipBtn.gameObject.SetActive(false);
-            ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>().Stop(0.5f);
+            ZalvaNor.Game.Game.Instance.GetModule<TutorialModule>().Stop(0.5f);
         }
 
         private static GameObject s_arrowPrefab;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Ohayoo.Merge.Tutorial.Data
 {
     /// <summary>
-    /// Every tutorial's progress and the names of the finished ones, saved by TutorialModle under
+    /// Every tutorial's progress and the names of the finished ones, saved by TutorialModule under
     /// "TutorialModle_Data".
     /// </summary>
     public class TutorialProgressListData

@@ -81,9 +81,9 @@ public class GMSkip : MonoBehaviour
 /// tutorials in tutorialRandom start when a matching order type appears. Progress is kept in
 /// tutorialData under the "TutorialModle_Data" key.
 /// </summary>
-public class TutorialModle : GameModuleBase
+public class TutorialModule : GameModuleBase
 {
-    private DebugHelper debugHelper = ADebug.DebugCreater("TutorialModle");
+    private DebugHelper debugHelper = ADebug.DebugCreater("TutorialModule");
     string mainPanel = "MainPanel";
     string balancePanel = "BalancePanel";
     private MapTutorial _mapTutorial;
