@@ -50,7 +50,7 @@ public class GuidTools
 }
 
 
-public class ColorUtnite
+public class ColorUtil
 {
     public static Color GetColorFromHexadecimal(string h)
     {

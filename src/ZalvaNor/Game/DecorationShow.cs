@@ -152,11 +152,11 @@ namespace ZalvaNor.Game
                             colorAndName = OStringTable.GetString(StringKey.TID_CLOUT_ASK, cfgData.CloutNum.ToString());
                             if (item.Value)
                             {
-                                attribute.SetText(ItemAttributeEnum.Awarded,colorAndName,ColorUtnite.GetColorFromHexadecimal(ItemAttributeColor.colorUnLockConditions));
+                                attribute.SetText(ItemAttributeEnum.Awarded,colorAndName,ColorUtil.GetColorFromHexadecimal(ItemAttributeColor.colorUnLockConditions));
                             }
                             else
                             {
-                                attribute.SetText(ItemAttributeEnum.Notobtained, colorAndName, ColorUtnite.GetColorFromHexadecimal(ItemAttributeColor.colorLockConditions));
+                                attribute.SetText(ItemAttributeEnum.Notobtained, colorAndName, ColorUtil.GetColorFromHexadecimal(ItemAttributeColor.colorLockConditions));
                             }
                             // Num counts only added rows; zero hides the requirement group.
                             Num++;
@@ -170,11 +170,11 @@ namespace ZalvaNor.Game
                             colorAndName = OStringTable.GetString(StringKey.TID_PRE_DECORATION_ID, preDecorationConfig.Name);
                             if (item.Value)
                             {
-                                attribute.SetText(ItemAttributeEnum.Awarded, colorAndName, ColorUtnite.GetColorFromHexadecimal(ItemAttributeColor.colorUnLockConditions));
+                                attribute.SetText(ItemAttributeEnum.Awarded, colorAndName, ColorUtil.GetColorFromHexadecimal(ItemAttributeColor.colorUnLockConditions));
                             }
                             else
                             {
-                                attribute.SetText(ItemAttributeEnum.Notobtained, colorAndName, ColorUtnite.GetColorFromHexadecimal(ItemAttributeColor.colorLockConditions));
+                                attribute.SetText(ItemAttributeEnum.Notobtained, colorAndName, ColorUtil.GetColorFromHexadecimal(ItemAttributeColor.colorLockConditions));
                             }
                             Num++;
                         }
@@ -223,21 +223,21 @@ namespace ZalvaNor.Game
             {
                 attribute = GetTextInLine(addtionGroup);
                 colorAndName = OStringTable.GetString(StringKey.TID_CLOUT_ADD, cfgData.Clout.ToString());
-                attribute.SetText(ItemAttributeEnum.Normal, colorAndName, ColorUtnite.GetColorFromHexadecimal(ItemAttributeColor.colorAddition));
+                attribute.SetText(ItemAttributeEnum.Normal, colorAndName, ColorUtil.GetColorFromHexadecimal(ItemAttributeColor.colorAddition));
                 Num++;
             }
             if (cfgData.OffLineAdd > 0)
             {
                 attribute = GetTextInLine(addtionGroup);
                 colorAndName = OStringTable.GetString(StringKey.TID_OFF_LINE_ADD, cfgData.OffLineAdd.ToString());
-                attribute.SetText(ItemAttributeEnum.Normal, colorAndName, ColorUtnite.GetColorFromHexadecimal(ItemAttributeColor.colorAddition));
+                attribute.SetText(ItemAttributeEnum.Normal, colorAndName, ColorUtil.GetColorFromHexadecimal(ItemAttributeColor.colorAddition));
                 Num++;
             }
             if (cfgData.OffLineMax > 0)
             {
                 attribute = GetTextInLine(addtionGroup);
                 colorAndName = OStringTable.GetString(StringKey.TID_OFF_LINE_MAX_ADD, cfgData.OffLineMax.ToString());
-                attribute.SetText(ItemAttributeEnum.Normal, colorAndName, ColorUtnite.GetColorFromHexadecimal(ItemAttributeColor.colorAddition));
+                attribute.SetText(ItemAttributeEnum.Normal, colorAndName, ColorUtil.GetColorFromHexadecimal(ItemAttributeColor.colorAddition));
                 Num++;
             }
 

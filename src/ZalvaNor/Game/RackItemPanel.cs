@@ -90,28 +90,28 @@ namespace ZalvaNor.Game
             {
                 attribute = GetTextInLine(addGroupParent);
                 colorAndName = OStringTable.GetString(StringKey.TID_CLOUT_ADD, cfgData.Clout.ToString());
-                attribute.SetText(ItemAttributeEnum.Normal, colorAndName, ColorUtnite.GetColorFromHexadecimal(ItemAttributeColor.colorAddition));
+                attribute.SetText(ItemAttributeEnum.Normal, colorAndName, ColorUtil.GetColorFromHexadecimal(ItemAttributeColor.colorAddition));
                 Num++;
             }
             if (cfgData.Price > 0)
             {
                 attribute = GetTextInLine(addGroupParent);
                 colorAndName = OStringTable.GetString(StringKey.TID_PRICE_SELL, cfgData.Price.ToString());
-                attribute.SetText(ItemAttributeEnum.Normal, colorAndName, ColorUtnite.GetColorFromHexadecimal(ItemAttributeColor.colorAddition));
+                attribute.SetText(ItemAttributeEnum.Normal, colorAndName, ColorUtil.GetColorFromHexadecimal(ItemAttributeColor.colorAddition));
                 Num++;
             }
             if (cfgData.OffLineAdd > 0)
             {
                 attribute = GetTextInLine(addGroupParent);
                 colorAndName = OStringTable.GetString(StringKey.TID_OFF_LINE_ADD, cfgData.OffLineAdd.ToString());
-                attribute.SetText(ItemAttributeEnum.Normal, colorAndName, ColorUtnite.GetColorFromHexadecimal(ItemAttributeColor.colorAddition));
+                attribute.SetText(ItemAttributeEnum.Normal, colorAndName, ColorUtil.GetColorFromHexadecimal(ItemAttributeColor.colorAddition));
                 Num++;
             }
             if (cfgData.OffLineMax > 0)
             {
                 attribute = GetTextInLine(addGroupParent);
                 colorAndName = OStringTable.GetString(StringKey.TID_OFF_LINE_MAX_ADD, cfgData.OffLineMax.ToString());
-                attribute.SetText(ItemAttributeEnum.Normal, colorAndName, ColorUtnite.GetColorFromHexadecimal(ItemAttributeColor.colorAddition));
+                attribute.SetText(ItemAttributeEnum.Normal, colorAndName, ColorUtil.GetColorFromHexadecimal(ItemAttributeColor.colorAddition));
                 Num++;
             }
             if (Num > 0)
@@ -141,11 +141,11 @@ namespace ZalvaNor.Game
                 colorAndName = OStringTable.GetString(StringKey.TID_PRE_DECORATION_ID, preDecorationConfig.Name);
                 if (CheckPrevious)
                 {
-                    attribute.SetText(ItemAttributeEnum.Awarded, colorAndName, ColorUtnite.GetColorFromHexadecimal(ItemAttributeColor.colorUnLockConditions));
+                    attribute.SetText(ItemAttributeEnum.Awarded, colorAndName, ColorUtil.GetColorFromHexadecimal(ItemAttributeColor.colorUnLockConditions));
                 }
                 else
                 {
-                    attribute.SetText(ItemAttributeEnum.Notobtained, colorAndName, ColorUtnite.GetColorFromHexadecimal(ItemAttributeColor.colorLockConditions));
+                    attribute.SetText(ItemAttributeEnum.Notobtained, colorAndName, ColorUtil.GetColorFromHexadecimal(ItemAttributeColor.colorLockConditions));
                 }
                 Num++;
             }
@@ -157,11 +157,11 @@ namespace ZalvaNor.Game
                 // negated.
                 if (balanceModule.CheckCurrency(BalanceModule.ECurrencyType.eCT_Dentiment, -cfgData.CloutNum).Key)
                 {
-                    attribute.SetText(ItemAttributeEnum.Awarded, colorAndName, ColorUtnite.GetColorFromHexadecimal(ItemAttributeColor.colorUnLockConditions));
+                    attribute.SetText(ItemAttributeEnum.Awarded, colorAndName, ColorUtil.GetColorFromHexadecimal(ItemAttributeColor.colorUnLockConditions));
                 }
                 else
                 {
-                    attribute.SetText(ItemAttributeEnum.Notobtained, colorAndName, ColorUtnite.GetColorFromHexadecimal(ItemAttributeColor.colorLockConditions));
+                    attribute.SetText(ItemAttributeEnum.Notobtained, colorAndName, ColorUtil.GetColorFromHexadecimal(ItemAttributeColor.colorLockConditions));
                 }
                 Num++;
             }
