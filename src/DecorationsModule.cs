@@ -310,7 +310,7 @@ public class DecorationsModule : GameModuleBase
     /// <summary>
     /// Only moves the item to UnLock; it neither checks the current state nor touches other items.
     /// </summary>
-    public void UnlcokDecoration(int id)
+    public void UnlockDecoration(int id)
     {
         if (decorationDataMap.TryGetValue(id, out var decorationData) && decorationData != null)
         {
@@ -409,7 +409,7 @@ public class DecorationsModule : GameModuleBase
                             }
                             if (checkHaveUnlock && (item.Value.decorationState == DecorationState.Lock))
                             {
-                                UnlcokDecoration(item.Key);
+                                UnlockDecoration(item.Key);
                                 break;
                             }
                         }

@@ -205,7 +205,7 @@ public class DialogueModule : GameModuleBase
     /// <summary>
     /// 获得物品/装饰后的对话面板。npcList 为 NPCConfig 的 ID。
     /// </summary>
-    public void OnChatUIShowDialougue(List<int> npcList, int dialogId, bool isDecortaion, int itemId)
+    public void OnChatUIShowDialogue(List<int> npcList, int dialogId, bool isDecortaion, int itemId)
     {
         // An unknown group would stall the item-get show, so it moves on at once.
         if (!m_dialogueMap.ContainsKey(dialogId))

@@ -52,7 +52,7 @@ public class EntryPoint : MonoBehaviour
         MonoSingleton<LoadingManager>.Instance.SetProgress((int)(progress));
 
         //7.Config初始化
-        InitConfi();
+        InitConfig();
         while (!initedConfig)
         {
             yield return null;
@@ -89,7 +89,7 @@ public class EntryPoint : MonoBehaviour
         MonoSingleton<LoadingManager>.Instance.SetProgress(progress);
     }
 
-    private void InitConfi()
+    private void InitConfig()
     {
         Singleton<MetaDataManager>.instance.Inited();
         MetaDataReadFromJson.LoadConfigFinish = OnConfigLoadFinish;

@@ -521,7 +521,7 @@ public class TutorialModule : GameModuleBase
         {
             return false;
         }
-        // _cfgName is overwritten even when the start is refused, and RecordTutorailEnd saves
+        // _cfgName is overwritten even when the start is refused, and RecordTutorialEnd saves
         // progress under this name.
         _cfgName = cfgName;
         if (!editor)
@@ -997,7 +997,7 @@ public class TutorialModule : GameModuleBase
         superInvoke_Job.Clear();
         if (_nextStep != null)
         {
-            RecordTutorailEnd(_nextStep);
+            RecordTutorialEnd(_nextStep);
         }
         if (immediately)
         {
@@ -1144,7 +1144,7 @@ public class TutorialModule : GameModuleBase
 
     #region EVent
 
-    public void RecordTutorailStart(OTutorialSteps step)
+    public void RecordTutorialStart(OTutorialSteps step)
     {
 
     }
@@ -1153,7 +1153,7 @@ public class TutorialModule : GameModuleBase
     /// Saves the step after the given one, clamped to the last step. With 5 steps, step 3 saves 4,
     /// and step 4 saves 4 again, since 5 &gt;= 5.
     /// </summary>
-    public void RecordTutorailEnd(OTutorialSteps step)
+    public void RecordTutorialEnd(OTutorialSteps step)
     {
         var nextStepID = step.index + 1;
         nextStepID = nextStepID >= Data.steps.Count ? step.index : nextStepID;

@@ -33,7 +33,7 @@ namespace Game.Tests
 
         MetaDataManager Data { get { return Singleton<MetaDataManager>.instance; } }
 
-        /// <summary>The two calls of EntryPoint.InitConfi.</summary>
+        /// <summary>The two calls of EntryPoint.InitConfig.</summary>
         void StartLoad()
         {
             Data.Inited();

@@ -399,7 +399,7 @@ namespace ZalvaNor.Game
         {
             if(this != null)
             {
-                Game.Instance.GetModule<DialogueModule>().OnChatUIShowDialougue(npcList, id, isDecortaion, itemId);
+                Game.Instance.GetModule<DialogueModule>().OnChatUIShowDialogue(npcList, id, isDecortaion, itemId);
             }
         }
         private void AddToClout(int count, Vector2 screenPos)
