@@ -107,9 +107,9 @@ public class BalancePanel : UIViewBase
     }
 
 
-    private void HideAllUI(bool arg1)
+    private void HideAllUI(bool hide)
     {
-        if (arg1)
+        if (hide)
         {
             topAim.Play("Ani_ui_mannytop");
         }

@@ -44,7 +44,7 @@ public class HangUpPanel : UIViewBase
         });
     }
 
-    void OnHangUpCall(bool arg1)
+    void OnHangUpCall(bool show)
     {
         ZalvaNor.Game.HangUpModule hangUpModule = ZalvaNor.Game.Game.Instance.GetModule<ZalvaNor.Game.HangUpModule>();
         count.text = ZalvaNor.Game.OStringTable.GetString("TID_OFF_LINE_GET") + "<size=50><sprite name=\"ui_global_currency_0\"></size>" + hangUpModule.GetHangUpCount();

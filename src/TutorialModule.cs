@@ -171,14 +171,14 @@ public class TutorialModule : GameModuleBase
     /// Handles talk-type NPCs. The type comes from the order, or from the NPC's chat order when the
     /// order is not type 4, and anything other than type 4 is ignored.
     /// </summary>
-    private void NPCHeadShowEllipsis(NPCBase arg1)
+    private void NPCHeadShowEllipsis(NPCBase npc)
     {
         if(this == null)
             return;
-        if (arg1 == null)
+        if (npc == null)
             return;
         
-        if (Singleton<MetaDataManager>.instance.NPCOrder_Map.TryGetValue(arg1.orderId, out var orderData))
+        if (Singleton<MetaDataManager>.instance.NPCOrder_Map.TryGetValue(npc.orderId, out var orderData))
         {
             if(lockNPC)
             {
@@ -187,7 +187,7 @@ public class TutorialModule : GameModuleBase
             int type = orderData.Type;
             if (orderData.Type != 4)
             {
-                var npcData = arg1.NpcData();
+                var npcData = npc.NpcData();
                 if (npcData.ChatOrder != null)
                 {
                     type = npcData.ChatOrder.Type;
@@ -213,9 +213,9 @@ public class TutorialModule : GameModuleBase
                 // The first call, with checkNPCEnter true, only checks that the tutorial may start
                 // and records replaceName. The second call, after lockNPC has been cleared,
                 // actually starts it.
-                if (StartTutorialByName(name, arg1.name, false, true))
+                if (StartTutorialByName(name, npc.name, false, true))
                 {
-                    currentNPC = arg1;
+                    currentNPC = npc;
                     lockNPC = true;
                     if (this != null && lockNPC)
                     {
@@ -236,15 +236,15 @@ public class TutorialModule : GameModuleBase
         }
     }
 
-    private void TutorialClickImage(NPCBase arg1)
+    private void TutorialClickImage(NPCBase npc)
     {
-        if (currentNPC == arg1)
+        if (currentNPC == npc)
         {
             lockNPC = false;
         }
     }
 
-    private void NPCUnlock(List<NPCBase> arg1)
+    private void NPCUnlock(List<NPCBase> npcs)
     {
         lockNPCState = false;
     }
@@ -253,13 +253,13 @@ public class TutorialModule : GameModuleBase
     /// Non-talk NPC types start their tutorial after a 0.02 s delay. The real start follows 4 s
     /// later unless NextTutorial kills the queued job first.
     /// </summary>
-    private void OnNPCEnter(NPCBase arg1)
+    private void OnNPCEnter(NPCBase npc)
     {
         if (this == null)
             return;
-        if (arg1 == null)
+        if (npc == null)
             return;
-        if (Singleton<MetaDataManager>.instance.NPCOrder_Map.TryGetValue(arg1.orderId, out var orderData))
+        if (Singleton<MetaDataManager>.instance.NPCOrder_Map.TryGetValue(npc.orderId, out var orderData))
         {
             if(lockNPC)
             {
@@ -281,9 +281,9 @@ public class TutorialModule : GameModuleBase
                     // re-checks this.
                     if (this == null) return;
                     var name = tutorialRandom[orderData.Type];
-                    if (StartTutorialByName(name, arg1.name, false, true))
+                    if (StartTutorialByName(name, npc.name, false, true))
                     {
-                        currentNPC = arg1;
+                        currentNPC = npc;
                         lockNPC = true;
                         IJob job = SuperInvoke.Run(() =>
                         {
@@ -792,9 +792,9 @@ public class TutorialModule : GameModuleBase
                             if (stepData.resetFlage)
                             {
                                 nextStepId -= 1;
-                                if (this._steps.TryGetValue(nextStepId, out var stepData1))
+                                if (this._steps.TryGetValue(nextStepId, out var previousStepData))
                                 {
-                                    if (stepData1.resetFlage == false)
+                                    if (previousStepData.resetFlage == false)
                                     {
                                         return nextStepId;
                                     }
@@ -990,9 +990,9 @@ public class TutorialModule : GameModuleBase
     /// </summary>
     public void NextTutorial(bool immediately = false)
     {
-        foreach (var VARIABLE in superInvoke_Job)
+        foreach (var job in superInvoke_Job)
         {
-            VARIABLE.Kill();
+            job.Kill();
         }
         superInvoke_Job.Clear();
         if (_nextStep != null)
