@@ -25,14 +25,14 @@ public class ButtonSound : MonoBehaviour
     /// </summary>
     void ClickSound()
     {
-        var audioMduole = ZalvaNor.Game.Game.Instance.GetModule<AudioModule>();
+        var audioModule = ZalvaNor.Game.Game.Instance.GetModule<AudioModule>();
         switch (ButtonType)
         {
             case EButtonType.Normal:
-                audioMduole.PlaySound(2001);
+                audioModule.PlaySound(2001);
                 break;
             case EButtonType.Close:
-                audioMduole.PlaySound(2001);
+                audioModule.PlaySound(2001);
                 break;
         }
     }

@@ -30,10 +30,10 @@ public class ChatItem : MonoBehaviour
     /// </summary>
     public void OnSelect()
     {
-        var moduel=ZalvaNor.Game.Game.Instance.GetModule<DialogueModule>();
-        if (moduel!=null)
+        var module=ZalvaNor.Game.Game.Instance.GetModule<DialogueModule>();
+        if (module!=null)
         {
-            moduel.OnSelectItemId(id,chatId);
+            module.OnSelectItemId(id,chatId);
         }
     }
 }
