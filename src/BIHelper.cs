@@ -204,23 +204,23 @@ public class BIHelper
         logHead.Add("initresult", iniresult);
         logHead.Add("initerror", initerror);
 
-        string s = "";
+        string networkType = "";
         if (network == NetworkReachability.NotReachable)
         {
-            s = "无网络";
+            networkType = "无网络";
         }
         else if (network == NetworkReachability.ReachableViaCarrierDataNetwork)
         {
             // Any mobile-data connection is reported as "4G/5G", and every other reachable state
             // is reported as "wifi".
-            s = "4G/5G";
+            networkType = "4G/5G";
         }
         else
         {
-            s = "wifi";
+            networkType = "wifi";
         }
 
-        logHead.Add("network", s);
+        logHead.Add("network", networkType);
 
         ReportWithHead("ohayoo_game_init", logHead);
     }

@@ -24,8 +24,8 @@ public class DialogueAwardsPanel : UIViewBase
     {
         // The gold icon's world position is converted to a screen point and passed to the balance
         // animation.
-        var vec2 = RectTransformUtility.WorldToScreenPoint(uiWindow.canvas.worldCamera, gold.position);
-        ZalvaNor.Game.Game.Instance.GetModule<BalanceModule>().ShowBalanceAnimation(BalanceModule.ECurrencyType.eCT_Gold, vec2, -1);
+        var screenPos = RectTransformUtility.WorldToScreenPoint(uiWindow.canvas.worldCamera, gold.position);
+        ZalvaNor.Game.Game.Instance.GetModule<BalanceModule>().ShowBalanceAnimation(BalanceModule.ECurrencyType.eCT_Gold, screenPos, -1);
         base.uiWindow.CloseMyself();
     }
 }

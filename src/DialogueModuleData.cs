@@ -157,7 +157,7 @@ public class DialogueModuleData:DialogueDataBase
             currentGroupNPC = npcList;
             var npcModule = ZalvaNor.Game.Game.Instance.GetModule<NPCModule>();
             List<NPCBase> chatNPCList = new List<NPCBase>();
-            var nID = 0;
+            var npcIndex = 0;
             foreach (var npc in npcList)
             {
                 var npcObject = npcModule.GetNPCByUID(npc);
@@ -166,7 +166,7 @@ public class DialogueModuleData:DialogueDataBase
                     chatNPCList.Add(npcObject);
                     // Only the NPC at index 1 of npcList supplies the ids used in analytics. Uids
                     // that do not resolve still advance the index.
-                    if (nID==1)
+                    if (npcIndex==1)
                     {
                         npcGuid=npc;
                         npcID = npcObject.cfgId;
@@ -182,7 +182,7 @@ public class DialogueModuleData:DialogueDataBase
                         
                     }
                 }
-                nID++;
+                npcIndex++;
             }
 
             currentDialogueGroup_Id = systemDialogueID;
@@ -536,11 +536,11 @@ public class DialogueModuleData:DialogueDataBase
         
         //故事模式结束计算奖励积分
          if(openWindow) {
-            var pre = OConstTable.GetFloatConst("ChatRewardParam", 0f);
+            var rewardParam = OConstTable.GetFloatConst("ChatRewardParam", 0f);
             var balanceModule = ZalvaNor.Game.Game.Instance.GetModule<BalanceModule>();
             // Truncated toward zero: an offline rate of 120 and ChatRewardParam 0.5 give 60 gold.
             // A missing constant reads as 0, so there is no gold and no awards panel.
-            var award = (int) ( balanceModule.GetCurrencyOfflineEff () *pre );
+            var award = (int) ( balanceModule.GetCurrencyOfflineEff () *rewardParam );
             if(award > 0) {
                 balanceModule.AddCurrency (BalanceModule.ECurrencyType.eCT_Gold, award, false, false, 0f, 0f, null, "剧情结算奖励",npcID+"");
                 

@@ -64,11 +64,11 @@ public class FlyToBalance : MonoBehaviour
         }
 
         //计算飞回位置
-        var worldPos = gameObject.GetComponentInParent<Canvas>().worldCamera;
+        var uiCamera = gameObject.GetComponentInParent<Canvas>().worldCamera;
         Vector2 endPos;
         // endPos is the screen point expressed in this object's local space, using the parent
         // canvas camera.
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(transform as RectTransform, screenPos, worldPos, out endPos);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(transform as RectTransform, screenPos, uiCamera, out endPos);
 
         for (int i = 0; i < count; i++)
         {

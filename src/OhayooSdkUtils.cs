@@ -901,16 +901,16 @@ public class OConstTable
         }
 
         string[] _vStrArr = _constTable[tid].dataValue.Split(',');
-        List<int> _vipList = new List<int>();
+        List<int> _valueList = new List<int>();
         for (int i = 0; i < _vStrArr.Length; i++)
         {
-            int _viplv;
-            if(int.TryParse(_vStrArr[i],out _viplv))
+            int _value;
+            if(int.TryParse(_vStrArr[i],out _value))
             {
-                _vipList.Add(_viplv);
+                _valueList.Add(_value);
             }
         }
-        return _vipList;
+        return _valueList;
     }
 
     /// <summary>
