@@ -222,8 +222,8 @@ public class AudioModule : GameModuleBase
         }
 
         var config = MetaDataManager.instance.Audio_Map[id];
-        var itemId = MetaDataManager.instance.Audio_Map[id].Resource;
-        if(string.IsNullOrEmpty(itemId))
+        var resource = MetaDataManager.instance.Audio_Map[id].Resource;
+        if(string.IsNullOrEmpty(resource))
         {
             return;
         }
@@ -260,7 +260,7 @@ public class AudioModule : GameModuleBase
         // resource is already playing.
         if(config.Type == 1)
         {
-            var result = CheckCanPlay(itemId, id);
+            var result = CheckCanPlay(resource, id);
             // Skipped only when the limit is hit and OverRun is not 0; with OverRun 0,
             // CheckCanPlay has already stopped the oldest instance to make room.
             if(result.Key && !result.Value)
@@ -270,7 +270,7 @@ public class AudioModule : GameModuleBase
         }
         else
         {
-            if (AudioController.IsPlaying(itemId))
+            if (AudioController.IsPlaying(resource))
             {
                 return;
             }
@@ -279,7 +279,7 @@ public class AudioModule : GameModuleBase
 
         if (type == 2)
         {
-            audioObj = AudioController.Play(itemId);
+            audioObj = AudioController.Play(resource);
             m_backgroundSound[id]++;
 
             ResetBackCD();
@@ -290,7 +290,7 @@ public class AudioModule : GameModuleBase
             // or shopkeeper line has finished.
             if(m_oldNPCSoundID == -1 || !AudioController.IsPlaying(MetaDataManager.instance.Audio_Map[m_oldNPCSoundID].Resource))
             {
-                audioObj = AudioController.Play(itemId);
+                audioObj = AudioController.Play(resource);
 
                 m_oldNPCSoundID = id;
 
@@ -305,7 +305,7 @@ public class AudioModule : GameModuleBase
                     if(isChat)
                     {
                         m_isChat = true;
-                        m_customChatSound = itemId;
+                        m_customChatSound = resource;
                     }
                 }
                 else if(type == 4)
@@ -318,7 +318,7 @@ public class AudioModule : GameModuleBase
         }
         else
         {
-            audioObj = AudioController.Play(itemId);
+            audioObj = AudioController.Play(resource);
         }
 
         if(audioObj != null)
@@ -334,17 +334,17 @@ public class AudioModule : GameModuleBase
             return;
         }
 
-        var itemId = MetaDataManager.instance.Audio_Map[id].Resource;
-        if (string.IsNullOrEmpty(itemId))
+        var resource = MetaDataManager.instance.Audio_Map[id].Resource;
+        if (string.IsNullOrEmpty(resource))
         {
             return;
         }
-        if (AudioController.IsPlaying(itemId))
+        if (AudioController.IsPlaying(resource))
         {
             return;
         }
         // Plays with volume 1 and zero delay and start offset, replacing any current music track.
-        AudioController.PlayMusic(itemId, 1f, 0, 0);
+        AudioController.PlayMusic(resource, 1f, 0, 0);
     }
 
     public void StopMusic()
@@ -489,7 +489,7 @@ public class AudioModule : GameModuleBase
     /// Returns (limit reached, oldest instance evicted); (true, false) means the caller must skip
     /// the play.
     /// </summary>
-    private KeyValuePair<bool, bool> CheckCanPlay(string itemId, int id)
+    private KeyValuePair<bool, bool> CheckCanPlay(string resource, int id)
     {
         bool isMax = false;
         bool isOverRun = false;
