@@ -11,12 +11,12 @@ public class FloatingWordItem : MonoBehaviour
     public Color doubleOutText;
     public CanvasGroup canvasGroup;
 
-    public void SetValue(int value,bool normal = true)
+    public void SetValue(int value,bool isDouble = true)
     {
         text.text = $"+{value}";
         Outline outline = text.GetComponent<Outline>();
         // A true argument picks the double colours. BalancePanel passes its isDouble flag here.
-        text.color = normal ? doubleText : normalText;
-        outline.effectColor = normal ? doubleOutText : normalOutText;
+        text.color = isDouble ? doubleText : normalText;
+        outline.effectColor = isDouble ? doubleOutText : normalOutText;
     }
 }
