@@ -455,7 +455,7 @@ public class BIHelper
         logHead.Add("itemID", data.ItemId);
         logHead.Add("clickhead", data.biData.headClickTimes);
         if (data.biData.beginTime > 0 && data.biData.clickTime > 0)
-            logHead.Add("gettime", ((long)(data.biData.clickTime - data.biData.beginTime)) * 1000);
+            logHead.Add("gettime", (data.biData.clickTime - data.biData.beginTime) * 1000);
         else
             logHead.Add("gettime", -1);
 

@@ -49,7 +49,7 @@ public class EntryPoint : MonoBehaviour
         }
 
         UIRoot.Instance.loadAssetAsyncAgent = new LoadAASAsyncAgent();
-        MonoSingleton<LoadingManager>.Instance.SetProgress((int)(progress));
+        MonoSingleton<LoadingManager>.Instance.SetProgress(progress);
 
         //7.Config初始化
         InitConfig();

@@ -619,9 +619,9 @@ public class OhayooSdkUtils : MonoBehaviour
     /// <returns></returns>
     static T GetModule<T>(SDKModule type)
     {
-        // Casts through object, so asking for a type the stored module is not throws
+        // Asking for a type the stored module is not throws
         // InvalidCastException; a missing module gives null.
-        return (T) ((object) GetModule(type));
+        return (T) GetModule(type);
     }
     /// <summary>
     /// 获得广告模块

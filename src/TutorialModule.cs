@@ -36,7 +36,7 @@ public class GuidTools
          // a true count.
          long i = 1;
          foreach (var b in System.Guid.NewGuid().ToByteArray())
-             i *= ((int) b + 1);
+             i *= (b + 1);
          // Subtracting the current tick count mixes time into the value, so the hex text can be
          // negative and its length varies.
          return string.Format("{0:x}", i - System.DateTime.Now.Ticks);
