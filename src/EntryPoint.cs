@@ -100,7 +100,7 @@ public class EntryPoint : MonoBehaviour
         if (result)
         {
             initedConfig = true;
-            var x = new OStringTable();
+            new OStringTable();
         }
         else
         {

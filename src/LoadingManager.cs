@@ -32,8 +32,7 @@ public class LoadingManager:MonoSingleton<LoadingManager>
     public void SetProgress(int count)
     {
         // count is a percentage, so 50 gives 0.5.
-        float temp = (float)count / 100;
-        currentLoadingView.SetProgress(temp);
+        currentLoadingView.SetProgress((float)count / 100);
     }
 
     public void CloseLoading()

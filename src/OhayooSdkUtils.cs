@@ -106,9 +106,7 @@ public class OhayooSdkUtils : MonoBehaviour
     {
         if (!ShowLog) return;
 
-        string s1 = format;
-        string s2 = string.Format("<color={0}>{1}</color>", "#FF33FF", s1);
-        Debug.LogFormat(s2, args);
+        Debug.LogFormat(string.Format("<color={0}>{1}</color>", "#FF33FF", format), args);
     }
     
     private static bool isCanLoadRewardVideo = true;
@@ -633,8 +631,7 @@ public class OhayooSdkUtils : MonoBehaviour
         if (_instance != null)
         {
             IOhayooSDKListener module;
-            bool b = _instance.modules.TryGetValue(type, out module);
-            if (b)
+            if (_instance.modules.TryGetValue(type, out module))
             {
                 return module;
             }
