@@ -51,7 +51,7 @@ public class DialoguePanel : UIViewBase
             dialogueItems.Clear();
         }
 
-        // Nothing is shown without DialogueModuleUIData. userNumber 0 means isRight, and an
+        // Nothing is shown without DialogueModuleUIData. userNumber 0 means isLeft, and an
         // item-type userID of 1 means decoration.
         if (base.uiWindow.GetUserData("DialogueModuleUIData", false) != null)
         {
@@ -70,14 +70,14 @@ public class DialoguePanel : UIViewBase
     /// 显示文本
     /// </summary>
     /// <param name="text"></param>
-    public void ShowText(long guid, string text,int npcId, bool isRight = true,bool isDecortaion = false,int itemId = -1)
+    public void ShowText(long guid, string text,int npcId, bool isLeft = true,bool isDecortaion = false,int itemId = -1)
     {
         this.isDecortaion = isDecortaion;
         this.itemId = itemId;
         this.guid = guid;
         DialogueItem newItem=null;
-        // isRight false spawns rightItem, and true spawns leftItem.
-        if (!isRight)
+        // isLeft false spawns rightItem, and true spawns leftItem.
+        if (!isLeft)
         {
             //右侧（玩家本人）
             newItem = ShowRight(text, npcId);

@@ -19,25 +19,25 @@ public class HangUpDecoration : SceneDecoration
     
     private bool hideAll;
     
-    private void DialogueStoryState(bool showAll)
+    private void DialogueStoryState(bool hide)
     {
-        DialogueStoryState(showAll,false);
+        DialogueStoryState(hide,false);
     }
     
     /// <summary>
     /// hideAll is set before ShowUI so that ShowUI respects it.
     /// </summary>
-    private void DialogueStoryState(bool showAll,bool forceCount)
+    private void DialogueStoryState(bool hide,bool forceCount)
     {
-        hideAll = showAll;
+        hideAll = hide;
         
         var module = ZalvaNor.Game.Game.Instance.GetModule<HangUpModule>();
         // Read before ShowUI, which may turn the tip on; a pending hide means it is closing.
         bool shown = tip.activeSelf && job == null;
 
-        ShowUI(module.ShowUI && !showAll);
+        ShowUI(module.ShowUI && !hide);
         
-        bool state = module.ShowUI && !showAll;
+        bool state = module.ShowUI && !hide;
 
         // Already visible and staying visible: skip so the open animation does not replay.
         if (shown && state)
