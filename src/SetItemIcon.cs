@@ -60,12 +60,12 @@ public class SetItemIcon
         /// </summary>
         /// <param name="atlasPath"></param>
         /// <param name="iconPath"></param>
-        public static void SetIconAsync(string atlasPath, string iconPath, Image image,bool setNativeSize = true,bool ontLoadTransparent = false, Action loadFinish = null)
+        public static void SetIconAsync(string atlasPath, string iconPath, Image image,bool setNativeSize = true,bool onLoadTransparent = false, Action loadFinish = null)
         {
             Color preColor = Color.white;
-            // With ontLoadTransparent, the image's alpha is zeroed until the sprite arrives. The
+            // With onLoadTransparent, the image's alpha is zeroed until the sprite arrives. The
             // colour captured here is restored in the callback, also when the load fails.
-            if (ontLoadTransparent && image)
+            if (onLoadTransparent && image)
             {
                 preColor = image.color;
                 var fadeColor = image.color;
@@ -77,7 +77,7 @@ public class SetItemIcon
                 {
                     if (succ && atlas&& image)
                     {
-                        if (ontLoadTransparent)
+                        if (onLoadTransparent)
                         {
                             image.color = preColor;    
                         }
@@ -90,7 +90,7 @@ public class SetItemIcon
                         // load fails, it is never called.
                         loadFinish?.Invoke();
                     }
-                    else if (ontLoadTransparent && image)
+                    else if (onLoadTransparent && image)
                     {
                         image.color = preColor;
                     }
