@@ -673,18 +673,18 @@ public class TutorialModule : GameModuleBase
                             // Each button entry is "first;second". A missing second part is sent
                             // as an empty string.
                             var info = buttonInfo.Split(';');
-                            var index1 = string.Empty;
-                            var index2 = string.Empty;
+                            var buttonKey = string.Empty;
+                            var childNodes = string.Empty;
                             if (info.Length >= 1)
                             {
-                                index1 = info[0];
+                                buttonKey = info[0];
                             }
 
                             if (info.Length >= 2)
                             {
-                                index2 = info[1];
+                                childNodes = info[1];
                             }
-                            Messenger.Broadcast("MN_MainPanel_ShowBtn", index1, index2);
+                            Messenger.Broadcast("MN_MainPanel_ShowBtn", buttonKey, childNodes);
                         }
                     }
                 }
@@ -721,18 +721,18 @@ public class TutorialModule : GameModuleBase
                             if (!string.IsNullOrEmpty(buttonInfo))
                             {
                                 var info = buttonInfo.Split(';');
-                                var index1 = string.Empty;
-                                var index2 = string.Empty;
+                                var buttonKey = string.Empty;
+                                var childNodes = string.Empty;
                                 if (info.Length >= 1)
                                 {
-                                    index1 = info[0];
+                                    buttonKey = info[0];
                                 }
 
                                 if (info.Length >= 2)
                                 {
-                                    index2 = info[1];
+                                    childNodes = info[1];
                                 }
-                                Messenger.Broadcast("MN_MainPanel_ShowBtn", index1, index2);
+                                Messenger.Broadcast("MN_MainPanel_ShowBtn", buttonKey, childNodes);
                             }
                         }
                     }
