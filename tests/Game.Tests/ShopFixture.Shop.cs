@@ -35,10 +35,10 @@ namespace Game.Tests
         };
 
         /// <summary>Litter of InitialGarbageCfg.asset: two pieces worth 3 and 7 gold.</summary>
-        public static readonly GargabeData[] Litter =
+        public static readonly GarbageData[] Litter =
         {
-            new GargabeData { posX = -2f, posY = -4f, reward = 3, icon = "garbage_paper", guid = "litter-1" },
-            new GargabeData { posX = 2.5f, posY = -6f, reward = 7, icon = "garbage_can", guid = "litter-2" },
+            new GarbageData { posX = -2f, posY = -4f, reward = 3, icon = "garbage_paper", guid = "litter-1" },
+            new GarbageData { posX = 2.5f, posY = -6f, reward = 7, icon = "garbage_can", guid = "litter-2" },
         };
 
         /// <summary>Everything of this file: StartShop(ShopFixture.ShopContent).</summary>
@@ -176,7 +176,7 @@ namespace Game.Tests
         public static void RegisterLitter()
         {
             InitialGarbageCfg cfg = new InitialGarbageCfg();
-            cfg.garbageData = new List<GargabeData>(Litter);
+            cfg.garbageData = new List<GarbageData>(Litter);
             EngineHost.Register("Assets/ABAsset/ConfigData/InitialGarbageCfg.asset", cfg);
             EngineHost.Register("Assets/ABAsset/Art/Atlas/Garbage.spriteatlas", new SpriteAtlas());
 

@@ -20,7 +20,7 @@ namespace ZalvaNor.Game
     /// Serialized garbage entry: position parts, reward, icon and guid for one piece of rubbish.
     /// </summary>
     [Serializable]
-    public class GargabeData
+    public class GarbageData
     {
         public float posX;
         public float posY;
@@ -44,12 +44,12 @@ namespace ZalvaNor.Game
     [CreateAssetMenu(menuName = "垃圾/创建垃圾配置")]
     public class InitialGarbageCfg : ScriptableObject
     {
-        public List<GargabeData> garbageData = new List<GargabeData>();
+        public List<GarbageData> garbageData = new List<GarbageData>();
     }
 
     public class SceneGarbage : SceneObject
     {
-        public GargabeData Data { get; set; }
+        public GarbageData Data { get; set; }
         public int reward;
 
         public string guid;
