@@ -28,8 +28,8 @@ namespace ZalvaNor.Game
 
         private Action<int, int> m_checkoutMerchandiseOnClick;
 
-        private Dictionary<int, MerchandiseHightLight> m_highLightItems = new Dictionary<int, MerchandiseHightLight>();
-        const string hightLightPath = "Art/Effect/FX_ty_dianji.prefab";
+        private Dictionary<int, MerchandiseHighLight> m_highLightItems = new Dictionary<int, MerchandiseHighLight>();
+        const string highLightPath = "Art/Effect/FX_ty_dianji.prefab";
         GameObject m_highLightGo;
 
         public override void Init()
@@ -792,7 +792,7 @@ namespace ZalvaNor.Game
             // instantiates a new effect at the item's position.
             if (m_highLightGo == null)
             {
-                m_highLightGo = AssetLoaderUtil.LoadAsset<GameObject>(hightLightPath);
+                m_highLightGo = AssetLoaderUtil.LoadAsset<GameObject>(highLightPath);
             }
 
             RackMerchandise itemInstance = GetMerchandiseInstanceByID(itemId);
@@ -822,7 +822,7 @@ namespace ZalvaNor.Game
                 }
                 else
                 {
-                    MerchandiseHightLight highLightData = new MerchandiseHightLight();
+                    MerchandiseHighLight highLightData = new MerchandiseHighLight();
                     highLightData.refNPCGuid.Add(npcGuid);
                     m_highLightItems.Add(id, highLightData);
                 }
@@ -833,7 +833,7 @@ namespace ZalvaNor.Game
                     itemInstance.ShowFlashLightEffect();
                 }
 
-                foreach (KeyValuePair<int, MerchandiseHightLight> item in m_highLightItems)
+                foreach (KeyValuePair<int, MerchandiseHighLight> item in m_highLightItems)
                 {
                     if (item.Key == id)
                         continue;
@@ -849,7 +849,7 @@ namespace ZalvaNor.Game
             else
             {
                 // The id is ignored on this path. The guid is removed from every highlighted item.
-                foreach (KeyValuePair<int, MerchandiseHightLight> item in m_highLightItems)
+                foreach (KeyValuePair<int, MerchandiseHighLight> item in m_highLightItems)
                 {
                     if (!item.Value.refNPCGuid.Contains(npcGuid))
                         continue;
@@ -920,7 +920,7 @@ namespace ZalvaNor.Game
     /// <summary>
     /// Tracks which NPCs currently reference a highlighted item. The HashSet keeps each guid once.
     /// </summary>
-    public class MerchandiseHightLight
+    public class MerchandiseHighLight
     {
         public HashSet<string> refNPCGuid = new HashSet<string>();
     }
