@@ -782,7 +782,7 @@ namespace ZalvaNor.Game
 
         public void OnRackMerchandiseClick(int itemId)
         {
-            int indexInLine = Game.Instance.GetModule<NPCModule>().GetCheckOutNPCStandIndexWithHightestPriority(itemId);
+            int indexInLine = Game.Instance.GetModule<NPCModule>().GetCheckOutNPCStandIndexWithHighestPriority(itemId);
             m_checkoutMerchandiseOnClick?.Invoke(itemId, indexInLine);
         }
 

@@ -2395,7 +2395,7 @@ namespace ZalvaNor.Game
             return ret;
         }
 
-        public int GetCheckOutNPCStandIndexWithHightestPriority(int itemId)
+        public int GetCheckOutNPCStandIndexWithHighestPriority(int itemId)
         {
             // The shopkeeper ID is reused as a "none found" value. It is returned when no checkout
             // NPC is buying this item.
