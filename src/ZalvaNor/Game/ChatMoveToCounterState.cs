@@ -11,7 +11,7 @@ namespace ZalvaNor.Game
             // The counter spot is only borrowed: the slot index lives in purchase data, which a chat
             // customer does not have.
             int index;
-            var destPos = ro.GetPurchaseNPCPos(out index);
+            var destPos = m_npcModule.GetPurchaseNPCPos(out index);
 
             float speed = 1;
             if (m_stateCfg != null && m_stateCfg.Param1.Count > 0)

@@ -20,7 +20,7 @@ namespace ZalvaNor.Game
             m_bLeaderFound = false;
             m_bWalking = false;
             // Both NPCs load on their own; this one waits outside until the leader is there.
-            m_npc.transform.localPosition = ro.GetRandomNPCBornPos(false);
+            m_npc.transform.localPosition = m_npcModule.GetRandomNPCBornPos(false);
             m_npc.anim.Play("idle");
         }
 
@@ -36,7 +36,7 @@ namespace ZalvaNor.Game
                 return;
             }
 
-            NPCBase leader = ro.GetNPCByUID(m_npcData.followUID);
+            NPCBase leader = m_npcModule.GetNPCByUID(m_npcData.followUID);
             if (leader == null)
             {
                 // Gone after it was there: it has left the shop.

@@ -20,7 +20,7 @@ namespace ZalvaNor.Game
             m_bSetBubbleChat = false;
             // Param1[0] is the speed factor for InitMoveParam; a negative value means "arrive in
             // that many seconds" instead.
-            InitMoveParam(ro.GetNPCLeavePos(m_npc.transform.position), m_stateCfg.Param1[0]);
+            InitMoveParam(m_npcModule.GetNPCLeavePos(m_npc.transform.position), m_stateCfg.Param1[0]);
 
             m_npc.UIRoot.CloseAllUI();
             m_npc.anim.Play("walk");
@@ -41,7 +41,7 @@ namespace ZalvaNor.Game
                 && m_stateTimer >= m_beginBubbleChatTime)
             {
                 m_bBeginBubbleChat = true;
-                ro.ShowNPCBubbleDialog(m_npc, m_bubbleChatID);
+                m_npcModule.ShowNPCBubbleDialog(m_npc, m_bubbleChatID);
                 // The checker cooldown is reset only for the order's own quit chat, not for a
                 // bubble pushed in through SetStateBubbleChat.
                 if (!m_bSetBubbleChat)
@@ -70,7 +70,7 @@ namespace ZalvaNor.Game
 
         protected override void OnReachDest()
         {
-            ro.RemoveNPC(m_npc, NPCRemoveReason.LeaveScene);     
+            m_npcModule.RemoveNPC(m_npc, NPCRemoveReason.LeaveScene);     
         }
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace ZalvaNor.Game
             if (m_npcData.recoverData != null)
                 pos = m_npcData.recoverData.initPos;
             else
-                pos = ro.GetRandomNPCBornPos(false);
+                pos = m_npcModule.GetRandomNPCBornPos(false);
             m_npc.transform.localPosition = pos;
 
             m_npcOrder = Singleton<MetaDataManager>.instance.NPCOrder_Map[m_npc.orderId];
@@ -83,7 +83,7 @@ namespace ZalvaNor.Game
             // walking.
             if (m_moveSpeed.sqrMagnitude < 0.01f)
             {
-                m_npc.FaceNPC(ro.ShopKeeper);
+                m_npc.FaceNPC(m_npcModule.ShopKeeper);
                 m_npc.anim.Play("idle");
             }
             else
@@ -138,7 +138,7 @@ namespace ZalvaNor.Game
                 {
                     var cfg = Singleton<MetaDataManager>.instance.State_Map[m_nextStateID];
                     npcSM.SwitchState(m_nextStateID,
-                        ro.GetNPCLeavePos(m_npc.transform.position), 
+                        m_npcModule.GetNPCLeavePos(m_npc.transform.position), 
                         cfg.Param1[0], m_npcOrder.QuitChat, cfg.Param2[0]);
                 }
                 else
@@ -149,7 +149,7 @@ namespace ZalvaNor.Game
                 // Auto exit means the customer left unserved; reports go out by NPC kind, with
                 // order type 3 reported as angry.
                 if (m_npc is RichManNPC)
-                    BIHelper.instance.SpecialNPCReport(m_npc, false, 0, ro.GetTodaySpecialNPCCount(m_npcOrder.Type));
+                    BIHelper.instance.SpecialNPCReport(m_npc, false, 0, m_npcModule.GetTodaySpecialNPCCount(m_npcOrder.Type));
                 
                 if (m_npc is PurchaseNPC)
                 {
@@ -177,10 +177,10 @@ namespace ZalvaNor.Game
             if (!m_bBeginBubbleChat && !m_bShowNPCGameIcon && m_bubbleChatID > 0 && m_beginBubbleChatTime >= 0
                 && m_stateTimer >= m_beginBubbleChatTime)
             {
-                if (ro.IsRichManPurchasing())
+                if (m_npcModule.IsRichManPurchasing())
                     return;
                 m_bBeginBubbleChat = true;
-                ro.ShowNPCBubbleDialog(m_npc, m_bubbleChatID);
+                m_npcModule.ShowNPCBubbleDialog(m_npc, m_bubbleChatID);
                 if (!m_bSetBubbleChat)
                     MonoSingleton<BubbleChatChecker>.Instance.ResetCD(0);
             }
@@ -202,7 +202,7 @@ namespace ZalvaNor.Game
                 else
                 {
                     m_npc.anim.Play("idle");
-                    m_npc.FaceNPC(ro.ShopKeeper);
+                    m_npc.FaceNPC(m_npcModule.ShopKeeper);
                     // A zero speed marks the NPC as standing, which OnPop checks.
                     m_moveSpeed = Vector2.zero;
                     return;
@@ -216,7 +216,7 @@ namespace ZalvaNor.Game
         {
             if (m_bShowNPCGameIcon || m_npcGameType == 0)
                 return;
-            if (ro.IsRichManPurchasing())
+            if (m_npcModule.IsRichManPurchasing())
                 return;
             // A bubble that has started holds back the icon until a chat end message naming this
             // NPC arrives.
@@ -391,7 +391,7 @@ namespace ZalvaNor.Game
             if (m_moveSpeed.sqrMagnitude < 0.01f)
             {
                 m_npc.anim.Play("idle");
-                m_npc.FaceNPC(ro.ShopKeeper);
+                m_npc.FaceNPC(m_npcModule.ShopKeeper);
             }
             else
             {
@@ -459,7 +459,7 @@ namespace ZalvaNor.Game
             if (m_npcGameType == 0)
                 return;
             
-            stateMachine.SwitchState(ro.GetNPCGameStateName(m_npcGameType));
+            stateMachine.SwitchState(m_npcModule.GetNPCGameStateName(m_npcGameType));
         }
 
         private void OnRichManBeginPurchase()

@@ -29,16 +29,16 @@ namespace ZalvaNor.Game
         
         protected override void InitNpcBehaviour()
         {
-            var ro = Game.Instance.GetModule<NPCModule>();
+            var npcModule = Game.Instance.GetModule<NPCModule>();
             this.stateMachine = new NPCStateMachine(this);
             // The patrol state ID is the first one of type 5; the leave state uses the order's
             // type 2 state.
-            var patrolStateID = ro.GetFirstStateIDByType(5);
+            var patrolStateID = npcModule.GetFirstStateIDByType(5);
             this.stateMachine.RegisterState("GoosePatrolState", new GoosePatrolState(), patrolStateID);
             this.stateMachine.RegisterState("Pause", new NPCPauseState());
             // Registered under the name ParamLeaveState because GooseNet switches to that name.
             this.stateMachine.RegisterState("ParamLeaveState", new GooseLeaveState(), 
-                ro.GetNPCStateIdByType(orderId, 2));
+                npcModule.GetNPCStateIdByType(orderId, 2));
         }
 
         protected override void BeginNpcBehaviour()

@@ -40,7 +40,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            m_npc.transform.localPosition = ro.GetRandomNPCBornPos(false);
+            m_npc.transform.localPosition = m_npcModule.GetRandomNPCBornPos(false);
             MoveToNextPoint();
             m_goose.onNPCClick += OnGooseClick;
         }
@@ -87,7 +87,7 @@ namespace ZalvaNor.Game
         {
             m_restTimer = -1;
             // A random point inside the area the customers walk in.
-            InitMoveParam(ro.GetRandomNPCBornPos(true), m_speedFactor);
+            InitMoveParam(m_npcModule.GetRandomNPCBornPos(true), m_speedFactor);
             PlayMoveAnim();
             m_npc.AdjustWalkAnimSpeed(m_moveSpeed.magnitude);
         }

@@ -10,7 +10,7 @@ namespace ZalvaNor.Game
         protected Vector2 m_moveSpeed = Vector2.zero;
         protected Vector2 m_moveDestPos = Vector2.zero;
         protected float m_moveNeedTime;
-        protected NPCModule ro;
+        protected NPCModule m_npcModule;
         protected bool m_bPauseMove = false;
         protected bool m_bParamInted = false;
 
@@ -18,7 +18,7 @@ namespace ZalvaNor.Game
         {
             base.OnCreate(args);
             m_bParamInted = false;
-            ro = Game.Instance.GetModule<NPCModule>();
+            m_npcModule = Game.Instance.GetModule<NPCModule>();
         }
 
         public override void OnEnter(State previous, params object[] args)

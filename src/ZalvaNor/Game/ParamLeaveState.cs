@@ -71,11 +71,11 @@ namespace ZalvaNor.Game
             {
                 // The bubble waits while a rich man is purchasing; the check runs again each
                 // frame.
-                if (ro.IsRichManPurchasing())
+                if (m_npcModule.IsRichManPurchasing())
                     return;
 
                 m_bBeginBubbleChat = true;
-                ro.ShowNPCBubbleDialog(m_npc, m_bubbleChatID);
+                m_npcModule.ShowNPCBubbleDialog(m_npc, m_bubbleChatID);
                 if (!m_bSetBubbleChat)
                     MonoSingleton<BubbleChatChecker>.Instance.ResetCD(0);
             }
@@ -83,7 +83,7 @@ namespace ZalvaNor.Game
 
         protected override void OnReachDest()
         {
-            ro.RemoveNPC(m_npc, NPCRemoveReason.LeaveScene);
+            m_npcModule.RemoveNPC(m_npc, NPCRemoveReason.LeaveScene);
         }
     }
 }

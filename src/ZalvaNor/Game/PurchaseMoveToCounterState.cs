@@ -19,7 +19,7 @@ namespace ZalvaNor.Game
         public override void OnEnter(State previous, params object[] args)
         {
             // Reserves the counter slot index that checkout later matches taps against.
-            var destPos = ro.GetPurchaseNPCPos(out m_npcData.TargetCounterPosIndex);
+            var destPos = m_npcModule.GetPurchaseNPCPos(out m_npcData.TargetCounterPosIndex);
 
             m_bWaitingRichMan = false;
             InitMoveParam(destPos, m_stateCfg.Param1[0]);

@@ -20,7 +20,7 @@ namespace ZalvaNor.Game
 
 		public override void OnEnter(State previous, params object[] args)
 		{
-			var destPos = ro.GetPurchaseNPCPos(out m_npcData.TargetCounterPosIndex);
+			var destPos = m_npcModule.GetPurchaseNPCPos(out m_npcData.TargetCounterPosIndex);
 
 			InitMoveParam(destPos, m_stateCfg.Param1[0]);
 			m_npc.anim.Play("walk");
