@@ -350,10 +350,10 @@ namespace ZalvaNor.Game
             // Viewport (0,0) is the camera's lower-left corner. The area is symmetric around x = 0
             // and runs from that edge up to the bottom of the counter. With a corner at (-5,-8)
             // and the desk bottom at -3, the rect is x -5, y -8, width 10, height 5.
-            Vector2 rightTopPoint = Game.Instance.MainCamera.ViewportToWorldPoint(new Vector2(0, 0));
-            float halfWidth = Mathf.Abs(rightTopPoint.x);
-            float yOffset = Mathf.Abs(rightTopPoint.y - deskY);
-            m_npcMoveArea.Set(-halfWidth, rightTopPoint.y, halfWidth * 2, yOffset);
+            Vector2 leftBottomPoint = Game.Instance.MainCamera.ViewportToWorldPoint(new Vector2(0, 0));
+            float halfWidth = Mathf.Abs(leftBottomPoint.x);
+            float yOffset = Mathf.Abs(leftBottomPoint.y - deskY);
+            m_npcMoveArea.Set(-halfWidth, leftBottomPoint.y, halfWidth * 2, yOffset);
         }
 
         public static Vector3 ParseNPCRealPos(Vector2 pos)
