@@ -272,20 +272,20 @@ namespace ZalvaNor.Game
             ZBS.PPE.SetInt("MerchandiseModule_BuyPass", _preBuyPass, false);
         }
 
-        private void AddToBalance(Item decoration)
+        private void AddToBalance(Item itemCfg)
         {
             BalanceModule balanceModule = Game.Instance.GetModule<BalanceModule>();
-            if (decoration.Clout > 0)
+            if (itemCfg.Clout > 0)
             {
-                balanceModule.AddCurrency(BalanceModule.ECurrencyType.eCT_Dentiment, decoration.Clout, false, false, 0f, 0f, null, "", "");
+                balanceModule.AddCurrency(BalanceModule.ECurrencyType.eCT_Dentiment, itemCfg.Clout, false, false, 0f, 0f, null, "", "");
             }
-            if (decoration.OffLineAdd > 0)
+            if (itemCfg.OffLineAdd > 0)
             {
-                balanceModule.AddCurrency(BalanceModule.ECurrencyType.eCT_OfflineEff, decoration.OffLineAdd, true, false, 0f, 0f, null, "", "");
+                balanceModule.AddCurrency(BalanceModule.ECurrencyType.eCT_OfflineEff, itemCfg.OffLineAdd, true, false, 0f, 0f, null, "", "");
             }
-            if (decoration.OffLineMax > 0)
+            if (itemCfg.OffLineMax > 0)
             {
-                balanceModule.AddCurrency(BalanceModule.ECurrencyType.eCT_OfflineUpperLimit, decoration.OffLineMax, true, false, 0f, 0f, null, "", "");
+                balanceModule.AddCurrency(BalanceModule.ECurrencyType.eCT_OfflineUpperLimit, itemCfg.OffLineMax, true, false, 0f, 0f, null, "", "");
             }
         }
 
