@@ -485,7 +485,7 @@ namespace ZalvaNor.Game
             }
 
             int waitingCount = npcModule.GetWaitingNPCCount();
-            int ioncecon1 = OConstTable.GetConst("WaitIconNum", 0);
+            int waitIconNum = OConstTable.GetConst("WaitIconNum", 0);
             if (waitingCount == 0)
             {
                 waitingQueue.SetActive(false);
@@ -495,8 +495,8 @@ namespace ZalvaNor.Game
             {
                 waitingQueue.SetActive(true);
                 // At or below WaitIconNum the small-queue icon shows, above it the large one.
-                lessIcon.SetActive(waitingCount <= ioncecon1);
-                moreIcon.SetActive(waitingCount > ioncecon1);
+                lessIcon.SetActive(waitingCount <= waitIconNum);
+                moreIcon.SetActive(waitingCount > waitIconNum);
             }
 
             waitingQueueCountText.text = $"X {waitingCount}";
