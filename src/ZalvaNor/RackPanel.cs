@@ -48,10 +48,9 @@ namespace ZalvaNor
             public void InitView()
             {
                 //根据UserData更新界面
-                int temp = uiWindow.GetUserData("_").userID;
                 // The "_" user data's userID picks the starting tab: 0 is furniture, 1 is
                 // merchandise.
-                SelectGroupOne(temp);
+                SelectGroupOne(uiWindow.GetUserData("_").userID);
             }
 
             protected override void OnViewClose()

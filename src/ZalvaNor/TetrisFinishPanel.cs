@@ -59,13 +59,12 @@ namespace ZalvaNor
                 Game.Instance.GetModule<BalanceModule>().AddCurrency(BalanceModule.ECurrencyType.eCT_Gold, addValue, true, true, 
                     screentPoint.x, screentPoint.y, null, "俄罗斯方块", "0");
 
-                var onClick = this.uiWindow.GetUserData("_").userObject;
-                System.Action fun = onClick as System.Action;
-                if (fun != null)
+                System.Action onClick = this.uiWindow.GetUserData("_").userObject as System.Action;
+                if (onClick != null)
                 {
                     // The caller's callback runs before the panel closes and the game is torn
                     // down.
-                    fun();
+                    onClick();
                 }
                 OhayooUGUI.ClosePanelUIWindow("TetrisFinishPanel");
                 //干掉小游戏获取金币

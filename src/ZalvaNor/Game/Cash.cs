@@ -50,11 +50,9 @@ namespace ZalvaNor.Game
             if (Game.Instance.GetModule<TutorialModle>().CurrentTutorial == "tutorial_BuyItem")
             {
                 base.OnClick(pos);
-                var mainCamera = Game.Instance.MainCamera;
-                var screenPos = pos;
                 // Collects this single cash object, flying from the tap's screen position.
                 Game.Instance.GetModule<BalanceModule>()
-                    .CollectCashObject(new System.Collections.Generic.List<Cash>() { this }, true, screenPos.x, screenPos.y);
+                    .CollectCashObject(new System.Collections.Generic.List<Cash>() { this }, true, pos.x, pos.y);
             }
         }
     }

@@ -448,7 +448,6 @@ namespace ZalvaNor.Game
                     {
                         if (ifGuidedShowMaxTime > ifGuidedShowCurrTime)
                         {
-                            var mainBtnItem = Game.Instance.GetModule<NPCModule>();
                             if (npcModule.GetWaitingNPCCount() + npcModule.GetSceneNPCCount() < ifGuidedCondition)
                             {
                                 ShowHandle();

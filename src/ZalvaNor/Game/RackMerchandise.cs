@@ -83,8 +83,7 @@ namespace ZalvaNor.Game
                 // Scales to 115% and back, one second each way, looping forever until turned off.
                 m_highLightSequence = DOTween.Sequence();
                 m_sr.transform.localScale = m_origScale;
-                var scale1 = m_origScale * 1.15f;
-                m_highLightSequence.Append(m_sr.transform.DOScale(scale1, 1));
+                m_highLightSequence.Append(m_sr.transform.DOScale(m_origScale * 1.15f, 1));
                 m_highLightSequence.Append(m_sr.transform.DOScale(m_origScale, 1));
                 m_highLightSequence.SetLoops(-1);
                 m_highLightSequence.Play();
