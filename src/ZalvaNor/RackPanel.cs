@@ -256,16 +256,16 @@ namespace ZalvaNor
                         PreCreateCells();
 
                         RectTransform rect = null;
-                        int temp = -1;
+                        int selectId = -1;
                         if (uiWindow.GetUserData("ItemSelectItem") != null)
                         {
-                            temp = uiWindow.GetUserData("ItemSelectItem").userID;
+                            selectId = uiWindow.GetUserData("ItemSelectItem").userID;
                             // Consumed so a later tab switch scrolls to the first locked item
                             // instead.
                             uiWindow.RemoveUserData("ItemSelectItem");
                         }
 
-                        rect = UpdateMerchandiseList(temp);
+                        rect = UpdateMerchandiseList(selectId);
       
                         SelectItem(rect);
                         break;

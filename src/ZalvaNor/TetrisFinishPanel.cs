@@ -54,10 +54,10 @@ namespace ZalvaNor
             {
                 // The screen point of the reward text is passed to AddCurrency, which the
                 // flying-gold effect starts from.
-                Vector2 screentPoint = RectTransformUtility.WorldToScreenPoint(this.uiWindow.canvas.worldCamera, rewardCountText.transform.position);
+                Vector2 screenPoint = RectTransformUtility.WorldToScreenPoint(this.uiWindow.canvas.worldCamera, rewardCountText.transform.position);
                 //给钱
                 Game.Instance.GetModule<BalanceModule>().AddCurrency(BalanceModule.ECurrencyType.eCT_Gold, addValue, true, true, 
-                    screentPoint.x, screentPoint.y, null, "俄罗斯方块", "0");
+                    screenPoint.x, screenPoint.y, null, "俄罗斯方块", "0");
 
                 System.Action onClick = this.uiWindow.GetUserData("_").userObject as System.Action;
                 if (onClick != null)

@@ -110,18 +110,18 @@ namespace ZalvaNor
             private void UpdateCountDown()
             {
                 int nLeftCnt = ZBS.PPE.GetInt("LittleGameTimes", 0);
-                int num = OConstTable.GetConst("ELSPlayTimeMax");
-                if (nLeftCnt >= num)
+                int max = OConstTable.GetConst("ELSPlayTimeMax");
+                if (nLeftCnt >= max)
                 {
                     this.countdown.SetActive(false);
                     return;
                 }
-                int TotalTimeStamp = OConstTable.GetConst("ELSAddTime");
+                int addTime = OConstTable.GetConst("ELSAddTime");
 
                 // Remaining seconds = start stamp + ELSAddTime − now, floored at 0. E.g. stamp
                 // 1000, add 300, now 1100 gives 200 s, shown as "3分20秒后+1". Whole hours drop out
                 // because only Minutes is shown.
-                var diff = ZBS.PPE.GetLong("LittleGameTimeStamp", 0L) + TotalTimeStamp - GameTimeUtil.GetUnixTime();
+                var diff = ZBS.PPE.GetLong("LittleGameTimeStamp", 0L) + addTime - GameTimeUtil.GetUnixTime();
                 if(diff < 0)
                 {
                     diff = 0;
