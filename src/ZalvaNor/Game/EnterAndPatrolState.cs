@@ -153,7 +153,7 @@ namespace ZalvaNor.Game
                 
                 if (m_npc is PurchaseNPC)
                 {
-                    if (m_npcOrder.Type == 3)
+                    if (m_npcOrder.Type == (int)ConstDefine.OrderType.ANGRY_NPC)
                     {
                         BIHelper.instance.AngryNPCReport(m_npc);
                     }

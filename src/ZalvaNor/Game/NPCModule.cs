@@ -221,7 +221,7 @@ namespace ZalvaNor.Game
         private SpecialNPCInfo m_specialNPCInfo;
 
         private List<KeyValuePair<int, int>> m_specialNPCCache = new List<KeyValuePair<int, int>>();
-        private HashSet<int> m_specialNPCOrderType = new HashSet<int> { 5, 6, 7 };
+        private HashSet<int> m_specialNPCOrderType = new HashSet<int> { (int)ConstDefine.OrderType.BUY_GOOSE, (int)ConstDefine.OrderType.RICH_MAN, (int)ConstDefine.OrderType.TETRIS };
         #endregion
 
         #region 只和客服聊天的NPC

@@ -132,7 +132,7 @@ namespace ZalvaNor.Game
                         {
                             // Order type 3 leaves without being recorded as served and without
                             // chat or over-chat text.
-                            if (m_npcOrder.Type == 3)
+                            if (m_npcOrder.Type == (int)ConstDefine.OrderType.ANGRY_NPC)
                             {
                                 stateMachine.SwitchState(
                                 "ParamLeaveState",
