@@ -269,7 +269,7 @@ namespace ZalvaNor.Game
                                 var decoration = decorationsModule.GetSceneDecoration(_decoration.Id);
                                 if (decoration)
                                 {
-                                    Vector2 sPos = (Vector2)Game.Instance.MainCamera.WorldToScreenPoint(decoration.gameObject.transform.position);
+                                    Vector2 sPos = Game.Instance.MainCamera.WorldToScreenPoint(decoration.gameObject.transform.position);
                                     AddToClout(_decoration.Clout, sPos);
                                 }
                             }
