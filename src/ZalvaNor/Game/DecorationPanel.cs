@@ -36,7 +36,7 @@ namespace ZalvaNor.Game
                 //redraw frame
                 (locationScrollRect.worldMap.content.transform as RectTransform).ForceUpdateRectTransforms();
                 Vector2 p = locationScrollRect.CenterPoint(targetRectTransform);
-                Debug.Log(("DecorationPanel" + p.x) + " , " + p.y);
+                Debug.Log("DecorationPanel" + p.x + " , " + p.y);
                 locationScrollRect.SetRectToPos(p);
             });
         }
@@ -86,7 +86,7 @@ namespace ZalvaNor.Game
                     // The first matching group wins; the lookup assumes every listed type has an
                     // entry in decorationDataMapByType.
                     if (selectId != -1 && targetRectTransform == null &&
-                        module.decorationDataMapByType[type].TryGetValue(selectId, out var tryGetValue))
+                        module.decorationDataMapByType[type].TryGetValue(selectId, out _))
                     {
                         targetRectTransform = group.transform as RectTransform;
                     }
