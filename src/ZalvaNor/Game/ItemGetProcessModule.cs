@@ -37,7 +37,7 @@ namespace ZalvaNor.Game
         {
             base.Init();
 
-            Messenger.AddListener<int>("MN_Decoration_Buy", OnBuyDecoation);
+            Messenger.AddListener<int>("MN_Decoration_Buy", OnBuyDecoration);
             Messenger.AddListener<int>("MN_Merchandise_ItemBuy", OnBuyMerchandise);
             Messenger.AddListener("MN_ShopKeeperSeated", OnShopKeeperSeated);
         }
@@ -80,7 +80,7 @@ namespace ZalvaNor.Game
         /// 购买装饰品使用
         /// </summary>
         /// <param name="id"></param>
-        private void OnBuyDecoation(int id)
+        private void OnBuyDecoration(int id)
         {
             Clear();
             itemEnum = ItemEnum.Decoration;
@@ -88,7 +88,7 @@ namespace ZalvaNor.Game
             _decoration = Singleton<MetaDataManager>.instance.Decoration_Map[itemId];
 
             AddCommonStart();
-            AddProcessByDecoation();
+            AddProcessByDecoration();
             AddCommonEnd();
 
             _currentProcessId = 0;
@@ -159,9 +159,9 @@ namespace ZalvaNor.Game
         }
 
         /// <summary>
-        /// 根据Decoation配置添加流程
+        /// 根据Decoration配置添加流程
         /// </summary>
-        private void AddProcessByDecoation()
+        private void AddProcessByDecoration()
         {
             if (_decoration == null)
             {
@@ -177,7 +177,7 @@ namespace ZalvaNor.Game
                 {
                     action = () =>
                     {
-                        #region Decoation上货
+                        #region Decoration上货
                         NPCModule npcModule = Game.Instance.GetModule<NPCModule>();
                         npcModule.ShopKeeper.PlayBuyDecorationAnim(_decoration.Id);
                         #endregion
@@ -191,7 +191,7 @@ namespace ZalvaNor.Game
                 {
                     action = () =>
                     {
-                        #region Decoation解锁
+                        #region Decoration解锁
                         DecorationsModule decorationsModule = Game.Instance.GetModule<DecorationsModule>();
                         // The display step moves on 2 s after the buy animation, and only when the
                         // scene object exists; otherwise the sequence stalls here.
