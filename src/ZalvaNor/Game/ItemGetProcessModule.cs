@@ -371,10 +371,10 @@ namespace ZalvaNor.Game
                         MerchandiseModule merchandiseModule = Game.Instance.GetModule<MerchandiseModule>();
                         if (merchandiseModule != null)
                         {
-                            var merchadise = merchandiseModule.GetMerchandiseInst(_item.Id);
-                            if(merchadise)
+                            var merchandise = merchandiseModule.GetMerchandiseInst(_item.Id);
+                            if(merchandise)
                             {
-                                Vector2 sPos = Game.Instance.MainCamera.WorldToScreenPoint(merchadise.gameObject.transform.position);
+                                Vector2 sPos = Game.Instance.MainCamera.WorldToScreenPoint(merchandise.gameObject.transform.position);
                                 AddToClout(_item.Clout, sPos);
                             }
                         }
@@ -442,19 +442,19 @@ namespace ZalvaNor.Game
                     var currentAction = _nextProcessId;
                     if (_processList[currentAction] == null)
                     {
-                        var has = false;
+                        var found = false;
                         for (int i = currentAction; i < _processList.Count; i++)
                         {
                             var item = _processList[i];
                             if (item != null)
                             {
                                 currentAction = i;
-                                has = true;
+                                found = true;
                                 break;
                             }
                         }
 
-                        if (!has)
+                        if (!found)
                         {
                             _nextProcessId = -1;
                             MoveNext();
