@@ -45,7 +45,7 @@ namespace ZalvaNor.Game
                         list.Add(decoration);
                     }
                     decoration.gameObject.SetActive(true);
-                    decoration.Inite(item.Value);
+                    decoration.Init(item.Value);
                     decoration.name = i + "_" + item.Key;
                     if(selectId != -1 && itemId == selectId)
                     {

@@ -38,7 +38,7 @@ namespace ZalvaNor.Game
         /// Stores the id first because SetStateItem and OnSelectItem look the data up again by id
         /// rather than keeping the passed object.
         /// </summary>
-        public void Inite(DecorationData decorationData)
+        public void Init(DecorationData decorationData)
         {
             id = decorationData.id;
             DecorationsModule module = Game.Instance.GetModule<DecorationsModule>();
