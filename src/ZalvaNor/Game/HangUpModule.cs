@@ -98,11 +98,11 @@ namespace ZalvaNor.Game
         /// <returns></returns>
         public bool CheckOfflineValue()
         {
-            var p = Game.Instance.GetModule<BalanceModule>();
-            if (p != null)
+            var balanceModule = Game.Instance.GetModule<BalanceModule>();
+            if (balanceModule != null)
             {               //离线收益与离线记账本
                 int offlineAdd = OConstTable.GetConst("OffLineBaseMax");
-                int offlineUpper = p.GetCurrency(BalanceModule.ECurrencyType.eCT_OfflineUpperLimit) + offlineAdd;
+                int offlineUpper = balanceModule.GetCurrency(BalanceModule.ECurrencyType.eCT_OfflineUpperLimit) + offlineAdd;
                 // The cap is the offline upper limit plus "OffLineBaseMax". For example, a cap of
                 // 1000 with a percentage of 0.05 shows the UI at 50 coins.
                 if (GetHangUpCount() >= offlineUpper * _percentage)        
@@ -127,19 +127,19 @@ namespace ZalvaNor.Game
                 // DateTime.MinValue means no time was ever saved, so the count is 0.
                 if (_lastTime != DateTime.MinValue)
                 {
-                    int outTime = _FirstTimeGlob;
+                    int count = _FirstTimeGlob;
                     var span = GameTimeUtil.GetCurrentDateTime() - _lastTime;
                     if ((int)span.TotalSeconds > 0)
                     {
                         //间隔时间
                         float t = (int)(span.TotalSeconds / outTimeConst) * outTimeConst / 60f;
                         //收益
-                        outTime += (int)(EveryMinutes() * t);
+                        count += (int)(EveryMinutes() * t);
                     }
 
                     // The starting coins count toward the cap too.
-                    outTime = outTime > offlineUpper ? offlineUpper : outTime;
-                    return outTime;
+                    count = count > offlineUpper ? offlineUpper : count;
+                    return count;
                 }
             }
             return 0;
