@@ -20,7 +20,7 @@ namespace ZalvaNor.Game
         public bool ShowUI => _showUI;
 
         private int _preCount;
-        private int _FirstTimeGlob;             //金币数值
+        private int _firstTimeGold;             //金币数值
 
         public override void Init()
         {
@@ -33,7 +33,7 @@ namespace ZalvaNor.Game
             _lastTime = ZBS.PPE.GetDateTime(nameof(HangUpModule) + "_LastTime");
             // This holds the starting coins credited once on unlock, and it is reset to 0 after
             // each payout.
-            _FirstTimeGlob = ZBS.PPE.GetInt(nameof(HangUpModule) + "_FirstTime");
+            _firstTimeGold = ZBS.PPE.GetInt(nameof(HangUpModule) + "_FirstTime");
             _percentage = OConstTable.GetFloatConst("OffLineShowPer");
         }
 
@@ -78,7 +78,7 @@ namespace ZalvaNor.Game
                     _openHangUp = true;
                     _lastTime = GameTimeUtil.GetCurrentDateTime();
                     // Only a live purchase grants the "OffLinePreReward" starting coins.
-                    _FirstTimeGlob = OConstTable.GetConst("OffLinePreReward");
+                    _firstTimeGold = OConstTable.GetConst("OffLinePreReward");
                     SaveData();
                     debug.Log(" [OnBuyDecoration] 开始记账");
                 }
@@ -89,7 +89,7 @@ namespace ZalvaNor.Game
         {
             ZBS.PPE.SetBool(nameof(HangUpModule) + "_Open", _openHangUp);
             ZBS.PPE.SetDateTime(nameof(HangUpModule) + "_LastTime", _lastTime);
-            ZBS.PPE.SetInt(nameof(HangUpModule) + "_FirstTime", _FirstTimeGlob);
+            ZBS.PPE.SetInt(nameof(HangUpModule) + "_FirstTime", _firstTimeGold);
         }
 
         /// <summary>
@@ -127,7 +127,7 @@ namespace ZalvaNor.Game
                 // DateTime.MinValue means no time was ever saved, so the count is 0.
                 if (_lastTime != DateTime.MinValue)
                 {
-                    int count = _FirstTimeGlob;
+                    int count = _firstTimeGold;
                     var span = GameTimeUtil.GetCurrentDateTime() - _lastTime;
                     if ((int)span.TotalSeconds > 0)
                     {
@@ -161,12 +161,12 @@ namespace ZalvaNor.Game
         /// </summary>
         public void GetReward(Vector2 screenPos)
         {
-            // The count must be read before _lastTime and _FirstTimeGlob are reset.
+            // The count must be read before _lastTime and _firstTimeGold are reset.
             Game.Instance.GetModule<BalanceModule>().AddCurrency(BalanceModule.ECurrencyType.eCT_Gold, GetHangUpCount(), true, true, screenPos.x, screenPos.y, null, "记账本奖励", "1");
             _openHangUp = true;
             _lastTime = GameTimeUtil.GetCurrentDateTime();
             _showUI = false;
-            _FirstTimeGlob = 0;
+            _firstTimeGold = 0;
             Messenger.Broadcast("MN_ShowHangUpUI", false);
             SaveData();
         }
@@ -183,7 +183,7 @@ namespace ZalvaNor.Game
             _openHangUp = true;
             _lastTime = GameTimeUtil.GetCurrentDateTime();
             _showUI = false;
-            _FirstTimeGlob = 0;
+            _firstTimeGold = 0;
             Messenger.Broadcast("MN_ShowHangUpUI", false);
             SaveData();
         }
