@@ -111,12 +111,12 @@ namespace ZalvaNor.Game
                 return;
             }
 
-            foreach (var npc in this.m_allNpc)
+            foreach (var npcUid in this.m_allNpc)
             {
                 // Every uid in the group is looked up each time; the speaker plays talk and the
                 // rest play idle.
-                var npcInstance = this.m_npcModule.GetNPCByUID(npc);
-                if (uid == npc)
+                var npcInstance = this.m_npcModule.GetNPCByUID(npcUid);
+                if (uid == npcUid)
                 {
                     npcInstance.anim.Play("talk");
                 }
