@@ -184,15 +184,15 @@ namespace ZalvaNor.Game
                         buyText.text = colorAndName;
                         // The cost is passed negated as the change to gold; the returned Value is
                         // shown as the shortfall text when Key is false.
-                        var dic2 = Game.Instance.GetModule<BalanceModule>().CheckCurrency(ECurrencyType.eCT_Gold, -cfgData.UnlockNum);
-                        if (dic2.Key)
+                        var result = Game.Instance.GetModule<BalanceModule>().CheckCurrency(ECurrencyType.eCT_Gold, -cfgData.UnlockNum);
+                        if (result.Key)
                         {
                             differenceBuyText.gameObject.SetActive(false);
                         }
                         else
                         {
                             differenceBuyText.gameObject.SetActive(true);
-                            differenceBuyText.text = OStringTable.GetString(StringKey.TID_MONEY_NOT_ENOUGH, dic2.Value.ToString());
+                            differenceBuyText.text = OStringTable.GetString(StringKey.TID_MONEY_NOT_ENOUGH, result.Value.ToString());
                         }
 
                         break;

@@ -134,10 +134,10 @@ namespace ZalvaNor.Game
             // module.
             if (cfgData.PreDecID > 0)
             {
-                DecorationsModule module1 = Game.Instance.GetModule<DecorationsModule>();
+                DecorationsModule decorationsModule = Game.Instance.GetModule<DecorationsModule>();
                 attribute = GetTextInLine(rectParent);
-                var CheckPrevious = module1.CheckIdBuy(cfgData.PreDecID);
-                var preDecorationConfig = module1.GetDecorationFromConfigById(cfgData.PreDecID);
+                var CheckPrevious = decorationsModule.CheckIdBuy(cfgData.PreDecID);
+                var preDecorationConfig = decorationsModule.GetDecorationFromConfigById(cfgData.PreDecID);
                 colorAndName = OStringTable.GetString(StringKey.TID_PRE_DECORATION_ID, preDecorationConfig.Name);
                 if (CheckPrevious)
                 {
@@ -228,11 +228,11 @@ namespace ZalvaNor.Game
         {
 
             BalanceModule balanceModule = Game.Instance.GetModule<BalanceModule>();
-            DecorationsModule module1 = Game.Instance.GetModule<DecorationsModule>();
+            DecorationsModule decorationsModule = Game.Instance.GetModule<DecorationsModule>();
 
-            if (cfgData.PreDecID > 0 && !module1.CheckIdBuy(this.cfgData.PreDecID))
+            if (cfgData.PreDecID > 0 && !decorationsModule.CheckIdBuy(this.cfgData.PreDecID))
             {
-                var pre=module1.GetDecorationFromConfigById(this.cfgData.PreDecID);
+                var pre=decorationsModule.GetDecorationFromConfigById(this.cfgData.PreDecID);
                 if (pre!=null)
                 {
                     // The redirect plays the success sound, not the fail one.
