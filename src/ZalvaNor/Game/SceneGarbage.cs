@@ -64,10 +64,10 @@ namespace ZalvaNor.Game
         {
             base.OnClick(pos);
 
-            var worldPos = Game.Instance.MainCamera.WorldToScreenPoint(transform.position);
+            var screenPos = Game.Instance.MainCamera.WorldToScreenPoint(transform.position);
             var garbageModule = Game.Instance.GetModule<GarbageModule>();
 
-            garbageModule.CollectGarbage(this, true, worldPos.x, worldPos.y);
+            garbageModule.CollectGarbage(this, true, screenPos.x, screenPos.y);
         }
     }
 }
