@@ -45,8 +45,8 @@ namespace ZalvaNor.Game
         private int attrackNPCProgress;
         private int inviteNPCCD;
         private int maxQueueCount;
-        string itemShow = "tutorial_Drainage1";
-        string itemShow2 = "tutorial_Drainage2";
+        string forGuestTutorial = "tutorial_Drainage1";
+        string leafletsTutorial = "tutorial_Drainage2";
         #endregion
 
         #region 页面动态元素必要参数
@@ -144,21 +144,21 @@ namespace ZalvaNor.Game
 
             //  新手引导相关
             Messenger.AddListener<string>(MessageName.MN_TUTORIAL_END, OnTutorialFinish);
-            CheckTutorial(itemShow);
-            CheckTutorial(itemShow2);
+            CheckTutorial(forGuestTutorial);
+            CheckTutorial(leafletsTutorial);
         }
 
-        private void OnTutorialFinish(string arg1) {
-            CheckTutorial(arg1);
+        private void OnTutorialFinish(string tutorialId) {
+            CheckTutorial(tutorialId);
         }
 
-        private void CheckTutorial(string arg1) {
+        private void CheckTutorial(string tutorialId) {
             TutorialModle tutorialModle = Game.Instance.GetModule<TutorialModle>();
-            if (arg1 == itemShow) {
-                ForGuestBtn.SetActive(tutorialModle.tutorialData.IsFinished(arg1));
+            if (tutorialId == forGuestTutorial) {
+                ForGuestBtn.SetActive(tutorialModle.tutorialData.IsFinished(tutorialId));
             }
-            else if (arg1 == itemShow2) {
-                LeafletsBtn.SetActive(tutorialModle.tutorialData.IsFinished(arg1));
+            else if (tutorialId == leafletsTutorial) {
+                LeafletsBtn.SetActive(tutorialModle.tutorialData.IsFinished(tutorialId));
             }
         }
 
