@@ -498,13 +498,13 @@ namespace ZalvaNor.Game
             {
                 return -1;
             }
-            MerchandiseModule moduel = Game.Instance.GetModule<MerchandiseModule>();
+            MerchandiseModule merchandiseModule = Game.Instance.GetModule<MerchandiseModule>();
             NPCConfig cfg = Singleton<MetaDataManager>.instance.NPCConfig_Map[npcID];
 
             // Each BuyList is [item ID, weight]. The item is added weight times, and only if the
             // player has bought it. With weights 3 and 1 the first item is picked 75% of the time.
             // No bought item gives -1.
-            if (cfg.BuyList1.Count >= 2 && moduel.IsItemBuy(cfg.BuyList1[0]))
+            if (cfg.BuyList1.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList1[0]))
             {
                 for (int i = 0; i < cfg.BuyList1[1]; ++i)
                 {
@@ -512,7 +512,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList2.Count >= 2 && moduel.IsItemBuy(cfg.BuyList2[0]))
+            if (cfg.BuyList2.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList2[0]))
             {
                 for (int i = 0; i < cfg.BuyList2[1]; ++i)
                 {
@@ -520,7 +520,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList3.Count >= 2 && moduel.IsItemBuy(cfg.BuyList3[0]))
+            if (cfg.BuyList3.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList3[0]))
             {
                 for (int i = 0; i < cfg.BuyList3[1]; ++i)
                 {
@@ -528,7 +528,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList4.Count >= 2 && moduel.IsItemBuy(cfg.BuyList4[0]))
+            if (cfg.BuyList4.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList4[0]))
             {
                 for (int i = 0; i < cfg.BuyList4[1]; ++i)
                 {
@@ -536,7 +536,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList5.Count >= 2 && moduel.IsItemBuy(cfg.BuyList5[0]))
+            if (cfg.BuyList5.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList5[0]))
             {
                 for (int i = 0; i < cfg.BuyList5[1]; ++i)
                 {
@@ -544,7 +544,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList6.Count >= 2 && moduel.IsItemBuy(cfg.BuyList6[0]))
+            if (cfg.BuyList6.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList6[0]))
             {
                 for (int i = 0; i < cfg.BuyList6[1]; ++i)
                 {
@@ -552,7 +552,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList7.Count >= 2 && moduel.IsItemBuy(cfg.BuyList7[0]))
+            if (cfg.BuyList7.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList7[0]))
             {
                 for (int i = 0; i < cfg.BuyList7[1]; ++i)
                 {
@@ -560,7 +560,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList8.Count >= 2 && moduel.IsItemBuy(cfg.BuyList8[0]))
+            if (cfg.BuyList8.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList8[0]))
             {
                 for (int i = 0; i < cfg.BuyList8[1]; ++i)
                 {
@@ -568,7 +568,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList9.Count >= 2 && moduel.IsItemBuy(cfg.BuyList9[0]))
+            if (cfg.BuyList9.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList9[0]))
             {
                 for (int i = 0; i < cfg.BuyList9[1]; ++i)
                 {
@@ -576,7 +576,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList10.Count >= 2 && moduel.IsItemBuy(cfg.BuyList10[0]))
+            if (cfg.BuyList10.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList10[0]))
             {
                 for (int i = 0; i < cfg.BuyList10[1]; ++i)
                 {
@@ -584,7 +584,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList11.Count >= 2 && moduel.IsItemBuy(cfg.BuyList11[0]))
+            if (cfg.BuyList11.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList11[0]))
             {
                 for (int i = 0; i < cfg.BuyList11[1]; ++i)
                 {
@@ -592,7 +592,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList12.Count >= 2 && moduel.IsItemBuy(cfg.BuyList12[0]))
+            if (cfg.BuyList12.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList12[0]))
             {
                 for (int i = 0; i < cfg.BuyList12[1]; ++i)
                 {
@@ -600,7 +600,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList13.Count >= 2 && moduel.IsItemBuy(cfg.BuyList13[0]))
+            if (cfg.BuyList13.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList13[0]))
             {
                 for (int i = 0; i < cfg.BuyList13[1]; ++i)
                 {
@@ -608,7 +608,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList14.Count >= 2 && moduel.IsItemBuy(cfg.BuyList14[0]))
+            if (cfg.BuyList14.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList14[0]))
             {
                 for (int i = 0; i < cfg.BuyList14[1]; ++i)
                 {
@@ -616,7 +616,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList15.Count >= 2 && moduel.IsItemBuy(cfg.BuyList15[0]))
+            if (cfg.BuyList15.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList15[0]))
             {
                 for (int i = 0; i < cfg.BuyList15[1]; ++i)
                 {
@@ -624,7 +624,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList16.Count >= 2 && moduel.IsItemBuy(cfg.BuyList16[0]))
+            if (cfg.BuyList16.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList16[0]))
             {
                 for (int i = 0; i < cfg.BuyList16[1]; ++i)
                 {
@@ -632,7 +632,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList17.Count >= 2 && moduel.IsItemBuy(cfg.BuyList17[0]))
+            if (cfg.BuyList17.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList17[0]))
             {
                 for (int i = 0; i < cfg.BuyList17[1]; ++i)
                 {
@@ -640,7 +640,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList18.Count >= 2 && moduel.IsItemBuy(cfg.BuyList18[0]))
+            if (cfg.BuyList18.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList18[0]))
             {
                 for (int i = 0; i < cfg.BuyList18[1]; ++i)
                 {
@@ -648,7 +648,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList19.Count >= 2 && moduel.IsItemBuy(cfg.BuyList19[0]))
+            if (cfg.BuyList19.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList19[0]))
             {
                 for (int i = 0; i < cfg.BuyList19[1]; ++i)
                 {
@@ -656,7 +656,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList20.Count >= 2 && moduel.IsItemBuy(cfg.BuyList20[0]))
+            if (cfg.BuyList20.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList20[0]))
             {
                 for (int i = 0; i < cfg.BuyList20[1]; ++i)
                 {
@@ -664,7 +664,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList21.Count >= 2 && moduel.IsItemBuy(cfg.BuyList21[0]))
+            if (cfg.BuyList21.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList21[0]))
             {
                 for (int i = 0; i < cfg.BuyList21[1]; ++i)
                 {
@@ -672,7 +672,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList22.Count >= 2 && moduel.IsItemBuy(cfg.BuyList22[0]))
+            if (cfg.BuyList22.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList22[0]))
             {
                 for (int i = 0; i < cfg.BuyList22[1]; ++i)
                 {
@@ -680,7 +680,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList23.Count >= 2 && moduel.IsItemBuy(cfg.BuyList23[0]))
+            if (cfg.BuyList23.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList23[0]))
             {
                 for (int i = 0; i < cfg.BuyList23[1]; ++i)
                 {
@@ -688,7 +688,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList24.Count >= 2 && moduel.IsItemBuy(cfg.BuyList24[0]))
+            if (cfg.BuyList24.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList24[0]))
             {
                 for (int i = 0; i < cfg.BuyList24[1]; ++i)
                 {
@@ -696,7 +696,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList25.Count >= 2 && moduel.IsItemBuy(cfg.BuyList25[0]))
+            if (cfg.BuyList25.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList25[0]))
             {
                 for (int i = 0; i < cfg.BuyList25[1]; ++i)
                 {
@@ -704,7 +704,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList26.Count >= 2 && moduel.IsItemBuy(cfg.BuyList26[0]))
+            if (cfg.BuyList26.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList26[0]))
             {
                 for (int i = 0; i < cfg.BuyList26[1]; ++i)
                 {
@@ -712,7 +712,7 @@ namespace ZalvaNor.Game
                 }
             }
 
-            if (cfg.BuyList27.Count >= 2 && moduel.IsItemBuy(cfg.BuyList27[0]))
+            if (cfg.BuyList27.Count >= 2 && merchandiseModule.IsItemBuy(cfg.BuyList27[0]))
             {
                 for (int i = 0; i < cfg.BuyList27[1]; ++i)
                 {
