@@ -43,18 +43,18 @@ namespace ZalvaNor.Game
         private DecorationsModule module;
         private DecorationData data;
         private ConfigToolGenerator.Decoration cfgData;
-        private List<ItemAttribute> checkCanBuy=new List<ItemAttribute>();
+        private List<ItemAttribute> createdAttributes=new List<ItemAttribute>();
 
         /// <summary>
         /// Destroys every attribute row created while open, so reopening starts from empty groups.
         /// </summary>
         protected override void OnViewClose()
         {
-            foreach(var attr in checkCanBuy)
+            foreach(var attr in createdAttributes)
             {
                 Destroy(attr.gameObject);
             }
-            this.checkCanBuy.Clear();
+            this.createdAttributes.Clear();
             itemicon.sprite = null;
         }
 
@@ -257,13 +257,13 @@ namespace ZalvaNor.Game
         /// </summary>
         private ItemAttribute GetTextInLine(RectTransform parent)
         {
-            var sprite = Instantiate(inlineSprite, parent);
-            sprite.gameObject.SetActive(true);
-            if (sprite)
+            var attribute = Instantiate(inlineSprite, parent);
+            attribute.gameObject.SetActive(true);
+            if (attribute)
             {
-                checkCanBuy.Add(sprite);
+                createdAttributes.Add(attribute);
             }
-            return sprite;
+            return attribute;
         }
 
         public void CloseView()

@@ -32,14 +32,14 @@ namespace ZalvaNor.Game
         private MerchandiseModule module;
         private ConfigToolGenerator.Item cfgData;
 
-        private List<ItemAttribute> checkCanBuy = new List<ItemAttribute>();
+        private List<ItemAttribute> createdAttributes = new List<ItemAttribute>();
         protected override void OnViewClose()
         {
-            foreach (var attr in checkCanBuy)
+            foreach (var attr in createdAttributes)
             {
                 Destroy(attr.gameObject);
             }
-            this.checkCanBuy.Clear();
+            this.createdAttributes.Clear();
             itemIcon.sprite = null;
         }
 
@@ -210,13 +210,13 @@ namespace ZalvaNor.Game
         /// <returns></returns>
         private ItemAttribute GetTextInLine(RectTransform parent)
         {
-            var sprite = Instantiate(inlineSprite, parent);
-            sprite.gameObject.SetActive(true);
-            if (sprite)
+            var attribute = Instantiate(inlineSprite, parent);
+            attribute.gameObject.SetActive(true);
+            if (attribute)
             {
-                checkCanBuy.Add(sprite);
+                createdAttributes.Add(attribute);
             }
-            return sprite;
+            return attribute;
         }
         public void CloseView()
         {
