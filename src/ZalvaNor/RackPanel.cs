@@ -48,10 +48,9 @@ namespace ZalvaNor
             public void InitView()
             {
                 //根据UserData更新界面
-                int temp = uiWindow.GetUserData("_").userID;
                 // The "_" user data's userID picks the starting tab: 0 is furniture, 1 is
                 // merchandise.
-                SelectGroupOne(temp);
+                SelectGroupOne(uiWindow.GetUserData("_").userID);
             }
 
             protected override void OnViewClose()
@@ -257,16 +256,16 @@ namespace ZalvaNor
                         PreCreateCells();
 
                         RectTransform rect = null;
-                        int temp = -1;
+                        int selectId = -1;
                         if (uiWindow.GetUserData("ItemSelectItem") != null)
                         {
-                            temp = uiWindow.GetUserData("ItemSelectItem").userID;
+                            selectId = uiWindow.GetUserData("ItemSelectItem").userID;
                             // Consumed so a later tab switch scrolls to the first locked item
                             // instead.
                             uiWindow.RemoveUserData("ItemSelectItem");
                         }
 
-                        rect = UpdateMerchandiseList(temp);
+                        rect = UpdateMerchandiseList(selectId);
       
                         SelectItem(rect);
                         break;

@@ -43,18 +43,18 @@ namespace ZalvaNor.Game
         private DecorationsModule module;
         private DecorationData data;
         private ConfigToolGenerator.Decoration cfgData;
-        private List<ItemAttribute> checkCanBuy=new List<ItemAttribute>();
+        private List<ItemAttribute> createdAttributes=new List<ItemAttribute>();
 
         /// <summary>
         /// Destroys every attribute row created while open, so reopening starts from empty groups.
         /// </summary>
         protected override void OnViewClose()
         {
-            foreach(var attr in checkCanBuy)
+            foreach(var attr in createdAttributes)
             {
                 Destroy(attr.gameObject);
             }
-            this.checkCanBuy.Clear();
+            this.createdAttributes.Clear();
             itemicon.sprite = null;
         }
 
@@ -184,15 +184,15 @@ namespace ZalvaNor.Game
                         buyText.text = colorAndName;
                         // The cost is passed negated as the change to gold; the returned Value is
                         // shown as the shortfall text when Key is false.
-                        var dic2 = Game.Instance.GetModule<BalanceModule>().CheckCurrency(ECurrencyType.eCT_Gold, -cfgData.UnlockNum);
-                        if (dic2.Key)
+                        var result = Game.Instance.GetModule<BalanceModule>().CheckCurrency(ECurrencyType.eCT_Gold, -cfgData.UnlockNum);
+                        if (result.Key)
                         {
                             differenceBuyText.gameObject.SetActive(false);
                         }
                         else
                         {
                             differenceBuyText.gameObject.SetActive(true);
-                            differenceBuyText.text = OStringTable.GetString(StringKey.TID_MONEY_NOT_ENOUGH, dic2.Value.ToString());
+                            differenceBuyText.text = OStringTable.GetString(StringKey.TID_MONEY_NOT_ENOUGH, result.Value.ToString());
                         }
 
                         break;
@@ -257,13 +257,13 @@ namespace ZalvaNor.Game
         /// </summary>
         private ItemAttribute GetTextInLine(RectTransform parent)
         {
-            var sprite = Instantiate(inlineSprite, parent);
-            sprite.gameObject.SetActive(true);
-            if (sprite)
+            var attribute = Instantiate(inlineSprite, parent);
+            attribute.gameObject.SetActive(true);
+            if (attribute)
             {
-                checkCanBuy.Add(sprite);
+                createdAttributes.Add(attribute);
             }
-            return sprite;
+            return attribute;
         }
 
         public void CloseView()

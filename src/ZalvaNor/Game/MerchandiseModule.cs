@@ -28,8 +28,8 @@ namespace ZalvaNor.Game
 
         private Action<int, int> m_checkoutMerchandiseOnClick;
 
-        private Dictionary<int, MerchandiseHightLight> m_highLightItems = new Dictionary<int, MerchandiseHightLight>();
-        const string hightLightPath = "Art/Effect/FX_ty_dianji.prefab";
+        private Dictionary<int, MerchandiseHighLight> m_highLightItems = new Dictionary<int, MerchandiseHighLight>();
+        const string highLightPath = "Art/Effect/FX_ty_dianji.prefab";
         GameObject m_highLightGo;
 
         public override void Init()
@@ -272,20 +272,20 @@ namespace ZalvaNor.Game
             ZBS.PPE.SetInt("MerchandiseModule_BuyPass", _preBuyPass, false);
         }
 
-        private void AddToBalance(Item decoration)
+        private void AddToBalance(Item itemCfg)
         {
             BalanceModule balanceModule = Game.Instance.GetModule<BalanceModule>();
-            if (decoration.Clout > 0)
+            if (itemCfg.Clout > 0)
             {
-                balanceModule.AddCurrency(BalanceModule.ECurrencyType.eCT_Dentiment, decoration.Clout, false, false, 0f, 0f, null, "", "");
+                balanceModule.AddCurrency(BalanceModule.ECurrencyType.eCT_Dentiment, itemCfg.Clout, false, false, 0f, 0f, null, "", "");
             }
-            if (decoration.OffLineAdd > 0)
+            if (itemCfg.OffLineAdd > 0)
             {
-                balanceModule.AddCurrency(BalanceModule.ECurrencyType.eCT_OfflineEff, decoration.OffLineAdd, true, false, 0f, 0f, null, "", "");
+                balanceModule.AddCurrency(BalanceModule.ECurrencyType.eCT_OfflineEff, itemCfg.OffLineAdd, true, false, 0f, 0f, null, "", "");
             }
-            if (decoration.OffLineMax > 0)
+            if (itemCfg.OffLineMax > 0)
             {
-                balanceModule.AddCurrency(BalanceModule.ECurrencyType.eCT_OfflineUpperLimit, decoration.OffLineMax, true, false, 0f, 0f, null, "", "");
+                balanceModule.AddCurrency(BalanceModule.ECurrencyType.eCT_OfflineUpperLimit, itemCfg.OffLineMax, true, false, 0f, 0f, null, "", "");
             }
         }
 
@@ -782,7 +782,7 @@ namespace ZalvaNor.Game
 
         public void OnRackMerchandiseClick(int itemId)
         {
-            int indexInLine = Game.Instance.GetModule<NPCModule>().GetCheckOutNPCStandIndexWithHightestPriority(itemId);
+            int indexInLine = Game.Instance.GetModule<NPCModule>().GetCheckOutNPCStandIndexWithHighestPriority(itemId);
             m_checkoutMerchandiseOnClick?.Invoke(itemId, indexInLine);
         }
 
@@ -792,7 +792,7 @@ namespace ZalvaNor.Game
             // instantiates a new effect at the item's position.
             if (m_highLightGo == null)
             {
-                m_highLightGo = AssetLoaderUtil.LoadAsset<GameObject>(hightLightPath);
+                m_highLightGo = AssetLoaderUtil.LoadAsset<GameObject>(highLightPath);
             }
 
             RackMerchandise itemInstance = GetMerchandiseInstanceByID(itemId);
@@ -822,7 +822,7 @@ namespace ZalvaNor.Game
                 }
                 else
                 {
-                    MerchandiseHightLight highLightData = new MerchandiseHightLight();
+                    MerchandiseHighLight highLightData = new MerchandiseHighLight();
                     highLightData.refNPCGuid.Add(npcGuid);
                     m_highLightItems.Add(id, highLightData);
                 }
@@ -833,7 +833,7 @@ namespace ZalvaNor.Game
                     itemInstance.ShowFlashLightEffect();
                 }
 
-                foreach (KeyValuePair<int, MerchandiseHightLight> item in m_highLightItems)
+                foreach (KeyValuePair<int, MerchandiseHighLight> item in m_highLightItems)
                 {
                     if (item.Key == id)
                         continue;
@@ -849,7 +849,7 @@ namespace ZalvaNor.Game
             else
             {
                 // The id is ignored on this path. The guid is removed from every highlighted item.
-                foreach (KeyValuePair<int, MerchandiseHightLight> item in m_highLightItems)
+                foreach (KeyValuePair<int, MerchandiseHighLight> item in m_highLightItems)
                 {
                     if (!item.Value.refNPCGuid.Contains(npcGuid))
                         continue;
@@ -920,7 +920,7 @@ namespace ZalvaNor.Game
     /// <summary>
     /// Tracks which NPCs currently reference a highlighted item. The HashSet keeps each guid once.
     /// </summary>
-    public class MerchandiseHightLight
+    public class MerchandiseHighLight
     {
         public HashSet<string> refNPCGuid = new HashSet<string>();
     }

@@ -32,14 +32,14 @@ namespace ZalvaNor.Game
         private MerchandiseModule module;
         private ConfigToolGenerator.Item cfgData;
 
-        private List<ItemAttribute> checkCanBuy = new List<ItemAttribute>();
+        private List<ItemAttribute> createdAttributes = new List<ItemAttribute>();
         protected override void OnViewClose()
         {
-            foreach (var attr in checkCanBuy)
+            foreach (var attr in createdAttributes)
             {
                 Destroy(attr.gameObject);
             }
-            this.checkCanBuy.Clear();
+            this.createdAttributes.Clear();
             itemIcon.sprite = null;
         }
 
@@ -134,10 +134,10 @@ namespace ZalvaNor.Game
             // module.
             if (cfgData.PreDecID > 0)
             {
-                DecorationsModule module1 = Game.Instance.GetModule<DecorationsModule>();
+                DecorationsModule decorationsModule = Game.Instance.GetModule<DecorationsModule>();
                 attribute = GetTextInLine(rectParent);
-                var CheckPrevious = module1.CheckIdBuy(cfgData.PreDecID);
-                var preDecorationConfig = module1.GetDecorationFromConfigById(cfgData.PreDecID);
+                var CheckPrevious = decorationsModule.CheckIdBuy(cfgData.PreDecID);
+                var preDecorationConfig = decorationsModule.GetDecorationFromConfigById(cfgData.PreDecID);
                 colorAndName = OStringTable.GetString(StringKey.TID_PRE_DECORATION_ID, preDecorationConfig.Name);
                 if (CheckPrevious)
                 {
@@ -210,13 +210,13 @@ namespace ZalvaNor.Game
         /// <returns></returns>
         private ItemAttribute GetTextInLine(RectTransform parent)
         {
-            var sprite = Instantiate(inlineSprite, parent);
-            sprite.gameObject.SetActive(true);
-            if (sprite)
+            var attribute = Instantiate(inlineSprite, parent);
+            attribute.gameObject.SetActive(true);
+            if (attribute)
             {
-                checkCanBuy.Add(sprite);
+                createdAttributes.Add(attribute);
             }
-            return sprite;
+            return attribute;
         }
         public void CloseView()
         {
@@ -228,11 +228,11 @@ namespace ZalvaNor.Game
         {
 
             BalanceModule balanceModule = Game.Instance.GetModule<BalanceModule>();
-            DecorationsModule module1 = Game.Instance.GetModule<DecorationsModule>();
+            DecorationsModule decorationsModule = Game.Instance.GetModule<DecorationsModule>();
 
-            if (cfgData.PreDecID > 0 && !module1.CheckIdBuy(this.cfgData.PreDecID))
+            if (cfgData.PreDecID > 0 && !decorationsModule.CheckIdBuy(this.cfgData.PreDecID))
             {
-                var pre=module1.GetDecorationFromConfigById(this.cfgData.PreDecID);
+                var pre=decorationsModule.GetDecorationFromConfigById(this.cfgData.PreDecID);
                 if (pre!=null)
                 {
                     // The redirect plays the success sound, not the fail one.
