@@ -1073,7 +1073,7 @@ public class TutorialModle : GameModuleBase
             // Time-triggered steps are shown at once through Update. Other triggers hide the view
             // and wait for MN_TUTORIAL_NEXTSTEP.
             if (data.trigger_type ==
-                TutorialTrigger.TextriggerType.time)
+                TutorialTrigger.TriggerType.time)
             {
                 waitForNextStep = false;
                 _nextStep = data;

@@ -22,7 +22,7 @@ namespace Ohayoo.Merge.Tutorial.Data
         /// time: shown as soon as it is reached; any other value waits, hidden, for
         /// MN_TUTORIAL_NEXTSTEP.
         /// </summary>
-        public TutorialTrigger.TextriggerType trigger_type;
+        public TutorialTrigger.TriggerType trigger_type;
 
         public ETutorialStepFinishType finish_type;
 

@@ -2,7 +2,7 @@ namespace Ohayoo.Merge.Tutorial.Data
 {
     public class TutorialTrigger
     {
-        public enum TextriggerType
+        public enum TriggerType
         {
             /// <summary>
             /// 到达即显示
