@@ -71,7 +71,7 @@ namespace Ohayoo.Merge.Tutorial
         /// <summary>
         /// SpriteItem模拟按钮列表
         /// </summary>
-        private Dictionary<string, GameObject> seceneBtnclick = new Dictionary<string, GameObject>();
+        private Dictionary<string, GameObject> sceneTapTargets = new Dictionary<string, GameObject>();
 
         private EasyTouch easyTouch;
 
@@ -218,7 +218,7 @@ namespace Ohayoo.Merge.Tutorial
         private RenderTexture renderTexture;
 
 
-        private RenderTexture turoialDynicTexture;
+        private RenderTexture tutorialDynamicTexture;
 
         private Vector2Int preScreenResolution;
 
@@ -399,8 +399,8 @@ namespace Ohayoo.Merge.Tutorial
                 if (renderTexture != null)
                     RenderTexture.ReleaseTemporary(renderTexture);
 
-                if (turoialDynicTexture != null)
-                    RenderTexture.ReleaseTemporary(turoialDynicTexture);
+                if (tutorialDynamicTexture != null)
+                    RenderTexture.ReleaseTemporary(tutorialDynamicTexture);
 
                 preScreenResolution = new Vector2Int(Screen.width, Screen.height);
 
@@ -408,15 +408,15 @@ namespace Ohayoo.Merge.Tutorial
                 var size = preScreenResolution / 2;
 
                 renderTexture = RenderTexture.GetTemporary(size.x, size.y);
-                turoialDynicTexture = RenderTexture.GetTemporary(size.x, size.y);
+                tutorialDynamicTexture = RenderTexture.GetTemporary(size.x, size.y);
 
                 // The mask camera and the display image must share the same texture, so both are
                 // re-pointed every time the texture is rebuilt.
                 MaskCamera.targetTexture = renderTexture;
                 DisplayMaskImage.material.SetTexture("_MainTex", renderTexture);
 
-                TutorialDynamicCamera.targetTexture = turoialDynicTexture;
-                turoaiDynamic.texture = turoialDynicTexture;
+                TutorialDynamicCamera.targetTexture = tutorialDynamicTexture;
+                turoaiDynamic.texture = tutorialDynamicTexture;
             }
         }
 
@@ -445,7 +445,7 @@ namespace Ohayoo.Merge.Tutorial
             // handlers will pile up across enable cycles.
             Messenger.AddListener<ZalvaNor.Game.NPCBase>("MN_NPCCreated", OnNPCEnter);
             Messenger.AddListener<int>("MN_ManuallyAddCustom", OnManuallyAddCustom);
-            Messenger.AddListener<NPCBase>("MN_NPC_LeaveScene", OnNPCLeavel);
+            Messenger.AddListener<NPCBase>("MN_NPC_LeaveScene", OnNPCLeave);
             Messenger.AddListener("MN_DialogueClose", OnDialogueClose);
             Messenger.AddListener("MN_Tutorial_FinishPlayBuyAnimation", OnPlayBuyAnimation);
             Messenger.AddListener<NPCBase>(MessageName.MN_Tutorial_NPCBuy, OnNPCBuy);
@@ -541,7 +541,7 @@ namespace Ohayoo.Merge.Tutorial
         /// Only the departure of the tutorial module's currentNPC counts. Instances are compared by
         /// ID, so another NPC of the same name leaving is ignored.
         /// </summary>
-        private void OnNPCLeavel(NPCBase arg1)
+        private void OnNPCLeave(NPCBase arg1)
         {
             TutorialModle tutorialModle = ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>();
             if (_stepData != null && _stepData.finish_type == ETutorialStepFinishType.TS_NPC_Disappear
@@ -550,7 +550,7 @@ namespace Ohayoo.Merge.Tutorial
             {
                 // Clears the tap targets so a late tap on a leftover clone cannot forward to the
                 // departed NPC.
-                seceneBtnclick.Clear();
+                sceneTapTargets.Clear();
                 UpdateHandlePos = null;
                 Messenger.Broadcast(MessageName.MN_TUTORIAL_NEXTSTEP);
             }
@@ -574,15 +574,15 @@ namespace Ohayoo.Merge.Tutorial
                 // advanced; the NPC leaving is what advances it.
                 case ETutorialStepFinishType.TS_NPC_Disappear:
                     {
-                        if (gesture.pickedObject != null && seceneBtnclick.ContainsKey(gesture.pickedObject.name))
+                        if (gesture.pickedObject != null && sceneTapTargets.ContainsKey(gesture.pickedObject.name))
                         {
-                            ZalvaNor.Game.Game.Instance.OnSimpleTouch(seceneBtnclick[gesture.pickedObject.name], gesture.position, false);
+                            ZalvaNor.Game.Game.Instance.OnSimpleTouch(sceneTapTargets[gesture.pickedObject.name], gesture.position, false);
                         }
                     }
                     break;
                 default:
                     {
-                        if (gesture.pickedObject != null && seceneBtnclick.ContainsKey(gesture.pickedObject.name))
+                        if (gesture.pickedObject != null && sceneTapTargets.ContainsKey(gesture.pickedObject.name))
                         {
 
                             TutorialModle tutorialModle = ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>();
@@ -596,8 +596,8 @@ namespace Ohayoo.Merge.Tutorial
 
                             // The tap is forwarded, then the targets are cleared so that a second
                             // tap cannot advance the tutorial twice.
-                            ZalvaNor.Game.Game.Instance.OnSimpleTouch(seceneBtnclick[gesture.pickedObject.name], gesture.position, true);
-                            seceneBtnclick.Clear();
+                            ZalvaNor.Game.Game.Instance.OnSimpleTouch(sceneTapTargets[gesture.pickedObject.name], gesture.position, true);
+                            sceneTapTargets.Clear();
                             UpdateHandlePos = null;
                             Messenger.Broadcast(MessageName.MN_TUTORIAL_NEXTSTEP);
                         }
@@ -610,7 +610,7 @@ namespace Ohayoo.Merge.Tutorial
         /// A zero preLayerMask means UpdateStepInfo never saved the EasyTouch state, so nothing is
         /// restored. A saved mask of zero would be skipped too.
         /// </summary>
-        private void ResetEesyTouch()
+        private void ResetEasyTouch()
         {
             if (preLayerMask != 0)
             {
@@ -675,7 +675,7 @@ namespace Ohayoo.Merge.Tutorial
             canvasGroupMask.alpha = 1f;
 
             // Save EasyTouch's pick layer and its UI flags before narrowing picking to the Mask
-            // layer. ResetEesyTouch restores them.
+            // layer. ResetEasyTouch restores them.
             preLayerMask = EasyTouch.Get2DPickableLayer();
             EasyTouch.Set2DPickableLayer(1 << LayerMask.NameToLayer("Mask"));
             EasyTouch.AddCamera(MaskCamera, false);
@@ -779,18 +779,18 @@ namespace Ohayoo.Merge.Tutorial
         }
 
         /// <summary>
-        /// Records every object's original layer, children included, in preDynameicMap before
+        /// Records every object's original layer, children included, in preDynamicMap before
         /// moving it to TutorialDynamic. ClearUpdate uses that record to put the layers back.
         /// </summary>
         private void AddToPreLayer(Transform rt)
         {
             var k = (LayerMask)rt.gameObject.layer;
-            if (!preDynameicMap.ContainsKey(k))
+            if (!preDynamicMap.ContainsKey(k))
             {
-                preDynameicMap.Add(k, new List<GameObject>());
+                preDynamicMap.Add(k, new List<GameObject>());
             }
 
-            preDynameicMap[k].Add(rt.gameObject);
+            preDynamicMap[k].Add(rt.gameObject);
 
             for (int i = 0; i < rt.childCount; i++)
             {
@@ -1181,7 +1181,7 @@ namespace Ohayoo.Merge.Tutorial
             }
             else
             {
-                seceneBtnclick.Clear();
+                sceneTapTargets.Clear();
                 var arrowTmp = new List<OTutorialArrows>(_oTutorialSteps.arrows);
                 arrowTmp.Sort((a, b) => a.delay.CompareTo(b.delay));
                 GameObject clone = null;
@@ -1366,11 +1366,11 @@ namespace Ohayoo.Merge.Tutorial
                         {
                             // Dictionary.Add throws on a duplicate clone name. Tap targets must be
                             // cleared between uses, or the names must be unique.
-                            seceneBtnclick.Add(clone.name, tmpGo);
+                            sceneTapTargets.Add(clone.name, tmpGo);
                         }
                         else
                         {
-                            seceneBtnclick.Add(clone.name, go);
+                            sceneTapTargets.Add(clone.name, go);
                         }
                         // UI detection is turned off so that taps reach the Mask-layer colliders
                         // on the clones.
@@ -1580,7 +1580,7 @@ namespace Ohayoo.Merge.Tutorial
         {
             Messenger.RemoveListener<ZalvaNor.Game.NPCBase>("MN_NPCCreated", OnNPCEnter);
             Messenger.RemoveListener<int>("MN_ManuallyAddCustom", OnManuallyAddCustom);
-            Messenger.RemoveListener<NPCBase>("MN_NPC_LeaveScene", OnNPCLeavel);
+            Messenger.RemoveListener<NPCBase>("MN_NPC_LeaveScene", OnNPCLeave);
             Messenger.RemoveListener("MN_DialogueClose", OnDialogueClose);
             Messenger.RemoveListener("MN_Tutorial_FinishPlayBuyAnimation", OnPlayBuyAnimation);
             Messenger.RemoveListener<NPCBase>(MessageName.MN_Tutorial_NPCBuy, OnNPCBuy);
@@ -1597,8 +1597,8 @@ namespace Ohayoo.Merge.Tutorial
                 RenderTexture.ReleaseTemporary(renderTexture);
 
 
-            if (turoialDynicTexture != null)
-                RenderTexture.ReleaseTemporary(turoialDynicTexture);
+            if (tutorialDynamicTexture != null)
+                RenderTexture.ReleaseTemporary(tutorialDynamicTexture);
         }
 
         /// <summary>
@@ -1607,7 +1607,7 @@ namespace Ohayoo.Merge.Tutorial
         /// </summary>
         private void Clear()
         {
-            ResetEesyTouch();
+            ResetEasyTouch();
             _stepData = null;
 
             if (CanvasGroup)
@@ -1746,9 +1746,9 @@ namespace Ohayoo.Merge.Tutorial
             DisplayMaskImageForUI.color = new Color(DisplayMaskImageForUI.color.r, DisplayMaskImageForUI.color.g, DisplayMaskImageForUI.color.b, 0f);
             // Returns objects that AddToPreLayer moved to their original layers. Destroyed objects
             // are skipped.
-            if (preDynameicMap.Count > 0)
+            if (preDynamicMap.Count > 0)
             {
-                foreach (var k in preDynameicMap)
+                foreach (var k in preDynamicMap)
                 {
                     foreach (var item in k.Value)
                     {
@@ -1756,17 +1756,17 @@ namespace Ohayoo.Merge.Tutorial
                             item.layer = (int)k.Key;
                     }
                 }
-                preDynameicMap.Clear();
+                preDynamicMap.Clear();
             }
         }
 
-        private Dictionary<LayerMask, List<GameObject>> preDynameicMap = new Dictionary<LayerMask, List<GameObject>>();
+        private Dictionary<LayerMask, List<GameObject>> preDynamicMap = new Dictionary<LayerMask, List<GameObject>>();
 
 
         //每步开始前清理
         public void ClearOnStart()
         {
-            ResetEesyTouch();
+            ResetEasyTouch();
             Handle.gameObject.SetActive(false);
             // Undoes a move from CreateImageMask: the real object goes back under its old parent
             // and position, with its layer, sorting components and particle layers and orders
