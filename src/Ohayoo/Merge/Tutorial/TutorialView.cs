@@ -886,8 +886,8 @@ namespace Ohayoo.Merge.Tutorial
         {
             // Arrows are sorted by delay, but every wait is relative to the one before. Delays of
             // 1, 2 and 3 therefore show at 1, 3 and 6 seconds.
-            var tmp = new List<OTutorialArrows>(arrows);
-            tmp.Sort((a, b) => a.delay.CompareTo(b.delay));
+            var sortedArrows = new List<OTutorialArrows>(arrows);
+            sortedArrows.Sort((a, b) => a.delay.CompareTo(b.delay));
             float accdelay = 0f;
             TutorialModle tutorial = ZalvaNor.Game.Game.Instance.GetModule<TutorialModle>();
             string tutorialParentPath = string.Empty;
@@ -921,14 +921,14 @@ namespace Ohayoo.Merge.Tutorial
                 }
             }
 
-            for (int i = 0; i < tmp.Count; i++)
+            for (int i = 0; i < sortedArrows.Count; i++)
             {
-                yield return new WaitForSeconds(tmp[i].delay);
-                accdelay += tmp[i].delay;
+                yield return new WaitForSeconds(sortedArrows[i].delay);
+                accdelay += sortedArrows[i].delay;
                 Vector3 screenPoint = Vector3.zero;
-                if (!string.IsNullOrEmpty(tmp[i].ui_obj))
+                if (!string.IsNullOrEmpty(sortedArrows[i].ui_obj))
                 {
-                    var ui_obj_params = tmp[i].ui_obj.Split(';');
+                    var ui_obj_params = sortedArrows[i].ui_obj.Split(';');
 
                     // The object is searched for once per frame. After 90 failed tries the
                     // tutorial is asked to stop, but the loop keeps waiting for the object.
@@ -996,7 +996,7 @@ namespace Ohayoo.Merge.Tutorial
                     }
 
                     var btn = uiObjTrans.GetComponentInChildren<Button>();
-                    CreateImageMask(uiObjTrans.gameObject, btn, tmp[i], uiCamera, useMaskT, itemPath);
+                    CreateImageMask(uiObjTrans.gameObject, btn, sortedArrows[i], uiCamera, useMaskT, itemPath);
 
                     var cam = GetCamOfGameObject(uiObjTrans.gameObject);
                     UpdateScreenPos = () =>
@@ -1036,25 +1036,25 @@ namespace Ohayoo.Merge.Tutorial
 
 
                 // A scale of zero keeps the arrow instance but hides it.
-                if (tmp[i].scale == 0)
+                if (sortedArrows[i].scale == 0)
                 {
                     arrowObj.SetActive(false);
                     continue;
                 }
 
                 arrowObj.SetActive(true);
-                arrowObj.transform.localScale = Vector3.one * tmp[i].scale;
-                arrowObj.transform.localRotation = Quaternion.Euler(0F, 0F, tmp[i].angle);
+                arrowObj.transform.localScale = Vector3.one * sortedArrows[i].scale;
+                arrowObj.transform.localRotation = Quaternion.Euler(0F, 0F, sortedArrows[i].angle);
 
-                var arrow = tmp[i];
+                var arrow = sortedArrows[i];
 
                 UpdateArrowPos = (pos) =>
                     {
                         if (!string.IsNullOrEmpty(arrow.ui_obj))
                         {
-                            Vector3 wordPos = GetCamOfGameObject(arrowObj.gameObject).ScreenToWorldPoint(pos);
+                            Vector3 worldPos = GetCamOfGameObject(arrowObj.gameObject).ScreenToWorldPoint(pos);
 
-                            arrowObj.transform.position = new Vector3(wordPos.x, wordPos.y, 0);
+                            arrowObj.transform.position = new Vector3(worldPos.x, worldPos.y, 0);
 
                             var a = arrowObj.transform.localPosition;
                             a.z = 0;
@@ -1153,9 +1153,9 @@ namespace Ohayoo.Merge.Tutorial
         {
             var _oTutorialSteps = _stepData;
             yield return new WaitForSeconds(_oTutorialSteps.delay);
-            var tmp = _oTutorialSteps.sceneItemList;
+            var sceneItems = _oTutorialSteps.sceneItemList;
             // This sorts the step's own sceneItemList in place, so the stored order changes too.
-            tmp.Sort((a, b) => a.delay.CompareTo(b.delay));
+            sceneItems.Sort((a, b) => a.delay.CompareTo(b.delay));
             float accdelay = 0f;
 
             Camera cam = null;
@@ -1211,14 +1211,14 @@ namespace Ohayoo.Merge.Tutorial
             }
 
             /*渲染场景物体*/
-            for (int i = 0; i < tmp.Count; i++)
+            for (int i = 0; i < sceneItems.Count; i++)
             {
-                yield return new WaitForSeconds(tmp[i].delay);
-                accdelay += tmp[i].delay;
+                yield return new WaitForSeconds(sceneItems[i].delay);
+                accdelay += sceneItems[i].delay;
                 Vector3 screenPoint = Vector3.zero;
-                if (!string.IsNullOrEmpty(tmp[i].scene_obj))
+                if (!string.IsNullOrEmpty(sceneItems[i].scene_obj))
                 {
-                    var objsParams = tmp[i].scene_obj.Split(';');
+                    var objsParams = sceneItems[i].scene_obj.Split(';');
                     for (int j = 0; j < objsParams.Length; j++)
                     {
                         var str = objsParams[j];
@@ -1277,11 +1277,11 @@ namespace Ohayoo.Merge.Tutorial
 
             if (go)
             {
-                var tmpGo = go;
+                var rootGo = go;
                 var npc = go.GetComponent<NPCBase>();
                 Animator anim = null;
-                bool ab_en = true;
-                Vector3 tmpScale = go.transform.localScale;
+                bool animEnabled = true;
+                Vector3 rootScale = go.transform.localScale;
 
                 // For an NPC the clone is taken from its animator child. The Animator is switched
                 // off while cloning and then restored on the source.
@@ -1293,7 +1293,7 @@ namespace Ohayoo.Merge.Tutorial
                     {
                         go = anim.gameObject;
                         //修改动画播放器类型，否则动画不会播放
-                        ab_en = anim.enabled;
+                        animEnabled = anim.enabled;
                         anim.enabled = false;
                     }
                 }
@@ -1302,7 +1302,7 @@ namespace Ohayoo.Merge.Tutorial
 
                 if (anim != null)
                 {
-                    anim.enabled = ab_en;
+                    anim.enabled = animEnabled;
                 }
 
                 if (clone)
@@ -1311,13 +1311,13 @@ namespace Ohayoo.Merge.Tutorial
                     // The clone of an animator child gets the child's scale times the root's
                     // scale, so it matches the root-level size after being reparented to
                     // SpriteRoot; a clone of the root keeps the root's scale.
-                    if (go != tmpGo)
-                        clone.transform.localScale = new Vector3(go.transform.localScale.x * tmpScale.x, go.transform.localScale.y * tmpScale.y, go.transform.localScale.z * tmpScale.z);
+                    if (go != rootGo)
+                        clone.transform.localScale = new Vector3(go.transform.localScale.x * rootScale.x, go.transform.localScale.y * rootScale.y, go.transform.localScale.z * rootScale.z);
 
-                    var R = clone.GetComponentsInChildren<SpriteRenderer>();
-                    if (R != null)
+                    var renderers = clone.GetComponentsInChildren<SpriteRenderer>();
+                    if (renderers != null)
                     {
-                        foreach (var it in R)
+                        foreach (var it in renderers)
                         {
                             it.material = maskMaterial;
                             it.gameObject.layer = LayerMask.NameToLayer("Mask");
@@ -1366,7 +1366,7 @@ namespace Ohayoo.Merge.Tutorial
                         {
                             // Dictionary.Add throws on a duplicate clone name. Tap targets must be
                             // cleared between uses, or the names must be unique.
-                            sceneTapTargets.Add(clone.name, tmpGo);
+                            sceneTapTargets.Add(clone.name, rootGo);
                         }
                         else
                         {
@@ -1482,9 +1482,9 @@ namespace Ohayoo.Merge.Tutorial
                         unlockObj.transform.localScale = uiObjTrans.localScale;
                         Vector3 screenPointTmp = RectTransformUtility.WorldToScreenPoint(cam, unLock!.position);
 
-                        var wordPos = TutorialCamera.ScreenToWorldPoint(screenPointTmp);
-                        wordPos.z = 0;
-                        unlockObjTrans!.position = wordPos;
+                        var worldPos = TutorialCamera.ScreenToWorldPoint(screenPointTmp);
+                        worldPos.z = 0;
+                        unlockObjTrans!.position = worldPos;
 
                         var p = unlockObjTrans.anchoredPosition3D;
                         p.z = 0;
@@ -1788,8 +1788,8 @@ namespace Ohayoo.Merge.Tutorial
                         item.enabled = true;
                     }
                     //设置特效图层
-                    var partices = preObject.GetComponentsInChildren<ParticleSystem>();
-                    foreach (var item in partices)
+                    var particles = preObject.GetComponentsInChildren<ParticleSystem>();
+                    foreach (var item in particles)
                     {
                         var r = item.GetComponent<Renderer>();
                         // Particle layers and orders are stored by name, so two particle systems
@@ -1971,8 +1971,8 @@ namespace Ohayoo.Merge.Tutorial
                     //设置特效层级
                     var nowCanvas = preObject.GetComponentInParent<Canvas>();
                     var nowOrder = nowCanvas.sortingOrder;
-                    var partices = preObject.GetComponentsInChildren<ParticleSystem>();
-                    foreach (var item in partices)
+                    var particles = preObject.GetComponentsInChildren<ParticleSystem>();
+                    foreach (var item in particles)
                     {
                         var r = item.GetComponent<Renderer>();
                         preParticle[item.name] = r.sortingLayerID;
@@ -2196,9 +2196,9 @@ namespace Ohayoo.Merge.Tutorial
                     unlockObjTrans!.localScale = unLock!.localScale;
                     Vector3 screenPoint = RectTransformUtility.WorldToScreenPoint(cam, unLock!.position);
 
-                    var wordPos = TutorialCamera.ScreenToWorldPoint(screenPoint);
-                    wordPos.z = 0;
-                    unlockObjTrans!.position = wordPos;
+                    var worldPos = TutorialCamera.ScreenToWorldPoint(screenPoint);
+                    worldPos.z = 0;
+                    unlockObjTrans!.position = worldPos;
 
                     var p = unlockObjTrans.anchoredPosition3D;
                     p.z = 0;
@@ -2300,9 +2300,9 @@ namespace Ohayoo.Merge.Tutorial
             var localPos = localMatrix.MultiplyPoint(target.position);
 
             var scale = target.lossyScale;
-            var WordToViewport = TutorialCamera.cameraToWorldMatrix;
+            var cameraToWorld = TutorialCamera.cameraToWorldMatrix;
 
-            Vector3 worldPos = WordToViewport.MultiplyPoint(localPos);
+            Vector3 worldPos = cameraToWorld.MultiplyPoint(localPos);
 
             if (trigger != null)
             {
@@ -2316,8 +2316,8 @@ namespace Ohayoo.Merge.Tutorial
                 // 克隆碰撞盒子
                 PolygonCollider2D collider = trigger.GetComponent<PolygonCollider2D>();
 
-                var cloteCollider = triggerObj.AddComponent<PolygonCollider2D>();
-                cloteCollider.points = collider.points;
+                var cloneCollider = triggerObj.AddComponent<PolygonCollider2D>();
+                cloneCollider.points = collider.points;
 
                 // 克隆触发器
                 EventTrigger cloneTrigger = triggerObj.AddComponent<EventTrigger>();
@@ -2352,9 +2352,9 @@ namespace Ohayoo.Merge.Tutorial
 
                     TriggerCamera.orthographicSize = cam.orthographicSize;
 
-                    var WordToViewport = TutorialCamera.cameraToWorldMatrix;
+                    var cameraToWorld = TutorialCamera.cameraToWorldMatrix;
 
-                    Vector3 worldPos = WordToViewport.MultiplyPoint(localPos);
+                    Vector3 worldPos = cameraToWorld.MultiplyPoint(localPos);
                     // The trigger is drawn 3 units lower and at 5 times the target's scale. These
                     // values hold only for the prefab in use.
                     triggerObj.transform.position = new Vector3(worldPos.x, worldPos.y - 3f, worldPos.z);
