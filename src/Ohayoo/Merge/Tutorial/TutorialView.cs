@@ -638,8 +638,8 @@ namespace Ohayoo.Merge.Tutorial
             canvasGroupMask.DOPause();
             canvasGroupMask.alpha = 0f;
 
-            // Falls back to 0.3 seconds when there is no step data. Line 599 below, however, reads
-            // _stepData without a check.
+            // Falls back to 0.3 seconds when there is no step data. The mask colour below, however,
+            // reads _stepData without a check.
             LeanTween.delayedCall(_stepData != null ? _stepData.delay : 0.3f, () =>
             {
                 CanvasGroup.DOFade(1f, 0.5f);
