@@ -70,7 +70,7 @@ namespace DebugUtils {
         /// Captured once, on whichever thread first initializes this class. dPrint drops messages
         /// from any other thread.
         /// </summary>
-        static readonly int LimitTreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
+        static readonly int LimitThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
 
         public enum DebugLevel
         {
@@ -125,7 +125,7 @@ namespace DebugUtils {
             // Formatting only happens when args are given, so a bare message may contain braces.
             // This runs before the thread check, so dropped messages still pay for it.
             string s = args.Length == 0 ? message : string.Format(message, args);
-            if (LimitTreadId != 0 && LimitTreadId != System.Threading.Thread.CurrentThread.ManagedThreadId) return;
+            if (LimitThreadId != 0 && LimitThreadId != System.Threading.Thread.CurrentThread.ManagedThreadId) return;
             // Prefixes the real time since startup with two decimals, for example "[12.35]".
             s = string.Format("[{0:F2}]{1}", UnityEngine.Time.realtimeSinceStartup, s);
             if (c != UnityEngine.Color.clear)

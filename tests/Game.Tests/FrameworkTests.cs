@@ -290,9 +290,9 @@ namespace Game.Tests
             var shown = new List<string>();
             var queue = Ohayoo.Merge.DialogQueue.DialogQueue.Instance;
 
-            queue.AddShowDialogReqest(1, () => shown.Add("first"));
+            queue.AddShowDialogRequest(1, () => shown.Add("first"));
             RunFrames(1);
-            queue.AddShowDialogReqest(0, () => shown.Add("low"));
+            queue.AddShowDialogRequest(0, () => shown.Add("low"));
             queue.OnDialogClose();
             RunFrames(2);
 

@@ -45,7 +45,7 @@ namespace Ohayoo.Merge.DialogQueue
         /// Priority 0 is added only when no dialog is open or waiting, so a low-priority dialog is
         /// dropped rather than waiting behind others; immediateUpdate has no effect.
         /// </summary>
-        public void AddShowDialogReqest(int priority, Action action, bool immediateUpdate = false)
+        public void AddShowDialogRequest(int priority, Action action, bool immediateUpdate = false)
         {
             if (priority == 0 && !IsEmpty) return;
             m_requests.Add(new DialogRequest(priority, action));
