@@ -181,8 +181,7 @@ namespace Tetris
                 return;
             }
 
-            int currentScore = scores[1];
-            mOldScore = currentScore;
+            mOldScore = scores[1];
             currentScoreText.text = scores[1].ToString();
         }
 

@@ -133,7 +133,6 @@ namespace Framework.UI
 
         public Sprite GetSprite(string name)
         {
-            SpriteAtlas spriteAtlas = this.spriteAtlas;
             if (spriteAtlas != null)
             {
                 return spriteAtlas.GetSprite(name);

@@ -123,8 +123,7 @@ namespace Ohayoo.RDCenter.uGUI
                 Debug.LogError("UIRoot: no loadAssetAsyncAgent, panel " + assetKey + " opens without a view");
                 return window;
             }
-            UIWindow opened = window;
-            loadAssetAsyncAgent.LoadPanelAsync(assetKey, prefab => OnPanelLoaded(opened, prefab));
+            loadAssetAsyncAgent.LoadPanelAsync(assetKey, prefab => OnPanelLoaded(window, prefab));
             return window;
         }
 
