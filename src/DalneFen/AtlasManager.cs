@@ -38,11 +38,11 @@ namespace DalneFen
             SpriteAtlas sa = AAS.GetLoadedAsset<SpriteAtlas>(handle);
             // A failed atlas load or an unknown sprite name gives a null sprite, and the callback
             // still runs with it.
-            Sprite texture = sa != null ? sa.GetSprite(imageName) : null;
+            Sprite sprite = sa != null ? sa.GetSprite(imageName) : null;
             if (callback != null)
             {
                 // Runs before the method returns, unlike the async variant.
-                callback.Invoke(handle, texture);
+                callback.Invoke(handle, sprite);
             }
 
             return handle;
@@ -63,10 +63,10 @@ namespace DalneFen
         public static int LoadImageSpriteSync(string spritePath, Action<int, Sprite> callback = null)
         {
             int handle = AAS.LoadAssetSync<Sprite>(spritePath);
-            Sprite texture = AAS.GetLoadedAsset<Sprite>(handle);
+            Sprite sprite = AAS.GetLoadedAsset<Sprite>(handle);
             if (callback != null)
             {
-                callback.Invoke(handle, texture);
+                callback.Invoke(handle, sprite);
             }
 
             return handle;
