@@ -7,7 +7,7 @@ namespace LitJson
     // 通常不需要手动调用。
     public static class UnityTypeBindings
     {
-        private static bool registerd = false;
+        private static bool registered = false;
 
         /// <summary>
         /// Runs automatically before the first scene loads. Register is also public, so the flag
@@ -18,12 +18,12 @@ namespace LitJson
         {
             // Logs on every call, including ones the flag then turns away.
             Debug.Log("UnityTypeBindings");
-            if (registerd)
+            if (registered)
             {
                 return;
             }
 
-            registerd = true;
+            registered = true;
 
             //Note:Vector3和Vector2在反射读取字段的时候读不到字段，所以需要手动定义自己的writer
             JsonMapper.RegisterExporter<float>((float obj, JsonWriter writer) =>
