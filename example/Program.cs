@@ -14,7 +14,7 @@ using ZalvaNor.Game;
 /// The start: plays the engine's part for the game. It points the engine stand-in at the content
 /// folder, registers the content a new game loads and builds the boot scene (StartContent), runs
 /// frames and prints what the game does: the start, the HUD panels opened, the tutorial step shown,
-/// then the shop's state. Prefabs and art that later jobs load are engine content not held here.
+/// then the shop's state. Prefabs and art that the game loads later are engine content not held here.
 /// </summary>
 public static class Program
 {

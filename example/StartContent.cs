@@ -9,7 +9,7 @@ using ZalvaNor.Game;
 /// The engine content that the start of a new game loads, as the Unity editor would have set it: the
 /// boot scene, the loading canvas, the "Shop" scene, the decorations the shop has from the start, the
 /// HUD panels, the tutorial's view and the litter config. The start registers it; the tests compile
-/// this file and add the content that only later jobs load. Never a class the game should hold.
+/// this file and add the content that the game loads only later. Never a class the game should hold.
 /// </summary>
 public static class StartContent
 {

@@ -9,7 +9,7 @@ using ZalvaNor.Game;
 namespace Game.Tests
 {
     /// <summary>
-    /// J1 boot: EntryPoint from its Start through the loading screen to the shop.
+    /// The boot: EntryPoint from its Start through the loading screen to the shop.
     /// </summary>
     public class BootTests
     {

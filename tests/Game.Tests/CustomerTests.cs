@@ -8,7 +8,7 @@ using static Game.Tests.ShopSteps;
 namespace Game.Tests
 {
     /// <summary>
-    /// J4 purchase customers, J5 angry customers, J6 the wealthy customer: from a saved game, through
+    /// Purchase customers, angry customers, the wealthy customer: from a saved game, through
     /// NPCModule's spawning, the NPC states, taps through EasyTouch and frames.
     /// </summary>
     public class CustomerTests

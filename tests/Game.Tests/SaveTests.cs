@@ -9,7 +9,7 @@ using static Game.Tests.ShopSteps;
 namespace Game.Tests
 {
     /// <summary>
-    /// J27 autosave and persistence: Game saves every 180 s and on pause; a new Game started on the same
+    /// Autosave and persistence: Game saves every 180 s and on pause; a new Game started on the same
     /// PlayerPrefs file (ShopFixture.Restart, then OpenShop) reads the shop back.
     /// </summary>
     public class SaveTests

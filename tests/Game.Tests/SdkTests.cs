@@ -16,7 +16,7 @@ using static Game.Tests.ShopSteps;
 namespace Game.Tests
 {
     /// <summary>
-    /// J20 ads, J21 account, real-name, anti-addiction and the age notice, J22 reporting: through the
+    /// Ads, account, real-name, anti-addiction and the age notice, reporting: through the
     /// boot's SDK start, Game with its modules and panels through OhayooUGUI, against the SDK stand-in
     /// (no ad, not verified, no sign-in; reported events kept in AppLogService.ReportedEvents).
     /// </summary>
@@ -62,7 +62,7 @@ namespace Game.Tests
             return (HangUpPanel)window.viewBehaviour;
         }
 
-        // ---- J20 ads ------------------------------------------------------------------------------------
+        // ---- ads ----------------------------------------------------------------------------------------
 
         // The game's own test switch (OhayooSdkUtils.NoAdsTest) counts an ad as watched: the game and its
         // sound pause for it, come back, and the reward runs once.
@@ -141,7 +141,7 @@ namespace Game.Tests
             Assert.Equal(("增加时间", "小游戏时间"), shown);
         }
 
-        // ---- J21 account, real-name, anti-addiction, age notice -----------------------------------------
+        // ---- account, real-name, anti-addiction, age notice ---------------------------------------------
 
         [Fact]
         public void TheSdkStartsNobodySignsInTheRealNameStaysUnverifiedAndTheAgeNoticeCloses()
@@ -171,7 +171,7 @@ namespace Game.Tests
             Assert.False(notice);
         }
 
-        // ---- J22 reporting ------------------------------------------------------------------------------
+        // ---- reporting ----------------------------------------------------------------------------------
 
         [Fact]
         public void AnEventReachesTheSdkWithTheHeadFilledFromTheModules()

@@ -12,7 +12,7 @@ using ZBS;
 namespace Game.Tests
 {
     /// <summary>
-    /// Content of the shop, its customers and its money (issue 12): the customer prefabs, the cash,
+    /// Content of the shop, its customers and its money: the customer prefabs, the cash,
     /// the goods and decorations to buy, the litter, the effects and atlases these load, and the panels
     /// of the rack, the goods, the decorations and the idle income. Also a saved game to start from.
     /// </summary>

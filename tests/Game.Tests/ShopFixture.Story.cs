@@ -8,7 +8,7 @@ using static StartContent;
 namespace Game.Tests
 {
     /// <summary>
-    /// Content of the stories (issue 13): the chat panel with its choices, the award panel, the Tetris
+    /// Content of the stories: the chat panel with its choices, the award panel, the Tetris
     /// start and finish panels and the game's own prefab, the flyer offer, the full-screen mask, and the
     /// goose with its net.
     /// </summary>

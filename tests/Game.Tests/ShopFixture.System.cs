@@ -6,8 +6,8 @@ using static StartContent;
 namespace Game.Tests
 {
     /// <summary>
-    /// Content of saving, panels, settings and audio, ads, the SDK, reporting, the GM tools and text
-    /// (issue 14): the award panel's button with its click sound and its label from the String table, and
+    /// Content of saving, panels, settings and audio, ads, the SDK, reporting, the GM tools and text:
+    /// the award panel's button with its click sound and its label from the String table, and
     /// the age notice.
     /// </summary>
     public static partial class ShopFixture

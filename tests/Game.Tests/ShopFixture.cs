@@ -15,7 +15,7 @@ namespace Game.Tests
     /// <summary>
     /// The tests' host: a fresh or restarted engine, frames, errors, and the content of a new game from
     /// the start's StartContent (example/StartContent.cs). Never a class the game should hold. Areas
-    /// add the content only their jobs load in files ShopFixture.&lt;Area&gt;.cs of this partial class.
+    /// add the content only their tests load in files ShopFixture.&lt;Area&gt;.cs of this partial class.
     /// </summary>
     public static partial class ShopFixture
     {

@@ -96,7 +96,7 @@ namespace Game.Tests
     }
 
     /// <summary>
-    /// J2 the shop root, J11 cash, J10 litter, J12 goods, J13 decorations, J14 idle income, the
+    /// The shop root, cash, litter, goods, decorations, idle income, the
     /// shopkeeper: each through Game with its modules, frames, taps through EasyTouch and panels
     /// through OhayooUGUI, from a saved game.
     /// </summary>

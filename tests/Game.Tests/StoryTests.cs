@@ -9,8 +9,8 @@ using static Game.Tests.ShopSteps;
 namespace Game.Tests
 {
     /// <summary>
-    /// J7 chat customers and their story chat, J8 customers chatting with each other, J9 the goose,
-    /// J17 calling customers in from the HUD: from a saved game, through NPCModule's spawning, the NPC
+    /// Chat customers and their story chat, customers chatting with each other, the goose,
+    /// calling customers in from the HUD: from a saved game, through NPCModule's spawning, the NPC
     /// states, DialogueModule, the panels, taps through EasyTouch and frames.
     /// </summary>
     public class StoryTests
@@ -42,7 +42,7 @@ namespace Game.Tests
             return null;
         }
 
-        // ---- J7 a chat customer --------------------------------------------------------------------------
+        // ---- a chat customer -----------------------------------------------------------------------------
 
         [Fact]
         public void AChatCustomerShowsDotsChatsAtTheCounterWithAChoiceIsRewardedAndLeaves()
@@ -186,7 +186,7 @@ namespace Game.Tests
             Assert.Empty(ShopFixture.Errors);
         }
 
-        // ---- J8 two customers chatting -------------------------------------------------------------------
+        // ---- two customers chatting ----------------------------------------------------------------------
 
         static PurchaseNPC Customer(int cfgId)
         {
@@ -234,7 +234,7 @@ namespace Game.Tests
             Assert.Empty(ShopFixture.Errors);
         }
 
-        // ---- J17 calling customers in from the HUD ------------------------------------------------------
+        // ---- calling customers in from the HUD ----------------------------------------------------------
 
         static NPCItem CustomerButton()
         {
@@ -384,7 +384,7 @@ namespace Game.Tests
             Assert.Equal(queued, Waiting);
         }
 
-        // ---- J9 the goose --------------------------------------------------------------------------------
+        // ---- the goose -----------------------------------------------------------------------------------
 
         [Fact]
         public void TheGooseWandersUntilTappedThenTheNetCatchesItAndCarriesItOut()

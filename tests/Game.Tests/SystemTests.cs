@@ -15,7 +15,7 @@ using static Game.Tests.ShopSteps;
 namespace Game.Tests
 {
     /// <summary>
-    /// J26 panels, J18 settings, J19 audio, J23 the GM tools, J25 text, J24 the timer manager and the
+    /// Panels, settings, audio, the GM tools, text, the timer manager and the
     /// camera fit: through Game with its modules, frames, taps through EasyTouch and panels through
     /// OhayooUGUI, from a saved game.
     /// </summary>
@@ -64,7 +64,7 @@ namespace Game.Tests
             return panel;
         }
 
-        // ---- J26 panels ---------------------------------------------------------------------------------
+        // ---- panels -------------------------------------------------------------------------------------
 
         [Fact]
         public void APanelOpensOnALaterFrameWithItsDataAndItsCloseRunsOnViewClose()
@@ -103,7 +103,7 @@ namespace Game.Tests
             Assert.Empty(ShopFixture.Errors);
         }
 
-        // ---- J18 settings -------------------------------------------------------------------------------
+        // ---- settings -----------------------------------------------------------------------------------
 
         [Fact]
         public void MusicAndSoundSwitchedOffStaySilentAfterARestartUntilSwitchedOnAgain()
@@ -139,7 +139,7 @@ namespace Game.Tests
             Assert.Empty(ShopFixture.Errors);
         }
 
-        // ---- J19 audio ----------------------------------------------------------------------------------
+        // ---- audio --------------------------------------------------------------------------------------
 
         [Fact]
         public void TheShopPlaysItsMusicAndTheSoundsOfACustomerPayingOfSweepingAndOfBuying()
@@ -225,7 +225,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "Play SFX_BuyFail", "Play SFX_Button", "Play SFX_Button" }, Played(start));
         }
 
-        // ---- J23 GM tools -------------------------------------------------------------------------------
+        // ---- GM tools -----------------------------------------------------------------------------------
 
         [Fact]
         public void TheGMConsoleStaysOffAndFinishAllSkipsEveryTutorialForGood()
@@ -254,7 +254,7 @@ namespace Game.Tests
             Assert.Empty(ShopFixture.Errors);
         }
 
-        // ---- J25 text -----------------------------------------------------------------------------------
+        // ---- text ---------------------------------------------------------------------------------------
 
         [Fact]
         public void LabelsShowTheirTextFromTheStringTable()
@@ -277,7 +277,7 @@ namespace Game.Tests
             Assert.Null(label.text);
         }
 
-        // ---- J24 timer manager --------------------------------------------------------------------------
+        // ---- timer manager ------------------------------------------------------------------------------
 
         [Fact]
         public void TheGameDrivesTheTimerManagerFrameByFrame()

@@ -10,7 +10,7 @@ using static Game.Tests.ShopSteps;
 namespace Game.Tests
 {
     /// <summary>
-    /// J16 the Tetris customer and the mini-game: the start panel and its play charges, the round
+    /// The Tetris customer and the mini-game: the start panel and its play charges, the round
     /// (pieces, rows, score, time, the close button), the finish panel and its reward, the extra
     /// minute and the best score.
     /// </summary>

@@ -4,7 +4,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// J24: the timer manager's time and frame tasks, driven by TimerManager.Update. Each frame here is
+    /// The timer manager's time and frame tasks, driven by TimerManager.Update. Each frame here is
     /// 100 ms; the task due at time t runs in the Update call that starts at t.
     /// </summary>
     public class TimerManagerTests

@@ -11,7 +11,7 @@ using static Game.Tests.ShopSteps;
 namespace Game.Tests
 {
     /// <summary>
-    /// J15 the tutorial: the fixed chain from the HUD, its steps on the game's events, its progress
+    /// The tutorial: the fixed chain from the HUD, its steps on the game's events, its progress
     /// across a restart, its end ("MN_Tutorial_FinishFix"), and the NPC tutorials.
     /// </summary>
     public class TutorialTests
