@@ -205,7 +205,7 @@ public class DialogueModule : GameModuleBase
     /// <summary>
     /// 获得物品/装饰后的对话面板。npcList 为 NPCConfig 的 ID。
     /// </summary>
-    public void OnChatUIShowDialogue(List<int> npcList, int dialogId, bool isDecortaion, int itemId)
+    public void OnChatUIShowDialogue(List<int> npcList, int dialogId, bool isDecoration, int itemId)
     {
         // An unknown group would stall the item-get show, so it moves on at once.
         if (!m_dialogueMap.ContainsKey(dialogId))
@@ -219,7 +219,7 @@ public class DialogueModule : GameModuleBase
         var data = new DialogueModuleUIData();
         m_chats.Add(guid, data);
         var uiWindow = OhayooUGUI.GetOrOpenPanelUIWindow(DIALOGUE_PANEL, LAYER_NAME);
-        data.OnUIChatShow(npcList, dialogId, m_dialogueMap, RemoveChat, guid, isDecortaion, itemId, uiWindow);
+        data.OnUIChatShow(npcList, dialogId, m_dialogueMap, RemoveChat, guid, isDecoration, itemId, uiWindow);
     }
 
     /// <summary>

@@ -57,7 +57,7 @@ public class DialogueModuleUIData:DialogueDataBase
     private DialoguePanel dialoguePanel;
 
 
-    private bool isDecortaion;
+    private bool isDecoration;
     private int itemId;
 
 
@@ -70,15 +70,15 @@ public class DialogueModuleUIData:DialogueDataBase
     /// <param name="OnChatFinishRemove">完成对话接口</param>
     /// <param name="guid">guid数据，返回时使用</param>
     /// <param name="uiWindow">窗口对象</param>
-    /// <param name="isDecortaion">物件还是NPC</param>
+    /// <param name="isDecoration">物件还是NPC</param>
     /// <param name="itemId">相关类型值</param>
-    public void OnUIChatShow(List<int> npcList, int systemDialogueID, Dictionary<int, DialogueTree> Dialogue_Map, Action<long> OnChatFinishRemove, long guid,bool isDecortaion,int itemId, UIWindow uiWindow = null)
+    public void OnUIChatShow(List<int> npcList, int systemDialogueID, Dictionary<int, DialogueTree> Dialogue_Map, Action<long> OnChatFinishRemove, long guid,bool isDecoration,int itemId, UIWindow uiWindow = null)
     {
         this.Init(systemDialogueID, guid, false);
         this.Dialogue_Map = Dialogue_Map;
         this.OnChatFinishRemove = OnChatFinishRemove;
         this.uiWindow = uiWindow;
-        this.isDecortaion = isDecortaion;
+        this.isDecoration = isDecoration;
         this.itemId = itemId;
         this.npcList = npcList;
         // The indexer throws if systemDialogueID is missing from Dialogue_Map. The first line is
@@ -187,7 +187,7 @@ public class DialogueModuleUIData:DialogueDataBase
         if (dialoguePanel != null)
         {
             // npc_Id 0 is passed as the first-speaker flag.
-            dialoguePanel.ShowText(guid,dialogueStr,npcList[npc_Id],npc_Id==0,isDecortaion,itemId);
+            dialoguePanel.ShowText(guid,dialogueStr,npcList[npc_Id],npc_Id==0,isDecoration,itemId);
         }
         else
         {
@@ -196,7 +196,7 @@ public class DialogueModuleUIData:DialogueDataBase
                 if (uiWindow && uiWindow.viewBehaviour)
                 {
                     dialoguePanel = uiWindow.viewBehaviour.GetComponent<DialoguePanel>();
-                    dialoguePanel.ShowText(guid,dialogueStr,npcList[npc_Id],npc_Id==0,isDecortaion,itemId);
+                    dialoguePanel.ShowText(guid,dialogueStr,npcList[npc_Id],npc_Id==0,isDecoration,itemId);
                 }
                 else
                 {
@@ -209,7 +209,7 @@ public class DialogueModuleUIData:DialogueDataBase
                         uiWindow.GetUserData("DialogueModuleUIData", true).userID = npcList[npc_Id];
                         uiWindow.GetUserData("DialogueModuleUIData", true).userNumber = npc_Id;
                         uiWindow.GetUserData("DialogueModuleUIDataItemId", true).userID = itemId;
-                        uiWindow.GetUserData("DialogueModuleUIDataItemType", true).userID = isDecortaion?1:0;
+                        uiWindow.GetUserData("DialogueModuleUIDataItemType", true).userID = isDecoration?1:0;
                     }
                 }
             }

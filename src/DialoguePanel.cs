@@ -16,7 +16,7 @@ public class DialoguePanel : UIViewBase
     public Text itemName;
     public HorizontalLayoutGroup layoutGroup;
     long guid;
-    bool isDecortaion;
+    bool isDecoration;
     int itemId;
 
     List<DialogueItem> dialogueItems = new List<DialogueItem>();
@@ -70,9 +70,9 @@ public class DialoguePanel : UIViewBase
     /// 显示文本
     /// </summary>
     /// <param name="text"></param>
-    public void ShowText(long guid, string text,int npcId, bool isLeft = true,bool isDecortaion = false,int itemId = -1)
+    public void ShowText(long guid, string text,int npcId, bool isLeft = true,bool isDecoration = false,int itemId = -1)
     {
-        this.isDecortaion = isDecortaion;
+        this.isDecoration = isDecoration;
         this.itemId = itemId;
         this.guid = guid;
         DialogueItem newItem=null;
@@ -96,7 +96,7 @@ public class DialoguePanel : UIViewBase
 
         // itemId must be a key of the chosen map, or the indexer throws. This includes the default
         // of -1.
-        if (isDecortaion)//装饰
+        if (isDecoration)//装饰
         {
             var config = Singleton<MetaDataManager>.instance.Decoration_Map[itemId];
             SetItemIcon.SetIconAsync(ZalvaNor.Game.Game.Instance.GetModule<DecorationsModule>().GetItemAtlas(true),config.IconPic,itemIcon);

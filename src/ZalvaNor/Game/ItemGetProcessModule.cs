@@ -395,11 +395,11 @@ namespace ZalvaNor.Game
         }
         #endregion
 
-        private void ShowDialogue(int id, List<int> npcList,bool isDecortaion,int itemId)
+        private void ShowDialogue(int id, List<int> npcList,bool isDecoration,int itemId)
         {
             if(this != null)
             {
-                Game.Instance.GetModule<DialogueModule>().OnChatUIShowDialogue(npcList, id, isDecortaion, itemId);
+                Game.Instance.GetModule<DialogueModule>().OnChatUIShowDialogue(npcList, id, isDecoration, itemId);
             }
         }
         private void AddToClout(int count, Vector2 screenPos)
